@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Com.Google.Android.Gms.Common.Api {
+	public interface Result 
+	{
+		Status getStatus();
+	}
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+using Com.Google.Android.Gms.Common.Api;
+
+namespace Com.Google.Android.Gms.Games.Stats {
+	public interface Stats {
+        PendingResult<Stats_LoadPlayerStatsResultObject> loadPlayerStats(GoogleApiClient arg_GoogleApiClient_1, bool arg_bool_2);
+    }
+
+    /// <summary>
+    /// Derives from Result, so it can be passed to ResultCallback with its Status.
+    /// </summary>
+    public interface Stats_LoadPlayerStatsResult: Result 
+	{
+		PlayerStats getPlayerStats ();
+	}
+
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class DummyAnimationEvent : MonoBehaviour
+{
+	public void AnimationEvent(string param)
+    {
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Gives access to the running game only through the IGame interface.
+/// </summary>
+public interface IGameController 
+{
+    IGame getGame();
+}

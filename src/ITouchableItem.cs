@@ -1,0 +1,4 @@
+public interface ITouchableItem
+{
+    bool touched();
+}

@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;public class MainMenuCharacterPanel : MonoBehaviour{Animator animator;void Start(){animator = GetComponent<Animator>();animator.enabled = true;}public void showSkills(){animator.Play("show_skill_selection");}public void hideSkills(){animator.Play("hide_skill_selection");}}
