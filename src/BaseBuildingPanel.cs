@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using SWRVE;
 
 public class BaseBuildingPanel : MonoBehaviour
 {
@@ -613,9 +612,9 @@ public class BaseBuildingPanel : MonoBehaviour
         tBuilder.AddParam("user_level", GameData.Instance.getPlayerLevel());
         // The event name is "base." followed by the action, for example "base.build" or
         // "base.upgrade".
-        SWRVE.SWRVE.SendEvent("base."+buildOrUpgrade, tBuilder);
-        SWRVE.SWRVE.SendPurchase(Item, "Crystals", CrystalsAmount, 1);
-        SWRVE.SWRVE.SendUserAttributes(false);
+        SWRVE.SendEvent("base."+buildOrUpgrade, tBuilder);
+        SWRVE.SendPurchase(Item, "Crystals", CrystalsAmount, 1);
+        SWRVE.SendUserAttributes(false);
     }
 
     private void SendBuildingAnalytics(BaseBuildingType BuildingType, int CrystalsAmount, string buildOrUpgrade)
@@ -731,8 +730,8 @@ public class BaseBuildingPanel : MonoBehaviour
         if (InstantGemsAmount <= GameData.Instance.getGems())
         {
             BaseController.InstantUpgradeBuilding();
-			SWRVE.SWRVE.SendUserAttributes (false);
-			SWRVE.SWRVE.SendPurchase ("Base_InstantUpgrade", "HC", InstantGemsAmount, 1);
+			SWRVE.SendUserAttributes (false);
+			SWRVE.SendPurchase ("Base_InstantUpgrade", "HC", InstantGemsAmount, 1);
         }
         else
         {

@@ -5,11 +5,11 @@ public class LunarConsoleManager : MonoBehaviour
 {
     protected virtual void Start()
     {
-        ConsoleCommandManager.RegisterConsoleCommand("enableConsole", delegate
+        ConsoleCommandManager.RegisterConsoleCommand("enableConsole", delegate (string args)
         {
             LunarConsole.SetConsoleEnabled(true);
         }, "Enables lunar console");
-        ConsoleCommandManager.RegisterConsoleCommand("disableConsole", delegate
+        ConsoleCommandManager.RegisterConsoleCommand("disableConsole", delegate (string args)
         {
             LunarConsole.SetConsoleEnabled(false);
         }, "Disables lunar console");

@@ -4,8 +4,7 @@ using System;
 /// <summary>
 /// Per-skill settings: the top level and a sprite for each state.
 /// </summary>
-[Serializable]
-public class SkillSpecs : IListItem<SkillIds> {
+public partial class SkillSpecs {
 	public int maxLevel;
 	public Sprite	spriteOn;
 	public Sprite	spriteOff;

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 [System.Serializable]
-public class SkillSpecs : IListItem<SkillIds> {
+public partial class SkillSpecs : IListItem<SkillIds> {
 
 
 	public Sprite icon;

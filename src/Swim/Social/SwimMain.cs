@@ -498,8 +498,8 @@ namespace Swim.Social
         public bool IsCheckedIn
         {
             // Relies on the declaration order of EConnectionState. Every state at or after
-            // CHECKED_IN counts as checked in.
-            get { return ConnectionState >= EConnectionState.CHECKED_IN; }
+            // CheckedIn counts as checked in.
+            get { return ConnectionState >= EConnectionState.CheckedIn; }
         }
 		
 		/// <summary>

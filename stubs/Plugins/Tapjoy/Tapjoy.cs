@@ -1,0 +1,67 @@
+// Stand-in for the Tapjoy Unity plugin (TapjoyUnity): connecting succeeds at once, a placement's
+// content is ready as soon as it is requested, showing it opens and dismisses it straight away, and
+// the offerwall currency balance is always 0 (nothing was earned).
+using UnityEngine;
+
+namespace TapjoyUnity
+{
+    public static class Tapjoy
+    {
+        public delegate void OnGetCurrencyBalanceResponseHandler(string currencyName, int balance);
+        public static event OnGetCurrencyBalanceResponseHandler OnGetCurrencyBalanceResponse;
+
+        public const string CurrencyName = "Coins";
+
+        public static bool IsConnected { get; private set; }
+
+        public static void Connect()
+        {
+            IsConnected = true;
+            Debug.Log("Tapjoy stand-in: connected");
+        }
+
+        public static void SetUserID(string userId)
+        {
+            Debug.Log("Tapjoy stand-in: user " + userId);
+        }
+
+        public static void GetCurrencyBalance()
+        {
+            OnGetCurrencyBalanceResponse?.Invoke(CurrencyName, 0);
+        }
+    }
+
+    public class TJPlacement
+    {
+        public delegate void OnContentHandler(TJPlacement placement);
+        public static event OnContentHandler OnContentReady;
+        public static event OnContentHandler OnContentShow;
+        public static event OnContentHandler OnContentDismiss;
+
+        private readonly string name;
+        private bool ready;
+
+        private TJPlacement(string name) { this.name = name; }
+
+        public static TJPlacement CreatePlacement(string placementName) { return new TJPlacement(placementName); }
+
+        public string GetName() { return name; }
+
+        public bool IsContentReady() { return ready; }
+
+        public void RequestContent()
+        {
+            ready = true;
+            OnContentReady?.Invoke(this);
+        }
+
+        public void ShowContent()
+        {
+            if (!ready) return;
+            ready = false;
+            Debug.Log("Tapjoy stand-in: " + name + " shown and dismissed");
+            OnContentShow?.Invoke(this);
+            OnContentDismiss?.Invoke(this);
+        }
+    }
+}
