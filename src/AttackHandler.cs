@@ -51,6 +51,8 @@ public class AttackHandler : MonoBehaviour
 		{
 			rotatedTransform = transform;
 		}
+		// Far in the past, so the first attack does not wait a fire interval.
+		_attackStamp = -1000f;
 	}
 
 	protected virtual void Start()
@@ -58,14 +60,12 @@ public class AttackHandler : MonoBehaviour
 		_animation = GetComponentInChildren<Animation>();
 		_healthHandler = GetComponent<HealthHandler>();
 		equipWeapon(ListConfig<WeaponSpecs, WeaponIds>.getSpecs(weaponId));
-		reset();
 	}
 
 	public virtual void reset()
 	{
 		StopAllCoroutines();
 		_attackTarget = null;
-		// Far in the past, so the first attack does not wait a fire interval.
 		_attackStamp = -1000f;
 		_isAttackStarted = false;
 		currentAttackDuration = 0f;

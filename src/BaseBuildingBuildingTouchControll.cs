@@ -25,9 +25,9 @@ public class BaseBuildingBuildingTouchControll : MonoBehaviour {
             this.BaseController = GameObject.Find("BaseController").GetComponent<BaseController>();
         }
 
-        if (this.BaseController.ControllerMode == BaseControllerMode.BASECONTROLLERMODE_PLAY) {
+        if (this.BaseController.ControllerMode == BaseControllerMode.MODE_STANDARD) {
 			if (this.ParentSlotId > -1) {
-				if (this.BaseController.SlotList[this.ParentSlotId].BuildingType != BaseBuildingType.BASEBUILDINGTYPE_EMPTY) {
+				if (this.BaseController.SlotList[this.ParentSlotId].BuildingType != BaseBuildingType.BUILDING_NONE) {
 					if (!this.BaseController.IsBaseUnderAttack()) {
 						if (this.SlotActivityHandler != null) {
 							if (!this.BaseController.GetIsTutorialTapLocked ()) {

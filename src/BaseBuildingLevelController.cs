@@ -30,7 +30,7 @@ public class BaseBuildingLevelController : LevelController
     /// </summary>
     public override Vector3 FindSpawnPosition(SpawnType type)
     {
-        if (type == SpawnType.PLAYER)
+        if (type == SpawnType.SPAWN_PLAYER)
         {
             return BaseBuildingConfig.Instance.BasePlayerSpawnPoint;
         }

@@ -12,7 +12,7 @@ public class BaseBuildingNameTypewriterHandler : MonoBehaviour
 	{
 		// Subscribe and unsubscribe use the same condition so the handler is removed only when it
 		// was added.
-		if (BaseController != null && BuildingTypewriter != null && BaseController.ControllerMode == BaseControllerMode.MODE_NORMAL)
+		if (BaseController != null && BuildingTypewriter != null && BaseController.ControllerMode == BaseControllerMode.MODE_STANDARD)
 		{
 			BaseController.OnBuildingTypewriterUpdateAction += new Action(TypewriterUpdate);
 		}
@@ -20,7 +20,7 @@ public class BaseBuildingNameTypewriterHandler : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		if (BaseController != null && BuildingTypewriter != null && BaseController.ControllerMode == BaseControllerMode.MODE_NORMAL)
+		if (BaseController != null && BuildingTypewriter != null && BaseController.ControllerMode == BaseControllerMode.MODE_STANDARD)
 		{
 			BaseController.OnBuildingTypewriterUpdateAction -= new Action(TypewriterUpdate);
 		}

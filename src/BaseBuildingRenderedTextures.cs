@@ -58,7 +58,7 @@ public class BaseBuildingRenderedTextures : MonoBehaviour
         ActiveBuildingTypes.Clear();
         foreach (var Building in BaseBuildingConfig.Instance.BuildingsConfiguration)
         {
-            if (Building.Enabled && Building.Type != BaseBuildingType.BASE_DRY && !ActiveBuildingTypes.Contains(Building.Type))
+            if (Building.Enabled && Building.Type != BaseBuildingType.BUILDING_NONE && !ActiveBuildingTypes.Contains(Building.Type))
             {
                 ActiveBuildingTypes.Add(Building.Type);
             }

@@ -28,7 +28,7 @@ public abstract class BossAction : ScriptableObject
         }
 
         PoolSpecs specs = ListConfig<PoolSpecs, PoolIds>.getSpecs(poolId);
-        if (!ListConfig<PoolSpecs, PoolIds>.PoolExists(specs))
+        if (specs != null && !ListConfig<PoolSpecs, PoolIds>.PoolExists(specs))
         {
             specs.poolSize = specs.initialPoolSize;
             ListConfig<PoolSpecs, PoolIds>.AddNewElementsToPool(specs);

@@ -52,6 +52,7 @@ public class HealthHandler : MonoBehaviour
 	private Renderer[] _renderers;
 	private Coroutine _hitColorRoutine;
 	private bool _started;
+	private bool _registered;
 
 	protected virtual void Awake()
 	{
@@ -96,15 +97,25 @@ public class HealthHandler : MonoBehaviour
 
 	private void registerInLevel()
 	{
-		// LevelInfo is how targets, area damage and allies find this object.
-		if (LevelInfo.Instance && LevelInfo.Instance.indexOfObject(gameObject) == -1)
+		// LevelInfo is how targets, area damage and allies find this object. It may start after
+		// this object, so Update tries again until it is there.
+		if (LevelInfo.Instance)
 		{
-			LevelInfo.Instance.register(gameObject);
+			if (LevelInfo.Instance.indexOfObject(gameObject) == -1)
+			{
+				LevelInfo.Instance.register(gameObject);
+			}
+			_registered = true;
 		}
 	}
 
 	protected virtual void Update()
 	{
+		if (!_registered)
+		{
+			registerInLevel();
+		}
+
 		if (healthbar)
 		{
 			healthbar.fillAmount = getHealthPercentage();
@@ -252,7 +263,7 @@ public class HealthHandler : MonoBehaviour
 		if (deathEffect != PoolIds.POOLED_UNNASSIGNED)
 		{
 			PoolSpecs specs = ListConfig<PoolSpecs, PoolIds>.getSpecs(deathEffect);
-			if (!ListConfig<PoolSpecs, PoolIds>.PoolExists(specs))
+			if (specs != null && !ListConfig<PoolSpecs, PoolIds>.PoolExists(specs))
 			{
 				specs.poolSize = specs.initialPoolSize;
 				ListConfig<PoolSpecs, PoolIds>.AddNewElementsToPool(specs);

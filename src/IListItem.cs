@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 /// <summary>
 /// Base of every entry kept in a ListConfig: the entry's id, its display name and, for entries that
@@ -9,10 +10,10 @@ public class IListItem<TId> {
 	public string	name;
 	public TId		id;
 
-	[UnityEngine.Tooltip("Prefab path under Resources; empty for entries without pooled objects")]
+	[Tooltip("Prefab path under Resources; empty for entries without pooled objects")]
 	public string	resourcePath;
-	[UnityEngine.Tooltip("Copies made by createPools and added by each AddNewElementsToPool")]
+	[Tooltip("Copies made by createPools and added by each AddNewElementsToPool")]
 	public int		poolSize;
-	[UnityEngine.Tooltip("Copies that callers ask for when they fill a pool on demand")]
+	[Tooltip("Copies that callers ask for when they fill a pool on demand")]
 	public int		initialPoolSize;
 }

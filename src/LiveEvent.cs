@@ -14,7 +14,7 @@ public class LiveEventReward
 	/// </summary>
 	public LiveEventReward(int amount, GameCurrency currency)
 	{
-		rewardType = currency == GameCurrency.GEMS ? RewardType.GEMS : RewardType.COINS;
+		rewardType = currency == GameCurrency.GEMS ? RewardType.REWARD_GEMS : RewardType.REWARD_COINS;
 		this.amount = amount;
 		this.chestName = string.Empty;
 	}

@@ -227,8 +227,8 @@ public class MissionController : MonoBehaviour {
 
         if(spawnCoins) {
             CoinsSources coinsSource = isOptional ? 
-                                             CoinsSources.COINS_SOURCE_MISSION_OBJECTIVE :
-                                             CoinsSources.COINS_SOURCE_MISSION_OBJECTIVE_CONSOLATION;
+                                             CoinsSources.SOURCE_BONUS_OBJECTIVE :
+                                             CoinsSources.SOURCE_MANDATORY_OBJECTIVE;
             MissionController.spawnCoins(((MonoBehaviour)objectiveHandler).gameObject, coinsSource);
         }
 

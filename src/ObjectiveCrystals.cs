@@ -68,7 +68,7 @@ public class ObjectiveCrystals : ObjectivePickUpItem {
                     transform.position = nextPickupPosition;
                 } else {
                     GameObject child = Instantiate(objectiveCrystalsPrefab, transform.parent);
-                    LevelController.increaseMeshBounds(child);
+                    LevelController.increaseMeshBounds(child, 1f);
                     // Set before the child's Start runs, which stops the child spawning a set of
                     // its own.
                     child.GetComponent<ObjectiveCrystals>().childObjective = true;

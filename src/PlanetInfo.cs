@@ -24,7 +24,32 @@ public class PlanetInfo
     {
         get
         {
-            return new List<int> { GameData.Instance.GalaxyConfigPrefab.GetLevelNumber(SectorIndex, SystemIndex, PlanetIndex) };
+            GalaxyConfig config = GameData.Instance.GalaxyConfigPrefab;
+            int sector = SectorIndex, system = SystemIndex, planet = PlanetIndex;
+            FindPlaceInConstantSectors(config, ref sector, ref system, ref planet);
+            return new List<int> { config.GetLevelNumber(sector, system, planet) };
+        }
+    }
+
+    /// <summary>
+    /// A planet of a constant sector takes its place from the config's lists, as its stamped
+    /// indices may not be set yet.
+    /// </summary>
+    private void FindPlaceInConstantSectors(GalaxyConfig config, ref int sector, ref int system, ref int planet)
+    {
+        for (int i = 0; i < config.ConstantSectors.Count; i++)
+        {
+            for (int j = 0; j < config.ConstantSectors[i].Systems.Count; j++)
+            {
+                int k = config.ConstantSectors[i].Systems[j].Planets.IndexOf(this);
+                if (k >= 0)
+                {
+                    sector = i;
+                    system = j;
+                    planet = k;
+                    return;
+                }
+            }
         }
     }
 

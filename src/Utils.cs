@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.EventSystems;
+using UnityEngine.Purchasing;
 
 /// <summary>
 /// Small helpers shared by the whole game: time stamps and their text, random picks, circle points
@@ -247,20 +248,26 @@ public static class Utils {
 		popup.Show();
 	}
 
+	// Offers bought once and kept by the store account (the welcome and extra offers).
+	private static readonly string[] NonConsumableSuffixes = { "wel_off_1", "wel_off_2", "ext_off_1", "ext_off_2" };
+
 	/// <summary>
-	/// Restores again every store purchase that this player's profile records as bought, e.g. after
-	/// a profile downloaded from the server replaced the local one. Does nothing until the shop is
-	/// initialized.
+	/// Runs again the restore that the store does by itself at start: every kept product that the
+	/// store holds a receipt for goes through ShopManager.RestorePurchase, e.g. after a profile
+	/// downloaded from the server replaced the local one. Does nothing until the shop is initialized.
 	/// </summary>
 	public static void repeatAutoRestore() {
 		if(ShopManager.Instance == null || !ShopManager.Instance.IsShopInitialized) {
 			return;
 		}
 
-		List<string> productIds = new List<string>(GameData.Instance.GetVerifiedPurchasesIds());
+		foreach(string suffix in NonConsumableSuffixes) {
+			string productId = ShopManager.ProductIdPrefix + suffix;
+			Product product = ShopManager.Instance.GetProduct(productId);
 
-		foreach(string productId in productIds) {
-			ShopManager.Instance.RestorePurchase(productId);
+			if(product != null && product.hasReceipt) {
+				ShopManager.Instance.RestorePurchase(productId);
+			}
 		}
 	}
 
@@ -270,10 +277,11 @@ public static class Utils {
 
 	/// <summary>
 	/// Scales the drag threshold of the event system with the screen density, so on dense screens
-	/// a tap that moves a few pixels still counts as a tap and not as a swipe.
+	/// a tap that moves a few pixels still counts as a tap and not as a swipe. The base is Unity's
+	/// default of 10 pixels at 160 dpi, so calling it again gives the same threshold.
 	/// </summary>
 	public static void FixTapSwipeProblem() {
-		const int defaultThreshold = 5;
+		const int defaultThreshold = 10;
 		const float referenceDpi = 160f;
 
 		if(Screen.dpi > 0f) {

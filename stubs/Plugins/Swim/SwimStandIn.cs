@@ -104,8 +104,17 @@ namespace Swim.Social.Internal
         {
             var steps = s_Steps.ToList(); s_Steps.Clear();
             var replies = s_AskReplies.ToList(); s_AskReplies.Clear();
-            foreach (var s in steps) s();
-            foreach (var r in replies) r();
+            for (int i = 0; i < steps.Count; i++)
+            {
+                // If a game callback throws, the rest of this frame's work waits for the next Tick.
+                try { steps[i](); }
+                catch { s_Steps.InsertRange(0, steps.Skip(i + 1)); s_AskReplies.InsertRange(0, replies); throw; }
+            }
+            for (int i = 0; i < replies.Count; i++)
+            {
+                try { replies[i](); }
+                catch { s_AskReplies.InsertRange(0, replies.Skip(i + 1)); throw; }
+            }
         }
 
         internal static void ClearPendingAsks() { s_AskReplies.Clear(); }

@@ -154,3 +154,20 @@ namespace UnityEngine
         public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; fullScreen = fullscreen; }
     }
 }
+
+namespace UnityEngine.EventSystems
+{
+    public partial class EventSystem
+    {
+        public int pixelDragThreshold { get; set; } = 10;
+    }
+}
+
+namespace UnityEngine
+{
+    public static class QualitySettings
+    {
+        public static int currentLevel { get; private set; }
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { currentLevel = index; }
+    }
+}

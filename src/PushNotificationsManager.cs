@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Local notifications of the game (live-event reminder, test pushes). There is no device here:
+/// the scheduled notifications are kept in ScheduledNotifications, one per id, as the device's
+/// notification centre would hold them.
+/// </summary>
+public class PushNotificationsManager : MonoBehaviour
+{
+	public class LocalNotification
+	{
+		public LocalPushNotificationIds Id;
+		public DateTime FireTime;
+		public string Title;
+		public string Body;
+	}
+
+	static PushNotificationsManager instance;
+	public static PushNotificationsManager Instance
+	{
+		get
+		{
+			// Created on first use and kept across scenes.
+			if (instance == null)
+			{
+				GameObject managerObject = new GameObject("PushNotificationsManager");
+				instance = managerObject.AddComponent<PushNotificationsManager>();
+				DontDestroyOnLoad(managerObject);
+			}
+			return instance;
+		}
+	}
+
+	/// <summary>
+	/// True once the player has allowed notifications (asked in the daily reward tutorial).
+	/// </summary>
+	public bool IsRegistered { get; private set; }
+
+	private List<LocalNotification> scheduledNotifications = new List<LocalNotification>();
+	public List<LocalNotification> ScheduledNotifications { get { return scheduledNotifications; } }
+
+	void Awake()
+	{
+		if (instance == null)
+		{
+			instance = this;
+			DontDestroyOnLoad(gameObject);
+		}
+		else if (instance != this)
+		{
+			Destroy(gameObject);
+		}
+	}
+
+	void OnDestroy()
+	{
+		if (instance == this)
+			instance = null;
+	}
+
+	public void Register()
+	{
+		IsRegistered = true;
+	}
+
+	/// <summary>
+	/// A notification scheduled again with the same id replaces the pending one.
+	/// </summary>
+	public void ScheduleLocalNotification(LocalPushNotificationIds id, TimeSpan delay, string title, string body)
+	{
+		scheduledNotifications.RemoveAll(x => x.Id == id);
+		scheduledNotifications.Add(new LocalNotification()
+		{
+			Id = id,
+			FireTime = DateTime.UtcNow + delay,
+			Title = title,
+			Body = body
+		});
+		Debug.Log("PushNotificationsManager: " + id + " scheduled in " + (int)delay.TotalSeconds + " s: " + title + " - " + body);
+	}
+}
