@@ -22,6 +22,7 @@ public static class FirstScene
 
         new GameObject("Localizer").AddComponent<Localizer>();
         new GameObject("AudioManager").AddComponent<AudioManager>();
+        new GameObject("SWRVE").AddComponent<SWRVE>();
         new GameObject("ConsoleManager").AddComponent<ConsoleManager>();
     }
 }
