@@ -27,6 +27,7 @@ public static class Program
             Engine.Run(30);
             Console.WriteLine("Scene: " + SceneManager.GetActiveScene().name);
         }
+        Engine.Quit();
         return 0;
     }
 }

@@ -108,6 +108,11 @@ public class GameData : MonoBehaviour
         loadPlayerData();
     }
 
+    private void OnApplicationQuit()
+    {
+        savePlayerData();
+    }
+
     private void Start()
     {
         playerData.sessionCount++;

@@ -76,6 +76,13 @@ namespace UnityEngine.StandIn
             SceneManager.ProcessPending();
         }
 
+        // The application quits: every active script gets OnApplicationQuit, as in Unity.
+        public static void Quit()
+        {
+            Application.Quit();
+            ForEachBehaviour(mb => CallMessage(mb, "OnApplicationQuit"));
+        }
+
         internal static IEnumerable<GameObject> SceneObjects() { return s_Objects.Where(g => !g.m_Destroyed && !g.m_IsAsset).ToList(); }
         internal static IEnumerable<ScriptableObject> LiveScriptableObjects() { return s_ScriptableObjects.Where(s => !s.m_Destroyed).ToList(); }
         internal static int ActiveSceneHandle() { return SceneManager.GetActiveScene().handle; }
