@@ -309,9 +309,9 @@ public class AttackHandler : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A melee handler never reloads; ShootingHandler has its own isReloading.
+	/// A melee handler never reloads; ShootingHandler overrides this.
 	/// </summary>
-	public bool isReloading()
+	public virtual bool isReloading()
 	{
 		return false;
 	}

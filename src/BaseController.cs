@@ -985,22 +985,26 @@ public class BaseController : MonoBehaviour
         return CountEndedAttacks(GetUtcNow());
     }
 
+    /// <summary>
+    /// The table row for the player's level: the one with the highest Level not above it, else
+    /// the first row; default values for an empty table.
+    /// </summary>
     private static T GetParamsForLevel<T>(T[] Table, Func<T, int> LevelOf)
     {
-        T Result = default(T);
-        int BestLevel = int.MinValue;
-        int PlayerLevel = GameData.Instance.getPlayerLevel();
-        if (Table == null)
+        if (Table == null || Table.Length == 0)
         {
-            return Result;
+            return default(T);
         }
+        int PlayerLevel = GameData.Instance.getPlayerLevel();
+        T Result = Table[0];
+        int BestLevel = int.MinValue;
         for (int i = 0; i < Table.Length; i++)
         {
             int Level = LevelOf(Table[i]);
-            if ((Level <= PlayerLevel && Level > BestLevel) || (BestLevel == int.MinValue && i == 0))
+            if (Level <= PlayerLevel && Level > BestLevel)
             {
                 Result = Table[i];
-                BestLevel = Level <= PlayerLevel ? Level : int.MinValue;
+                BestLevel = Level;
             }
         }
         return Result;

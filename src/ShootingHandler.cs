@@ -292,7 +292,7 @@ public class ShootingHandler : AttackHandler
 		}
 	}
 	
-	public bool isReloading()
+	public override bool isReloading()
 	{
 		return _isReloading;
 	}
