@@ -103,8 +103,9 @@ namespace UnityEngine
             {
                 if (c.m_Owner.m_Destroyed) { Finish(c); return; }
                 var top = c.m_Stack.Peek();
-                bool moved = false;
-                Engine.Call(c.m_Owner, () => moved = top.MoveNext(), () => { moved = false; });
+                bool moved = false, failed = false;
+                Engine.Call(c.m_Owner, () => moved = top.MoveNext(), () => failed = true);
+                if (failed) { Finish(c); return; }
                 if (!moved)
                 {
                     c.m_Stack.Pop();
