@@ -24,5 +24,12 @@ public static class FirstScene
         new GameObject("AudioManager").AddComponent<AudioManager>();
         new GameObject("SWRVE").AddComponent<SWRVE>();
         new GameObject("ConsoleManager").AddComponent<ConsoleManager>();
+        new GameObject("SWIMManager").AddComponent<SWIMManager>();
+        new GameObject("SocialManager").AddComponent<SocialManager>();
+
+        // The prefab that SWIMManager instantiates when cloud save is switched on (the asset file's part).
+        var socialSdk = GameObject.StandInPrefab("SocialSDK");
+        socialSdk.AddComponent<Swim.Social.SocialSDK>();
+        Resources.StandInAdd("Prefabs/Managers/SocialSDK", socialSdk);
     }
 }

@@ -22,7 +22,9 @@ public static class Program
         {
             if (line.Trim().Length == 0) continue;
             Console.WriteLine("> " + line);
-            ConsoleCommandManager.ExecuteCommand(line);
+            // As in Unity, a command that throws is logged and the game goes on.
+            try { ConsoleCommandManager.ExecuteCommand(line); }
+            catch (Exception e) { UnityEngine.Debug.LogException(e); }
             Engine.RunUntil(() => TransitionManager.Instance == null || !TransitionManager.Instance.isTransitioning(), 3000);
             Engine.Run(30);
             Console.WriteLine("Scene: " + SceneManager.GetActiveScene().name);

@@ -85,6 +85,12 @@ public class AttackHandler : MonoBehaviour
 
 	protected virtual void Update()
 	{
+		// A target that died or went back to its pool is dropped, so a new one can be picked.
+		if (_attackTarget != null && !isTargetAlive())
+		{
+			setTarget(null);
+		}
+
 		if (_isAttackStarted)
 		{
 			currentAttackDuration = Time.time - _attackStartStamp;

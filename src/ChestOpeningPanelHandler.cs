@@ -700,8 +700,9 @@ public class ChestOpeningPanelHandler : MonoBehaviour
         // The back-button action is cleared before closing, so the back button cannot continue a
         // second time.
         GameData.Instance.setAndroidBackButtonAction(null);
-        this.ClosePanel();
+        // Rewards first: closing takes the chest off the queue.
         this.OnContinue();
+        this.ClosePanel();
     }
 
     private void DestroyUnusedCardEffects()

@@ -153,6 +153,7 @@ public class Deeplink : MonoBehaviour
             _isBundle = false;
             _bundlePriceCoins = 0;
             _bundlePriceGems = 0;
+            _bundleIAP = null;
         }
 
         for (int c = 0; c < commands.Length; ++c)
@@ -263,6 +264,7 @@ public class Deeplink : MonoBehaviour
                         case "bundle":
                         case "coinsprice":
                         case "gemsprice":
+                        case "iap":
                             break;
                         default:
                             OpenURL(baseCommand);

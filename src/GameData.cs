@@ -687,6 +687,18 @@ public class GameData : MonoBehaviour
         {
             setSessionMission(campaign.GetMission(sessionData.activeLevel));
         }
+        // The objectives' objects belong to the level scene: made there on the first call, and
+        // again when the scene is loaded anew (a retry), as the old ones went with the old scene.
+        if (MissionController.Instance != null)
+        {
+            foreach (Objective objective in sessionData.mission.Objectives)
+            {
+                if (objective.ObjectiveGameObject == null)
+                {
+                    objective.CreateObjective();
+                }
+            }
+        }
         return sessionData.mission;
     }
 
@@ -1120,7 +1132,8 @@ public class GameData : MonoBehaviour
     }
 
     public List<string> GetSeenSpecialOfferIds() { return playerData.seenSpecialOfferIds; }
-    public List<string> GetVerifiedPurchasesIds() { return playerData.verifiedPurchasesIds; }
+    // A copy: the offer code adds the restored ids to the list it gets.
+    public List<string> GetVerifiedPurchasesIds() { return new List<string>(playerData.verifiedPurchasesIds); }
     public List<string> GetRestoredPurchasesIds() { return playerData.restoredPurchasesIds; }
 
     public bool SawWelcomeOfferPopup1 { get { return playerData.SawWelcomeOfferPopup1; } set { playerData.SawWelcomeOfferPopup1 = value; } }

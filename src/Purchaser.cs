@@ -144,7 +144,7 @@ public class Purchaser : MonoBehaviour
             dictOfProducts.Add(ProductList.SPE_OFF_XXXL, "com.fennoren.outerpioneer.spe_off_xxxl");
 
             dictOfProducts.Add(ProductList.SPECIALOFFER, "com.fennoren.outerpioneer.specialoffer");
-            dictOfProducts.Add(ProductList.SPECIALOFFER_1, "om.fennoren.outerpioneer.specialoffer_1");
+            dictOfProducts.Add(ProductList.SPECIALOFFER_1, "com.fennoren.outerpioneer.specialoffer_1");
 
             dictOfProducts.Add(ProductList.WEL_OFF_1, "com.fennoren.outerpioneer.wel_off_1");
             dictOfProducts.Add(ProductList.WEL_OFF_2, "com.fennoren.outerpioneer.wel_off_2");

@@ -380,7 +380,7 @@ public class ResultsScreenHandler : MonoBehaviour {
         int sector = GameData.Instance.GalaxyConfigPrefab.GetSystemOfLevel(GameData.Instance.getSessionLevel());
         // Performance is only recorded while the session's sector is the one the difficulty
         // tracker is on, so replays of earlier sectors don't skew it.
-        if (difficultyData.CurrentSectorIndex == sector)
+        if (difficultyData.CurrentSectorIndex == GameData.Instance.getCurrentGalaxyAbsoluteSystemIndex())
         {
             difficultyData.RegisterPlayerPerformance(GameData.Instance.getLowestHealthPercentage());
             if (_isBossLevel)

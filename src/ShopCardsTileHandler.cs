@@ -129,8 +129,10 @@ public class ShopCardsTileHandler : MonoBehaviour {
 			}
         }
 
-        // The saved list is rebuilt from the new picks as each slot is filled.
+        // The saved list is rebuilt from the new picks as each slot is filled. The draws are seeded
+        // once from the reroll timestamp, so a given timestamp repeats the same picks.
         GameData.Instance.ShopAvailableTokens = new List<string>();
+        UnityEngine.Random.InitState((int)GameData.Instance.ShopTokenTimestamp);
         for (int i = 0; i < this.ShopCardHandlers.Length; i++)
         {
             rerollShopCardHandler(this.ShopCardHandlers[i]);
@@ -177,7 +179,7 @@ public class ShopCardsTileHandler : MonoBehaviour {
 
 	private void rerollCards()
 	{
-		// The timestamp is set before rerolling because selectHandlerSkill seeds its random draws
+		// The timestamp is set before rerolling because rerollSkillHandlers seeds its random draws
 		// from it.
 		GameData.Instance.ShopTokenTimestamp = Utils.getSystemTimestamp();
 		rerollSkillHandlers();
@@ -224,10 +226,6 @@ public class ShopCardsTileHandler : MonoBehaviour {
 
     private Skill selectHandlerSkill(ShopCardHandler shopCardHandler)
     {
-        // Reseeds the shared UnityEngine.Random with the reroll timestamp on every call, so a
-        // given timestamp repeats the same draws. Slots still differ because each pick is removed
-        // from the lists before the next one.
-        UnityEngine.Random.InitState((int)GameData.Instance.ShopTokenTimestamp);
         List<Skill> skillsRarity = this.selectSkillsRarity(shopCardHandler);
         if (skillsRarity.Count > 0)
         {

@@ -110,11 +110,9 @@ public class ShopOfferwallTileHandler : MonoBehaviour {
 		FreeCoinsTimerFade.SetActive (false);
 	}
 
-	/// <summary>
-	/// ClaimText is not changed here; it remains as the previous state left it.
-	/// </summary>
 	void setStateWaitForMore () {
 		MoreText.SetActive (false);
+		ClaimText.SetActive (false);
 		CurrencyAmountText.gameObject.SetActive (true);
 		FreeCoinsTimerFade.SetActive (true);
 		long remainingFreeRewardSeconds = FreeCurrencyInterval - (Utils.getSystemTimestamp () - freeCurrencyClaimTimestamp);

@@ -39,16 +39,14 @@ public class SkillsNotificationHandler : MonoBehaviour
 		NotificationObject.SetActive(upgradeableSkillsCount!=0);
 	}
 	/// <summary>
-	/// Prices come from the common price list here, not the skill's own UpgradePrices, so this
-	/// count can differ from the panel's upgrade check. A skill at Levels - 1 is maxed and never
-	/// counts.
+	/// A skill at Levels - 1 is maxed and never counts.
 	/// </summary>
 	private bool isAvailableForUpgrade(Skill skill)
 	{
 		int skillLevel = GameData.Instance.getSkillLevel(skill.Id);
 		int maxSkillLevel = skill.Levels - 1;
 		int skillTokenCount = GameData.Instance.getTokenCount(skill.Id);
-		PriceListSpecs priceSpecs = ListConfig<PriceListSpecs, PriceListIds>.getSpecs(PriceListIds.LIST_PRICE_COMMON);
+		PriceListSpecs priceSpecs = ListConfig<PriceListSpecs, PriceListIds>.getSpecs(skill.UpgradePrices);
 		int tokensRequired = priceSpecs.getRequiredTokensAtLevel(skillLevel);
 		return(skillLevel < maxSkillLevel && tokensRequired <= skillTokenCount);
 	}

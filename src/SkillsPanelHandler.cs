@@ -175,7 +175,6 @@ public class SkillsPanelHandler : MonoBehaviour
 			DisableableButtons[i].SetState(!isLocked);
 		}
 
-		// Unlike the notification badge, this uses the skill's own price list.
 		int skillLevel = GameData.Instance.getSkillLevel(selectedSkill.Id);
 		int maxSkillLevel = selectedSkill.Levels - 1;
 		int skillTokenCount = GameData.Instance.getTokenCount(selectedSkill.Id);

@@ -60,7 +60,7 @@ public class TopBarHandler : MonoBehaviour
 	{
 		if (Localizer.Instance != null)
 		{
-			loginToFacebookHint.GetComponentInChildren<Text>().text = Localizer.text("LOGIN_TO_FACEBOOK_HINT");
+			loginToFacebookHint.GetComponentInChildren<Text>(true).text = Localizer.text("LOGIN_TO_FACEBOOK_HINT");
 		}
 
 		bool shouldBeVisible = allowShow && GameData.Instance.getHighestCompletedLevel() >= 4 && !FBManager.IsLoggedIn && !GameData.Instance.IsOptionsPanelVisited() && SWIMManager.Instance != null && SWIMManager.Instance.IsProfileSyncFeaturesEnabled;

@@ -69,7 +69,10 @@ namespace GoogleMobileAds.Api
 
     public class RewardBasedVideoAd
     {
-        public static RewardBasedVideoAd Instance { get; } = new RewardBasedVideoAd();
+        // The SDK's singleton: a new run of the program (Engine.Reset) has a new one, with no handlers.
+        public static RewardBasedVideoAd Instance { get; private set; } = new RewardBasedVideoAd();
+
+        static RewardBasedVideoAd() { UnityEngine.StandIn.Engine.OnReset += () => Instance = new RewardBasedVideoAd(); }
 
         private bool loaded;
 

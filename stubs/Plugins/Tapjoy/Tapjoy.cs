@@ -14,6 +14,12 @@ namespace TapjoyUnity
 
         public static bool IsConnected { get; private set; }
 
+        // A new run of the program (Engine.Reset) starts unconnected, with no handlers.
+        static Tapjoy()
+        {
+            UnityEngine.StandIn.Engine.OnReset += () => { IsConnected = false; OnGetCurrencyBalanceResponse = null; TJPlacement.ClearHandlers(); };
+        }
+
         public static void Connect()
         {
             IsConnected = true;
@@ -42,6 +48,8 @@ namespace TapjoyUnity
         private bool ready;
 
         private TJPlacement(string name) { this.name = name; }
+
+        internal static void ClearHandlers() { OnContentReady = null; OnContentShow = null; OnContentDismiss = null; }
 
         public static TJPlacement CreatePlacement(string placementName) { return new TJPlacement(placementName); }
 

@@ -2,6 +2,8 @@
 // Initialisation succeeds with the products the game configures, each priced from one plain local
 // price. Every purchase answers unpaid (OnPurchaseFailed with PaymentDeclined); only a test's own
 // call to StandInStore.ApproveNextPurchase() lets the next single purchase go to ProcessPurchase.
+// As a real store (which shows its own purchase dialog first), it answers on a later frame, not inside
+// InitiatePurchase.
 // No receipt is invented (hasReceipt false, receipt null); restoring finds nothing to restore.
 using System;
 using System.Collections;
@@ -178,8 +180,24 @@ namespace UnityEngine.Purchasing
         public const string CurrencyCode = "USD";
 
         private static bool approveNext;
+        private static readonly List<Action> answers = new List<Action>();
 
-        static StandInStore() { UnityEngine.StandIn.Engine.OnReset += () => approveNext = false; }
+        static StandInStore()
+        {
+            UnityEngine.StandIn.Engine.OnReset += () => { approveNext = false; answers.Clear(); };
+            UnityEngine.StandIn.Engine.AfterUpdate += Answer;
+        }
+
+        private static void Answer()
+        {
+            List<Action> now = new List<Action>(answers);
+            answers.Clear();
+            foreach (Action answer in now)
+            {
+                try { answer(); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
+        }
 
         // For tests only: the next purchase (one) is answered as paid.
         public static void ApproveNextPurchase() { approveNext = true; }
@@ -208,13 +226,13 @@ namespace UnityEngine.Purchasing
                 if (!approveNext)
                 {
                     Debug.Log("UnityIAP stand-in: purchase of " + product.definition.id + " not paid");
-                    listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+                    answers.Add(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
                     return;
                 }
                 approveNext = false;
                 product.transactionID = "standin-" + Guid.NewGuid().ToString("N");
                 Debug.Log("UnityIAP stand-in: purchase of " + product.definition.id + " approved by the test");
-                listener.ProcessPurchase(new PurchaseEventArgs(product));
+                answers.Add(() => listener.ProcessPurchase(new PurchaseEventArgs(product)));
             }
 
             public void ConfirmPendingPurchase(Product product)

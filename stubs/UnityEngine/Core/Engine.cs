@@ -43,6 +43,7 @@ namespace UnityEngine.StandIn
             SceneManager.ResetScenes(firstScene);
             Resources.ClearCache();
             PlayerPrefs.Reload();
+            GameStatics.Restart();
             OnReset?.Invoke();
         }
 

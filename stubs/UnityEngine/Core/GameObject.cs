@@ -46,6 +46,8 @@ namespace UnityEngine
             go.m_IsAsset = true;
             return go;
         }
+        // A prefab asset as a test builds it (outside every scene; only its clones get messages).
+        public static GameObject StandInPrefab(string name) { return CreateAsset(name); }
 
         internal void AttachToScene(int handle)
         {

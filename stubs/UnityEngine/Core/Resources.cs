@@ -30,7 +30,11 @@ namespace UnityEngine
         static readonly Dictionary<(string, Type), Object> s_Cache = new Dictionary<(string, Type), Object>();
         static readonly string[] TextExtensions = { ".txt", ".json", ".bytes", ".csv", ".xml", ".html", ".htm", ".yaml" };
 
-        internal static void ClearCache() { s_Cache.Clear(); }
+        static readonly Dictionary<string, Object> s_Added = new Dictionary<string, Object>();
+
+        internal static void ClearCache() { s_Cache.Clear(); s_Added.Clear(); }
+        // Tests play the part of the asset files: Load(path) returns this asset (until Engine.Reset).
+        public static void StandInAdd(string path, Object asset) { s_Added[path] = asset; }
         static string Root { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
 
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
@@ -97,6 +101,7 @@ namespace UnityEngine
 
         static Object LoadUncached(string path, Type type)
         {
+            if (s_Added.TryGetValue(path, out var added) && type.IsInstanceOfType(added)) return added;
             var fromFile = LoadFile(path, type);
             if (fromFile != null) return fromFile;
             // Data (text, configuration assets) that is not shipped is missing, as in Unity.

@@ -1,0 +1,75 @@
+using System.Linq;
+using UnityEngine.StandIn;
+using Xunit;
+
+// J15: daily free coins and gems in the shop, a rewarded video once per claim cycle, and interstitials
+// in the menu within their caps.
+public class AdsAndFreeRewardsTests : GameTest
+{
+    [Fact]
+    public void FreeCoinsAreClaimedOnceADayAndARewardedVideoGrantsThemOnceMore()
+    {
+        ShopScene.StartGame();
+        var tile = ShopScene.FreeRewardTile(false, ShopScene.Item("FREE_COINS", coins: 100));
+        var gemsTile = ShopScene.FreeRewardTile(true, ShopScene.Item("FREE_GEMS", gems: 3));
+        var offerwall = ShopScene.OfferwallTile(ShopScene.Item("FREE_COINS", coins: 100));
+        Engine.Run(5);
+        Assert.True(tile.ClaimText.activeSelf);
+        Assert.Equal("100", tile.CurrencyAmountText.text);
+
+        tile.ClaimButtonClicked();
+        gemsTile.ClaimButtonClicked();
+        Engine.Run(2);
+        Assert.Equal(100, GameData.Instance.getCoins());
+        Assert.Equal(3, GameData.Instance.getGems());
+        Assert.True(tile.WatchAdText.activeSelf);
+        // The offerwall tile shares the free coins: it now counts down, with no "Claim" over the timer.
+        Assert.True(offerwall.FreeCoinsTimerFade.activeSelf);
+        Assert.False(offerwall.ClaimText.activeSelf);
+
+        tile.ClaimButtonClicked();
+        Engine.Run(2);
+        Assert.Equal(200, GameData.Instance.getCoins());
+        Assert.True(tile.TileFade.activeSelf);
+        Assert.False(tile.WatchAdText.activeSelf);
+        Assert.Equal("24:00:00", tile.NextFreeCurrencyTimerText.text);
+
+        tile.ClaimButtonClicked();
+        offerwall.ClaimButtonClicked();
+        Engine.Run(2);
+        Assert.Equal(200, GameData.Instance.getCoins());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    static int MenuInterstitialsShown()
+    {
+        return SwrveComponent.Instance.SDK.SentEvents.Count(e => e.Name == "ads.interstitialShow" && e.Payload["where"] == "menu");
+    }
+
+    [Fact]
+    public void TheMenuInterstitialShowsOnceToReturningPlayersUnderTheCap()
+    {
+        ShopScene.StartGame();
+        ShopScene.Interstitials();
+        GameData.Instance.completeTutorial();
+        GameData.Instance.savePlayerData();
+        Engine.Run(40);
+        Assert.Equal(0, MenuInterstitialsShown());
+
+        Engine.Reset();
+        AdvertisementManager.NumberOfInterstitialsShownThisSession = 5;
+        ShopScene.StartGame();
+        ShopScene.Interstitials();
+        Engine.Run(40);
+        Assert.Equal(0, MenuInterstitialsShown());
+
+        Engine.Reset();
+        ShopScene.StartGame();
+        ShopScene.Interstitials();
+        Engine.Run(40);
+        Assert.Equal(1, MenuInterstitialsShown());
+        Assert.Equal(1, AdvertisementManager.NumberOfInterstitialsShownThisSession);
+        Assert.Contains(SwrveComponent.Instance.SDK.SentEvents, e => e.Name == "ads.interstitialClosed");
+        Assert.Empty(Engine.Exceptions);
+    }
+}

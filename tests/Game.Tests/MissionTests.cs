@@ -1,0 +1,173 @@
+using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+// J4 (a mission), J11 (a skill used from its slot) and J24 (difficulty), played in the "Game" scene
+// that MissionScene builds, from the galaxy map's hand-off.
+public class MissionTests : GameTest
+{
+    static MissionScene PlayWithCompleted(int completedLevels, int level)
+    {
+        MissionScene.StartGame();
+        // Enemies come once a first mission has been won.
+        GameData.Instance.setCompletedLevels(completedLevels);
+        MissionScene.PlayLevel(level);
+        return MissionScene.Current;
+    }
+
+    static void HoldAttack(MissionScene scene)
+    {
+        scene.AttackButton.OnPointerDown(new PointerEventData(null));
+    }
+
+    static void Click(Button button)
+    {
+        button.OnPointerClick(new PointerEventData(null));
+    }
+
+    [Fact]
+    public void KillingTheEnemiesCompletesTheMissionAndItsResultsCreditCoinsAndXpThatAreSaved()
+    {
+        MissionScene scene = PlayWithCompleted(1, 1);
+        HoldAttack(scene);
+
+        Assert.True(Engine.RunUntil(() => scene.Results.successScreen.activeSelf, 1200));
+        int coins = GameData.Instance.getCoins();
+        Assert.True(Engine.RunUntil(() => scene.Results.resultCols[1].totalText.text == "+" + coins, 120));
+        Assert.Equal(MissionScene.KillsToWin, GameData.Instance.getSessionKillCount());
+        Assert.True(coins > 0);
+        Assert.Equal(GameData.Instance.getSessionMandatoryObjectivesCoins(), coins);
+        Assert.Equal(MissionScene.ObjectiveXp + MissionScene.KillsToWin * MissionScene.EnemyXp, GameData.Instance.getPlayerXp());
+        Assert.Equal(1, GameData.Instance.getHighestCompletedLevel());
+        Assert.Empty(Engine.Exceptions);
+
+        Engine.Reset();
+        MissionScene.StartGame();
+        Assert.Equal(coins, GameData.Instance.getCoins());
+        Assert.Equal(MissionScene.ObjectiveXp + MissionScene.KillsToWin * MissionScene.EnemyXp, GameData.Instance.getPlayerXp());
+        Assert.Equal(1, GameData.Instance.getHighestCompletedLevel());
+    }
+
+    [Fact]
+    public void DeathShowsTheFailureScreenWithNothingCreditedAndARetryPlaysTheMissionAgain()
+    {
+        MissionScene scene = PlayWithCompleted(1, 1);
+
+        // The player does not fire: the enemies close in and kill them.
+        Assert.True(Engine.RunUntil(() => scene.Failure.gameObject.activeInHierarchy, 1200));
+        Assert.False(scene.Results.successScreen.activeSelf);
+        Assert.Equal(0, GameData.Instance.getHighestCompletedLevel());
+        Assert.Equal(0, GameData.Instance.getCoins());
+        Assert.Equal(1, GameData.Instance.getTotalDeaths());
+
+        scene.Failure.retryMission();
+        Assert.True(Engine.RunUntil(() => MissionScene.Current != scene && MissionScene.Current.Level.getPlayers().Count > 0, 900));
+        MissionScene retry = MissionScene.Current;
+        Assert.Equal("OBJECTIVE_KILL_X_ENEMIES", retry.Mission.getCurrentObjectiveName());
+        Assert.Equal(0f, retry.Mission.getCurrentObjectiveProgress());
+
+        HoldAttack(retry);
+        Assert.True(Engine.RunUntil(() => retry.Results.successScreen.activeSelf, 1200));
+        Assert.Equal(1, GameData.Instance.getHighestCompletedLevel());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheHealthPackUsedFromItsSlotHealsAndTheSlotWaitsForItsCooldown()
+    {
+        MissionScene.StartGame();
+        GameData.Instance.setActiveSkill(0, SkillIds.PLAYER_SKILL_HEALTH_PACK);
+        // A new player's first mission: no enemies come.
+        MissionScene.PlayLevel(0);
+        MissionScene scene = MissionScene.Current;
+        SkillSlot slot = scene.SkillSlots[0];
+        Button button = slot.GetComponent<Button>();
+        HealthHandler health = scene.Player.GetComponent<HealthHandler>();
+        Assert.True(slot.gameObject.activeSelf);
+        Assert.False(scene.SkillSlots[1].gameObject.activeSelf);
+        health.getHit(Vector3.zero, 70f, DamageType.TYPE_DEFAULT);
+
+        Click(button);
+        Engine.Run(90);
+        // Half the maximum health, healed over the pack's healing time.
+        Assert.Equal(80f, health.getHealth(), 2);
+        Assert.True(slot.cooldownBase.activeSelf);
+        Assert.Equal(1, GameData.Instance.getItemUsed(0));
+
+        Click(button);
+        Engine.Run(90);
+        Assert.Equal(80f, health.getHealth(), 2);
+        Assert.Equal(1, GameData.Instance.getItemUsed(0));
+
+        Assert.True(Engine.RunUntil(() => !slot.cooldownBase.activeSelf, 300));
+        Click(button);
+        Engine.Run(90);
+        Assert.Equal(100f, health.getHealth(), 2);
+        Assert.Equal(2, GameData.Instance.getItemUsed(0));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // One enemy hit on the player in a mission of the given level.
+    static float EnemyHitAt(int level)
+    {
+        Engine.Reset();
+        HealthHandler health = PlayWithCompleted(level, level).Player.GetComponent<HealthHandler>();
+        float before = health.getHealth();
+        float hit = 0f;
+        Engine.RunUntil(() =>
+        {
+            float drop = before - health.getHealth();
+            before = health.getHealth();
+            hit = drop;
+            return drop > 0f;
+        }, 900);
+        Assert.Empty(Engine.Exceptions);
+        return hit;
+    }
+
+    [Fact]
+    public void EnemiesHitHarderAsTheCampaignProgresses()
+    {
+        float second = EnemyHitAt(1);
+        float third = EnemyHitAt(2);
+        float sixth = EnemyHitAt(5);
+
+        Assert.True(second > MissionScene.EnemyHit);
+        Assert.True(third > second);
+        Assert.True(sixth > third);
+        Assert.Equal(MissionScene.EnemyHit * GameData.Instance.getDamageDifficultyMultiplier(), sixth, 3);
+    }
+
+    [Fact]
+    public void PerformanceIsRecordedInLaterGalaxySectorsAndAStrongSectorRaisesTheDamageByAtMostHalfTheCurve()
+    {
+        MissionScene.StartGame();
+        GameData.Instance.setCompletedLevels(6);
+        // Level 6 opens the galaxy's second sector: its third system, after two finished ones.
+        DifficultyData difficulty = GameData.Instance.GetDifficultyData();
+        difficulty.CurrentSectorIndex = 2;
+        MissionScene.PlayLevel(6);
+        MissionScene scene = MissionScene.Current;
+        HoldAttack(scene);
+        Assert.True(Engine.RunUntil(() => scene.Results.successScreen.activeSelf, 1200));
+
+        Assert.Equal(1, difficulty.CurrentSectorMissionAttempts);
+        Assert.Equal(GameData.Instance.getLowestHealthPercentage(), difficulty.CurrentSectorAveragePerformance);
+        Assert.True(difficulty.CurrentSectorAveragePerformance > GameData.Instance.GetDifficultyManager().PlayerTargetPerformanceMax);
+
+        float usual = GameData.Instance.getDamageDifficultyMultiplier();
+        // The system's boss fight ends the sector of the difficulty tracker.
+        difficulty.RegisterSectorFinished();
+        Assert.Equal(1, difficulty.AmountOfGoodSectors);
+        Assert.Equal((usual - 1f) * 1.5f + 1f, GameData.Instance.getDamageDifficultyMultiplier(), 4);
+
+        // A weak sector next cancels it out.
+        difficulty.RegisterPlayerPerformance(0.1f);
+        difficulty.RegisterSectorFinished();
+        Assert.Equal(usual, GameData.Instance.getDamageDifficultyMultiplier(), 4);
+        Assert.Empty(Engine.Exceptions);
+    }
+}
