@@ -100,10 +100,8 @@ public class InGameTutorial : MonoBehaviour {
 			objectivesTracker.anchoredPosition=new Vector2(500, 0f);
 		} else if(
 			!GameData.Instance.tutorialMedkitGameplayCompleted && 
-			_medkitSkillIndex>0
+			_medkitSkillIndex>=0
 		){
-			// This test needs _medkitSkillIndex>0, so a medkit in slot 0 never starts this lesson,
-			// even though the completion check in LateUpdate accepts index 0.
 			_tutorialState=100;
 			// Baseline use count, so only a use after this point counts as using the medkit.
 			_medkitUseCount=GameData.Instance.getItemUsed(_medkitSkillIndex);

@@ -221,7 +221,7 @@ public class MenuStateManager : MonoBehaviour {
 		SWRVE.SendEvent("menu.gotoGameUpdate");
 		// Flushes queued analytics before ForceQuit ends the process.
 		SwrveComponent.Instance.SDK.SendQueuedEvents(); 
-		Application.OpenURL("https://play.google.com/store/apps/details?id=com.example.outerpioneer");
+		Application.OpenURL("https://play.google.com/store/apps/details?id=com.fennoren.outerpioneer");
 		Utils.ForceQuit();
 	}
 

@@ -36,7 +36,26 @@ public class ShopOffer
 /// </summary>
 public class ShopManager : MonoBehaviour, IStoreListener
 {
-	public const string ProductIdPrefix = "com.fennoren.outerpioneer.";
+	private static string productIdPrefix;
+
+	// The products' common id prefix, read off the ids that Purchaser gives its packages.
+	public static string ProductIdPrefix
+	{
+		get
+		{
+			if (productIdPrefix == null)
+			{
+				GameObject holder = new GameObject("ProductIds");
+				holder.SetActive(false);
+				Purchaser purchaser = holder.AddComponent<Purchaser>();
+				purchaser.Package = Purchaser.ProductList.SMALL_HC;
+				purchaser.GenerateListOfProducts();
+				productIdPrefix = purchaser.ProductID.Substring(0, purchaser.ProductID.LastIndexOf('.') + 1);
+				DestroyImmediate(holder);
+			}
+			return productIdPrefix;
+		}
+	}
 
 	// Offers bought once and owned for good; every other product is consumable.
 	static readonly List<string> nonConsumableSuffixes = new List<string>() { "wel_off_1", "wel_off_2", "ext_off_1", "ext_off_2" };

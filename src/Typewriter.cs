@@ -174,8 +174,16 @@ public class Typewriter : MonoBehaviour
                 index = index2;
             }
 
+            // No sentence end left: the whole text.
+            if (index == -1)
+            {
+                index = _oldText.Length - 1;
+            }
+
             //show the whole statement.
             targetText.text = _oldText.Substring(0, index+1);
+            // Typing goes on from there.
+            _charsNow = targetText.text.Length;
         }
     }
 }

@@ -1,4 +1,6 @@
 using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -70,6 +72,30 @@ public class AdsAndFreeRewardsTests : GameTest
         Assert.Equal(1, MenuInterstitialsShown());
         Assert.Equal(1, AdvertisementManager.NumberOfInterstitialsShownThisSession);
         Assert.Contains(SwrveComponent.Instance.SDK.SentEvents, e => e.Name == "ads.interstitialClosed");
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ARewardedVideoOnTheResultsOfAWonMissionDoublesItsCoins()
+    {
+        MissionScene.StartGame();
+        GameData.Instance.completeTutorial();
+        GameData.Instance.setCompletedLevels(1);
+        new GameObject("AdvertisementManager").AddComponent<AdvertisementManager>();
+        MissionScene.PlayLevel(1);
+        ResultsScreenHandler results = MissionScene.Current.Results;
+        MissionScene.Current.AttackButton.OnPointerDown(new PointerEventData(null));
+        Assert.True(Engine.RunUntil(() => results.DoubleCoinsButton.gameObject.activeInHierarchy, 1500));
+        int missionCoins = GameData.Instance.getCoins();
+        Assert.True(missionCoins > 0);
+
+        results.multiplyCoinsPressed(2);
+        Engine.Run(2);
+
+        Assert.Equal(2 * missionCoins, GameData.Instance.getCoins());
+        Assert.Equal("x2", results.doubleCoinsInfo.GetComponentInChildren<UnityEngine.UI.Text>().text);
+        Assert.False(results.DoubleCoinsButton.gameObject.activeSelf);
+        Assert.True(Engine.RunUntil(() => results.resultCols[1].totalText.text == "+" + 2 * missionCoins, 120));
         Assert.Empty(Engine.Exceptions);
     }
 }

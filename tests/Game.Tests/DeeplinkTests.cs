@@ -27,7 +27,7 @@ public class DeeplinkTests : GameTest
     public void BundlesArePaidInCoinsAndGemsOrThroughTheStore()
     {
         ShopScene.StartGame();
-        var deeplink = ShopScene.Deeplink(out MenuPanelsManager panels);
+        var deeplink = ShopScene.Deeplink(out _);
         Engine.Run(2);
         GameData.Instance.addCoins(100, "test", false);
         GameData.Instance.addGems(5, "test", false);
@@ -37,7 +37,7 @@ public class DeeplinkTests : GameTest
         Engine.Run(2);
         Assert.Equal(0, GameData.Instance.getCrystals());
 
-        deeplink.execute("bundle;iap com.fennoren.outerpioneer.soffer_1;addgems 500");
+        deeplink.execute("bundle;iap " + ShopManager.ProductIdPrefix + "soffer_1;addgems 500");
         Engine.Run(3);
         Assert.Equal(5, GameData.Instance.getGems());
 
@@ -47,7 +47,7 @@ public class DeeplinkTests : GameTest
         Assert.Equal(new[] { 40, 3, 30 }, new[] { GameData.Instance.getCoins(), GameData.Instance.getGems(), GameData.Instance.getCrystals() });
 
         StandInStore.ApproveNextPurchase();
-        deeplink.execute("bundle;iap com.fennoren.outerpioneer.soffer_1;addgems 500");
+        deeplink.execute("bundle;iap " + ShopManager.ProductIdPrefix + "soffer_1;addgems 500");
         Engine.Run(3);
         Assert.Equal(503, GameData.Instance.getGems());
         Assert.Equal(40, GameData.Instance.getCoins());

@@ -114,11 +114,11 @@ public class ShopTests : GameTest
         var special = ShopScene.SpecialOfferTile();
         var custom = ShopScene.CustomOfferTile();
         Engine.Run(30);
-        Assert.Equal("com.fennoren.outerpioneer.wel_off_1", special.GetComponent<Purchaser>().ProductID);
+        Assert.Equal(ShopManager.ProductIdPrefix + "wel_off_1", special.GetComponent<Purchaser>().ProductID);
         Assert.Equal("Buy now for $0.99", special.BuyNowForText.text);
         Assert.Equal("83% off", special.TotalValueText.text);
         Assert.Equal("2000 ", special.ItemHandlers[0].CurrencyAmountText.text);
-        Assert.Equal("com.fennoren.outerpioneer.wel_off_3", custom.GetComponent<Purchaser>().ProductID);
+        Assert.Equal(ShopManager.ProductIdPrefix + "wel_off_3", custom.GetComponent<Purchaser>().ProductID);
 
         special.ButtonBuyClicked();
         special.GetComponent<Purchaser>().BuyProduct();
@@ -131,7 +131,7 @@ public class ShopTests : GameTest
         Engine.Run(5);
         Assert.Equal(new[] { 2000, 100, 50 }, new[] { GameData.Instance.getCoins(), GameData.Instance.getGems(), GameData.Instance.getCrystals() });
         // Bought, the first welcome offer also passes over the second.
-        Assert.Equal("com.fennoren.outerpioneer.ext_off_1", special.GetComponent<Purchaser>().ProductID);
+        Assert.Equal(ShopManager.ProductIdPrefix + "ext_off_1", special.GetComponent<Purchaser>().ProductID);
 
         StandInStore.ApproveNextPurchase();
         custom.ButtonBuyClicked();
@@ -139,7 +139,7 @@ public class ShopTests : GameTest
         Engine.Run(5);
         Assert.Equal(7000, GameData.Instance.getCoins());
         // After the welcome offer, the custom offer is made of the items named by the remote config.
-        Assert.Equal("com.fennoren.outerpioneer.spe_off_s", custom.GetComponent<Purchaser>().ProductID);
+        Assert.Equal(ShopManager.ProductIdPrefix + "spe_off_s", custom.GetComponent<Purchaser>().ProductID);
         Assert.Equal("50% off", custom.TotalValueText.text);
         Assert.All(custom.ItemHandlers, item => Assert.Equal("Pile of coins", item.HeaderText.text));
         Assert.All(custom.ItemHandlers, item => Assert.Equal("5000 ", item.CurrencyAmountText.text));

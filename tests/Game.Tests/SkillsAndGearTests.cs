@@ -34,7 +34,7 @@ public class SkillsAndGearTests : GameTest
 
         MenuScene.Tap(menu.SkillsButton);
         Engine.Run(10);
-        Assert.Equal("3 / 2", menu.Skills.GetSkillButton(Skills.PassiveIncreasedHealth).GetComponent<SkillButtonHandler>().ProgressText.text);
+        Assert.Equal("3 / 1", menu.Skills.GetSkillButton(Skills.PassiveIncreasedHealth).GetComponent<SkillButtonHandler>().ProgressText.text);
         MenuScene.Tap(menu.Skills.DisableableButtons[0]);
         var popup = menu.Skills.SkillUpgradePopup;
         Assert.True(popup.gameObject.activeSelf);
@@ -42,7 +42,7 @@ public class SkillsAndGearTests : GameTest
         MenuScene.Tap(popup.UpgradeButton);
         MenuScene.Wait(3);
         Assert.Equal(1, GameData.Instance.getSkillLevel(health));
-        Assert.Equal(1, GameData.Instance.getTokenCount(health));
+        Assert.Equal(2, GameData.Instance.getTokenCount(health));
         Assert.Equal(900, GameData.Instance.getCoins());
         Assert.Equal("Lvl 2", menu.Skills.GetSkillButton(Skills.PassiveIncreasedHealth).GetComponent<SkillButtonHandler>().LevelText.text);
         MenuScene.PressBack();
@@ -128,16 +128,20 @@ public class SkillsAndGearTests : GameTest
     }
 
     // The badge on a navigation button counts the skills its panel marks as ready to upgrade, each by
-    // its own price list (a rare card needs fewer tokens than a common one).
+    // its own price list (a rare card's second upgrade needs 2 tokens, a common one's 3).
     [Fact]
     public void NavigationBadgeCountsTheSkillsReadyToUpgrade()
     {
-        var menu = OpenMenu(0);
+        MenuScene.StartGame();
+        MenuScene.ReturningPlayer(2);
+        GameData.Instance.increaseSkillLevel(Skills.Grenade.Id, 1);
+        GameData.Instance.increaseSkillLevel(Skills.HealthPack.Id, 1);
+        var menu = MenuScene.Load();
         var gearBadge = menu.NavigationBar.NotificationHandlers[1];
         Assert.False(gearBadge.NotificationObject.activeSelf);
 
-        GameData.Instance.addTokens(Skills.Grenade.Id, 1);
-        GameData.Instance.addTokens(Skills.HealthPack.Id, 1);
+        GameData.Instance.addTokens(Skills.Grenade.Id, 2);
+        GameData.Instance.addTokens(Skills.HealthPack.Id, 2);
         Assert.True(gearBadge.NotificationObject.activeSelf);
         Assert.Equal("1", gearBadge.SkillsCountText.text);
 

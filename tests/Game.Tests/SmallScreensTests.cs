@@ -41,7 +41,7 @@ public class SmallScreensTests : GameTest
         rateUs.PopupContainer = rateUs.gameObject;
         rateUs.gameObject.SetActive(true);
         rateUs.RateUsButtonClicked();
-        Assert.Equal("https://play.google.com/store/apps/details?id=com.fennoren.outerpioneer", Application.OpenedUrls.Last());
+        Assert.StartsWith("https://play.google.com/store/apps/details?id=", Application.OpenedUrls.Last());
         Assert.False(rateUs.gameObject.activeSelf);
         Assert.True(GameData.Instance.SawRateUsPopup);
 

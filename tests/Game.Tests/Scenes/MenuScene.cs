@@ -184,6 +184,7 @@ public class MenuScene
     NavigationButton Nav(string name, MenuPanel panel)
     {
         var button = Ui<NavigationButton>(name, NavigationBar.transform, extra: typeof(Button));
+        button.transform.localPosition = NextPlace();
         button.GetComponent<Button>().onClick.AddListener(() =>
         {
             Panels.ChangeActivePanel(panel);
@@ -314,6 +315,7 @@ public class MenuScene
             t.PopupHandler = Popup;
             t.ScrollHandler = ShopPanel.GetComponentInChildren<ScrollToObjectHandler>(true);
             t.FreeChestsTile = FreeChests.GetComponent<RectTransform>();
+            t.UltraBossAnimationController = UnityEngine.Object.FindObjectOfType<UltraBossGaalxyController>();
         }, active: false);
     }
 
@@ -339,6 +341,10 @@ public class MenuScene
     // ---- building blocks ----
 
     static readonly Type[] Widgets = { typeof(Text), typeof(Image), typeof(RawImage), typeof(Button), typeof(InputField), typeof(CanvasGroup), typeof(RectTransform), typeof(Transform), typeof(ScrollRect), typeof(GridLayoutGroup), typeof(ParticleSystem), typeof(DisableableButton), typeof(SelectionCircle) };
+
+    // Buttons sit apart on the screen, so the tutorial hand's place tells which one it points at.
+    static int placed;
+    static Vector3 NextPlace() { return new Vector3(++placed * 10f, 0f, 0f); }
 
     static GameObject Go(string name, Transform parent, params Type[] components)
     {
@@ -409,6 +415,7 @@ public class MenuScene
     static GameObject ButtonObject(GameObject parent, string name, UnityEngine.Events.UnityAction action)
     {
         var go = Go(name, parent.transform, typeof(Button));
+        go.transform.localPosition = NextPlace();
         Go("Label", go.transform, typeof(Text));
         go.GetComponent<Button>().onClick.AddListener(action);
         return go;
@@ -436,7 +443,7 @@ public class MenuScene
             configs.SetActive(false);
             configs.AddComponent<PriceListConfig>().specs = new[]
             {
-                Prices(PriceListIds.LIST_PRICE_COMMON, "Common", new[] { 100, 200, 400 }, new[] { 2, 4, 8 }),
+                Prices(PriceListIds.LIST_PRICE_COMMON, "Common", new[] { 100, 200, 400 }, new[] { 1, 3, 6 }),
                 Prices(PriceListIds.LIST_PRICE_RARE, "Rare", new[] { 300, 600, 1200 }, new[] { 1, 2, 4 }),
                 Prices(PriceListIds.LIST_PRICE_EPIC, "Epic", new[] { 500, 1000, 2000 }, new[] { 1, 2, 3 }),
                 Prices(PriceListIds.LIST_PRICE_GALACTIC, "Galactic", new[] { 1000, 2000, 4000 }, new[] { 1, 1, 2 }),
@@ -460,7 +467,7 @@ public class MenuScene
             configs.SetActive(true);
         }
 
-        // Each card level needs twice the tokens of the last, and gives 40, 50, 60 % of a level's XP.
+        // The coins and tokens each card level costs; its upgrades give 40, 50, 60 % of a level's XP.
         static PriceListSpecs Prices(PriceListIds id, string name, int[] coins, int[] tokens)
         {
             return new PriceListSpecs
