@@ -35,6 +35,7 @@ public class GameData : MonoBehaviour
         get { return _instance; }
     }
 
+    // Raised with the change: positive when added, negative when spent.
     public event Action<int> CoinsAmountChanged;
     public event Action<int> GemsAmountChanged;
     public event Action NotEnoughCoins;
@@ -51,6 +52,8 @@ public class GameData : MonoBehaviour
     public PioneerSkills pioneerSkills;
     public DifficultyManager difficultyManager;
     public List<HordeLevelConfig> hordeLevelConfigs = new List<HordeLevelConfig>();
+    /// <summary>The mission of every horde session: its objective holds the HordeModeController.</summary>
+    public Mission hordeMission;
     public List<StarConditionScript> randomStarConditions = new List<StarConditionScript>();
     /// <summary>Sorted by PlayerLevel; the last entry at or below the player's level applies.</summary>
     public List<CoinsValueAtPlayerLevel> coinsValueFrequencies = new List<CoinsValueAtPlayerLevel>();
@@ -209,11 +212,13 @@ public class GameData : MonoBehaviour
         int length = LZPacker.Decode(packed, packed.Length, out raw);
         byte[] data = new byte[length];
         Array.Copy(raw, data, length);
+        int oldCoins = playerData.coins;
+        int oldGems = playerData.gems;
         playerData = deserialize(data);
         playerData.migrateSaveData();
         savePlayerData();
-        if (CoinsAmountChanged != null) CoinsAmountChanged(playerData.coins);
-        if (GemsAmountChanged != null) GemsAmountChanged(playerData.gems);
+        if (CoinsAmountChanged != null) CoinsAmountChanged(playerData.coins - oldCoins);
+        if (GemsAmountChanged != null) GemsAmountChanged(playerData.gems - oldGems);
     }
 
     // ---- economy ----
@@ -233,7 +238,7 @@ public class GameData : MonoBehaviour
         {
             SWRVE.SendCurrencyGiven(SWRVE.Currency.SC, amount, source, getHighestCompletedLevel() + 1);
         }
-        if (CoinsAmountChanged != null) CoinsAmountChanged(playerData.coins);
+        if (CoinsAmountChanged != null) CoinsAmountChanged(amount);
     }
 
     public void addGems(int amount, string source, bool sendEvent)
@@ -243,7 +248,7 @@ public class GameData : MonoBehaviour
         {
             SWRVE.SendCurrencyGiven(SWRVE.Currency.HC, amount, source, getHighestCompletedLevel() + 1);
         }
-        if (GemsAmountChanged != null) GemsAmountChanged(playerData.gems);
+        if (GemsAmountChanged != null) GemsAmountChanged(amount);
     }
 
     public void addCrystals(int amount, string source)
@@ -265,7 +270,7 @@ public class GameData : MonoBehaviour
         }
         playerData.coins -= amount;
         playerData.totalCoins += amount;
-        if (CoinsAmountChanged != null) CoinsAmountChanged(playerData.coins);
+        if (CoinsAmountChanged != null) CoinsAmountChanged(-amount);
         return true;
     }
 
@@ -278,7 +283,7 @@ public class GameData : MonoBehaviour
         }
         playerData.gems -= amount;
         playerData.totalGems += amount;
-        if (GemsAmountChanged != null) GemsAmountChanged(playerData.gems);
+        if (GemsAmountChanged != null) GemsAmountChanged(-amount);
         return true;
     }
 
@@ -872,17 +877,23 @@ public class GameData : MonoBehaviour
 
     /// <summary>
     /// Prepares a horde session. The layout is a copy of hordeLevelConfigs[hordeLevelConfigId - 1]
-    /// (the first one without an event), so live event overrides never touch the asset.
+    /// (the first one without an event), so live event overrides never touch the asset; its planet
+    /// and map size are the session's, and the mission is hordeMission.
     /// </summary>
     public void setHordeSession(LiveEvent liveEvent, float timelimit)
     {
         sessionData.reset();
-        sessionData.mission = null;
         sessionData.isHordeSession = true;
         sessionData.liveEvent = liveEvent;
         sessionData.hordeTimelimit = timelimit;
         int index = liveEvent != null ? Mathf.Clamp(liveEvent.hordeLevelConfigId - 1, 0, hordeLevelConfigs.Count - 1) : 0;
         sessionData.hordeLevelConfig = Instantiate(hordeLevelConfigs[index]);
+        sessionData.activePlanet = sessionData.hordeLevelConfig.planetTypeId;
+        setSessionMission(Instantiate(hordeMission));
+        if (sessionData.hordeLevelConfig.mapSize != Vector2.zero)
+        {
+            sessionData.mapSize = sessionData.hordeLevelConfig.mapSize;
+        }
     }
 
     public bool isHordeSession() { return sessionData.isHordeSession; }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -11,9 +12,24 @@ public class LiveEventsTileHandler : MonoBehaviour
 	public Text TimeText;
 	public LiveEventsInfoPanelHandler InfoPanel;
 	public LiveEventsEntrancePopupHandler EntrancePopup;
+	// Which of the events the player may see (LiveEventsController's running and upcoming ones, in
+	// schedule order, whose RequiredPlayerLevel the player has) this tile shows.
+	public int EventIndex;
 
 	protected LiveEvent _liveEvent;
 	public LiveEvent LiveEvent { get { return _liveEvent; } }
+
+	/// <summary>
+	/// A tile with no event to show is hidden.
+	/// </summary>
+	void Start()
+	{
+		List<LiveEvent> events = LiveEventsController.Instance.getEvents(false).FindAll(e => e.requiredPlayerLevel <= GameData.Instance.getPlayerLevel());
+		if (EventIndex < events.Count)
+			Setup(events[EventIndex]);
+		else
+			gameObject.SetActive(false);
+	}
 
 	public virtual void Setup(LiveEvent liveEvent)
 	{

@@ -184,10 +184,11 @@ public class ObjectiveActivateAirDrop : MonoBehaviour, IObjectiveHandler {
     private IEnumerator spawnRobots(float delay = 0) {
         yield return new WaitForSeconds(delay);
 
-        // Too few clear points means no robots spawn at all.
+        // Too few clear points means no robots spawn at all. Robot i takes point i*2 of the points
+        // left after the i taken before it, so the last one needs 3*(RobotsToSpawn-1)+1 points.
         List<Vector3> spawns = getSpawns();
 
-        if (spawns.Count < RobotsToSpawn) {
+        if (spawns.Count < 3 * (RobotsToSpawn - 1) + 1) {
             yield break;
         }
 

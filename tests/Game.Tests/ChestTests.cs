@@ -38,13 +38,14 @@ public class ChestTests : GameTest
     [Fact]
     public void ChestBoughtWithGemsOpensIntoCardsTokensAndCoinsThatAreSaved()
     {
-        var menu = OpenShop(80);
+        var menu = OpenShop(50);
+        Assert.Equal("50", menu.Gems.CurrencyText.text);
         MenuScene.Tap(menu.ShopPanel.transform.Find("ShopScroll/Content/ChestTile").gameObject);
         Assert.Equal("50", menu.ChestDetails.GemsCostText.text);
         Assert.Equal("Bonus: <size=55>100</size> coins", menu.ChestDetails.CoinsAmountText.text);
 
         MenuScene.Tap(menu.ChestDetails.transform.Find("Buy").gameObject);
-        Assert.Equal(30, GameData.Instance.getGems());
+        Assert.Equal(0, GameData.Instance.getGems());
         Assert.False(menu.ChestDetails.gameObject.activeSelf);
         Assert.True(menu.ChestOpening.TapToOpen.activeSelf);
 
@@ -58,12 +59,15 @@ public class ChestTests : GameTest
         Engine.Run(5);
         Assert.False(menu.ChestOpening.gameObject.activeSelf);
         Assert.Equal(100, GameData.Instance.getCoins());
+        MenuScene.Wait(3);
+        Assert.Equal("0", menu.Gems.CurrencyText.text);
+        Assert.Equal("100", menu.Coins.CurrencyText.text);
         Assert.Empty(Engine.Exceptions);
 
         Engine.Reset();
         MenuScene.StartGame();
         Assert.Equal(100, GameData.Instance.getCoins());
-        Assert.Equal(30, GameData.Instance.getGems());
+        Assert.Equal(0, GameData.Instance.getGems());
         foreach (var card in cards)
         {
             Assert.Equal(card.Value, GameData.Instance.getTokenCount(card.Key));

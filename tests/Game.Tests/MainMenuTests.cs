@@ -62,4 +62,42 @@ public class MainMenuTests : GameTest
         Assert.False(menu.RateUsPopup.activeSelf);
         Assert.Empty(Engine.Exceptions);
     }
+
+    // The name popup: accept saves the typed name (trimmed; under 3 letters it falls back to the old
+    // one) and the top bar shows it; randomize offers a new one; only the close button closes it.
+    [Fact]
+    public void NamePopupSavesTheTypedNameAndStaysOpenUntilClosed()
+    {
+        MenuScene.StartGame();
+        MenuScene.ReturningPlayer(2);
+        var menu = MenuScene.Load();
+        string oldName = GameData.Instance.getPlayerName();
+        menu.State.ShowPopupChooseName();
+        PopupHandler popup = menu.Popup;
+        Assert.Equal(oldName, popup.mainInputField.text);
+
+        MenuScene.Tap(popup.NegativeButton);
+        Assert.NotEqual(oldName, popup.mainInputField.text);
+        Type(popup, "Ze");
+        Assert.Equal(oldName, popup.mainInputField.text);
+        Type(popup, "  Zed ");
+        MenuScene.Tap(popup.PositiveButton);
+        Assert.Equal("Zed", GameData.Instance.getPlayerName());
+        Assert.Equal("Zed", menu.TopBar.playerNameText.text);
+        Assert.True(popup.IsOpened());
+
+        MenuScene.Tap(popup.CloseButton);
+        Assert.False(popup.IsOpened());
+        Assert.Empty(Engine.Exceptions);
+
+        Engine.Reset();
+        MenuScene.StartGame();
+        Assert.Equal("Zed", GameData.Instance.getPlayerName());
+    }
+
+    static void Type(PopupHandler popup, string text)
+    {
+        popup.mainInputField.text = text;
+        popup.mainInputField.onEndEdit.Invoke(text);
+    }
 }

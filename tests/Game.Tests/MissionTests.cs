@@ -1,4 +1,4 @@
-using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
@@ -32,9 +32,14 @@ public class MissionTests : GameTest
     public void KillingTheEnemiesCompletesTheMissionAndItsResultsCreditCoinsAndXpThatAreSaved()
     {
         MissionScene scene = PlayWithCompleted(1, 1);
+        // The objectives list's row of the mission's one objective (the headers have no name).
+        ObjectiveDisplay row = scene.Objectives.GetComponentsInChildren<ObjectiveDisplay>().Single(r => r.NameText != null);
+        Assert.Equal("Kill " + MissionScene.KillsToWin + " enemies", row.NameText.text);
+        Assert.Equal("0%", row.ProgressText.text);
         HoldAttack(scene);
 
         Assert.True(Engine.RunUntil(() => scene.Results.successScreen.activeSelf, 1200));
+        Assert.True(row.FinishedMark.activeSelf);
         int coins = GameData.Instance.getCoins();
         Assert.True(Engine.RunUntil(() => scene.Results.resultCols[1].totalText.text == "+" + coins, 120));
         Assert.Equal(MissionScene.KillsToWin, GameData.Instance.getSessionKillCount());
@@ -73,6 +78,101 @@ public class MissionTests : GameTest
         Assert.True(Engine.RunUntil(() => retry.Results.successScreen.activeSelf, 1200));
         Assert.Equal(1, GameData.Instance.getHighestCompletedLevel());
         Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void PausingFreezesTheFightUntilResumedAndExitingLeavesForTheMenu()
+    {
+        MissionScene scene = PlayWithCompleted(1, 1);
+        HealthHandler health = scene.Player.GetComponent<HealthHandler>();
+        Assert.True(Engine.RunUntil(() => health.getHealth() < health.getMaxHealth(), 600));
+
+        scene.Pause.togglePause();
+        float paused = health.getHealth();
+        Engine.Run(150);
+        Assert.True(scene.Pause.gameObject.activeSelf);
+        Assert.Equal(paused, health.getHealth());
+
+        scene.Pause.togglePause();
+        Assert.True(Engine.RunUntil(() => health.getHealth() < paused, 300));
+        Assert.False(scene.Pause.gameObject.activeSelf);
+
+        scene.Pause.exitGame();
+        Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MainMenu", 600));
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // The air drop objective's prefab: a capture circle; once captured a pod lands and three helper robots come out.
+    static GameObject AirDropPrefab()
+    {
+        GameObject Part(string name, GameObject parent)
+        {
+            GameObject part = GameObject.StandInPrefab(name);
+            part.transform.SetParent(parent.transform, false);
+            return part;
+        }
+        GameObject robot = GameObject.StandInPrefab("RoboBuddy");
+        robot.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
+        robot.AddComponent<Rigidbody>();
+        var robotHealth = robot.AddComponent<HealthHandler>();
+        robotHealth.type = HealthType.TYPE_FRIENDLY;
+        robotHealth.maxHealth = 100;
+        robot.AddComponent<TargetChaseHandler>().speed = 3f;
+        robot.AddComponent<AttackHandler>().weaponId = WeaponIds.WEAPON_NPC_SPIDER_MELEE;
+        robot.AddComponent<RobotFriendController>().commentDeltaTime = -1f;
+
+        GameObject prefab = GameObject.StandInPrefab("ObjectiveActivateAirDrop");
+        prefab.AddComponent<CapsuleCollider>().radius = 4f;
+        var text = prefab.AddComponent<IngameTextHandler>();
+        text.textBase = Part("TextBase", prefab).transform;
+        text.text = Part("Text", text.textBase.gameObject).AddComponent<Text>();
+        GameObject circle = Part("Circle", prefab);
+        circle.AddComponent<LineRenderer>();
+        circle.AddComponent<ObjectiveCircle>().Radius = 4f;
+        var drop = prefab.AddComponent<ObjectiveActivateAirDrop>();
+        drop.NameText = "OBJECTIVE_AIR_DROP";
+        drop.collectTime = 1f;
+        drop.ExpCurve = AnimationCurve.Constant(0f, 100f, 0f);
+        drop.ProgressBar = Part("ProgressBar", prefab);
+        drop.ProgressFill = Part("Fill", drop.ProgressBar).AddComponent<Image>();
+        drop.EscapePod = Part("EscapePod", prefab);
+        drop.EscapePod.SetActive(false);
+        drop.Doors = new GameObject[0];
+        drop.RoboBuddy = robot;
+        drop.SpawnEffect = GameObject.StandInPrefab("SpawnEffect");
+        drop.ExplosionEffect = GameObject.StandInPrefab("Explosion");
+        return prefab;
+    }
+
+    // The robots an air drop brings in a new player's first mission, with or without rocks around most of it.
+    static int RobotsFromAirDrop(bool rocks)
+    {
+        Engine.Reset();
+        MissionScene.StartGame();
+        GameData.Instance.campaign.Missions[0].Objectives[0].MainPrefab = AirDropPrefab();
+        MissionScene.PlayLevel(0);
+        var drop = UnityEngine.Object.FindObjectOfType<ObjectiveActivateAirDrop>();
+        if (rocks)
+        {
+            // Only six of the points around it where a robot can land stay clear.
+            var box = new GameObject("Rocks").AddComponent<BoxCollider>();
+            box.center = new Vector3(10.5f, 1f, 8.75f);
+            box.size = new Vector3(23f, 2f, 19.5f);
+        }
+        // The player walks into the circle.
+        MissionScene.Current.Player.GetComponent<MovementHandler>().setTarget(drop.transform.position);
+        Assert.True(Engine.RunUntil(() => drop.IsFinished(), 300));
+        Engine.Run(120);
+        Assert.Empty(Engine.Exceptions);
+        return UnityEngine.Object.FindObjectsOfType<RobotFriendController>().Length;
+    }
+
+    [Fact]
+    public void AnAirDropLandsItsRobotsOnlyWhereAllOfThemHaveRoom()
+    {
+        Assert.Equal(3, RobotsFromAirDrop(rocks: false));
+        Assert.Equal(0, RobotsFromAirDrop(rocks: true));
     }
 
     [Fact]

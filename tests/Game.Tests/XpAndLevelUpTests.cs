@@ -1,4 +1,7 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Xunit;
 
 // J25: XP fills the top bar's level bar; crossing a level shows the level-up panel, whose reward chest
@@ -87,6 +90,37 @@ public class XpAndLevelUpTests : GameTest
         Assert.False(menu.LevelUpReward.gameObject.activeSelf);
         Assert.False(menu.ChestOpening.gameObject.activeSelf);
         Assert.Equal(3, GameData.Instance.levelRewardGiven);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // A won mission's XP fills the results screen's bar from the old level into the new one, and the
+    // level-up panel follows.
+    [Fact]
+    public void MissionXpFillsTheResultsBarIntoTheNextLevel()
+    {
+        MissionScene.StartGame();
+        GameData.Instance.completeTutorial();
+        GameData.Instance.setCompletedLevels(1);
+        GameData.Instance.addXp(250 + 500 + 700);
+        MissionScene.PlayLevel(1);
+        MissionScene scene = MissionScene.Current;
+        // The level-up panel's texts, as the results screen's scene holds them.
+        LevelUpRewardPanel levelUp = scene.Results.LevelUpRewardPanel;
+        levelUp.LevelText = new GameObject("LevelText", typeof(RectTransform)).AddComponent<Text>();
+        levelUp.LevelText.transform.SetParent(levelUp.transform);
+
+        scene.AttackButton.OnPointerDown(new PointerEventData(null));
+        Assert.True(Engine.RunUntil(() => scene.Results.successScreen.activeSelf, 1200));
+        XpLevelProgressHandler bar = scene.Results.StandardResultsXpLevelProgressHandler;
+        Assert.Equal("3", bar.currentLevelText.text);
+        Assert.Equal("700 / 750", bar.playerXpText.text);
+
+        MenuScene.Wait(4);
+        Assert.Equal("4", bar.currentLevelText.text);
+        Assert.Equal("5", bar.nextLevelText.text);
+        Assert.Equal("80 / 1000", bar.playerXpText.text);
+        Assert.Equal(0.08f, bar.levelFillImage.fillAmount, 3);
+        Assert.Equal("Level 4", levelUp.LevelText.text);
         Assert.Empty(Engine.Exceptions);
     }
 }

@@ -24,6 +24,7 @@ public class MenuScene
     public PopupHandler Popup;
     public GameObject RateUsPopup;
     public TopBarHandler TopBar;
+    public CurrencyDisplayHandler Coins, Gems;
     public PassiveSkillsPanelHandler Skills;
     public EquipmentPanelHandler Gear;
     public WeaponsPanelHandler Weapons;
@@ -95,7 +96,9 @@ public class MenuScene
         canvas = Go("MainCanvas", null, typeof(Canvas), typeof(GraphicRaycaster)).transform;
 
         TopBar = Ui<TopBarHandler>("TopBar", canvas, t => Widget<Text>(t.loginToFacebookHint = Widget<Image>(t, "LoginHint"), "Text"));
-        Popup = Ui<PopupHandler>("Popup", canvas, active: false);
+        Coins = Ui<CurrencyDisplayHandler>("Coins", TopBar.transform);
+        Gems = Ui<CurrencyDisplayHandler>("Gems", TopBar.transform, g => g.isGems = true);
+        Popup = Ui<PopupHandler>("Popup", canvas, p => p.CloseButton = ButtonObject(p, "CloseButton", () => { }), active: false);
 
         skillCard = Ui<SkillCardHandler>("SkillCard", prefabs).gameObject;
         flyingXp = Go("FlyingXp", prefabs, typeof(ResourceFlyToTargetInMenuHandler));
