@@ -97,6 +97,7 @@ public class MissionTests : GameTest
         Assert.True(Engine.RunUntil(() => health.getHealth() < paused, 300));
         Assert.False(scene.Pause.gameObject.activeSelf);
 
+        scene.Pause.togglePause();
         scene.Pause.exitGame();
         Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MainMenu", 600));
         Assert.Equal(1f, Time.timeScale);
