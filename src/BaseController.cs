@@ -1247,9 +1247,9 @@ public class BaseController : MonoBehaviour
     }
 
     /// <summary>
-    /// Ends the defence: won when no enemy is left to kill (the reward is the table's times the
-    /// active defence multiplier, and the damaged buildings are repaired), otherwise lost (one
-    /// building is disabled). The attack is settled.
+    /// Ends the defence: won when the mission's kill objective is done (the reward is the table's
+    /// times the active defence multiplier, and the damaged buildings are repaired), otherwise lost
+    /// (one building is disabled). The attack is settled.
     /// </summary>
     public void FinishAttack()
     {
@@ -1269,7 +1269,7 @@ public class BaseController : MonoBehaviour
         }
         enemyCapsules.Clear();
 
-        bool Won = GetNumberOfEnemiesLeftToKill() <= 0;
+        bool Won = BaseBuildingMissionController.Instance != null && BaseBuildingMissionController.Instance.AreAllMandatoryObjectivesCompleted();
         if (Won)
         {
             liveAttackReward = RollReward(BaseBuildingConfig.Instance.ActiveDefenceRewardMultiplier);

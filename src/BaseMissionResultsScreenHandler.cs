@@ -244,6 +244,8 @@ public class BaseMissionResultsScreenHandler : MonoBehaviour {
 		// The base level is read before addXp, so the bar animates from the old level.
 		_baseXp = GameData.Instance.getPlayerXp();
 		_visualLevel = GameData.Instance.getPlayerLevel();
+		prevLevel = _visualLevel;
+		prevXpRest = _baseXp;
 		
 		setLevelProgress(0);
 		

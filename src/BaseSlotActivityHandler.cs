@@ -17,14 +17,13 @@ public class BaseSlotActivityHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// A tap on an empty slot selects it too, outside the tutorial's lock.
+    /// A tap on an empty slot selects it too (during the tutorial, SelectSlot takes only its slot).
     /// </summary>
     void OnMouseUpAsButton()
     {
         if (Controller.ControllerMode == BaseControllerMode.MODE_STANDARD
             && Controller.SlotList[SlotId].BuildingType == BaseBuildingType.BUILDING_NONE
-            && !Controller.IsBaseUnderAttack()
-            && !Controller.GetIsTutorialTapLocked())
+            && !Controller.IsBaseUnderAttack())
         {
             Controller.SelectSlot(SlotId);
         }

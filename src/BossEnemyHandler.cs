@@ -116,6 +116,7 @@ public class BossEnemyHandler : MonoBehaviour
 
             // Destroy is deferred until the end of the frame, so both handlers exist briefly.
             Destroy(aiHandler);
+            _aiHandler = copy;
         }
 
         SWRVE.EventBuilder bossFightEvent = new SWRVE.EventBuilder();

@@ -237,8 +237,11 @@ public class HealthHandler : MonoBehaviour
 		}
 		_deathHandled = true;
 
-		// A copy, because callbacks may add or remove callbacks while they run.
+		// Each callback is called once, for this death: its owner registers again for a later life
+		// (a pooled enemy's spawner on every spawn, a horde turret on every state change). Taken
+		// before the calls, so those made while they run are kept.
 		List<SimpleCallback> callbacks = new List<SimpleCallback>(_onDeathCallbacks);
+		_onDeathCallbacks.Clear();
 		for (int i = 0; i < callbacks.Count; i++)
 		{
 			callbacks[i]();

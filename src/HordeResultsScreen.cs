@@ -183,9 +183,8 @@ public class HordeResultsScreen : MonoBehaviour
 		int xpGain = xpProgressBar.GetTotalXp();
 		int xpToLevelUp = GameData.Instance.getRemainingXpToLevelUp();
 
-		// The level-up panel opens when the remaining XP to the next level is at least the gained
-		// XP.
-		if (xpToLevelUp >= xpGain)
+		// The level-up panel opens when the gained XP reaches the next level.
+		if (xpGain >= xpToLevelUp)
 		{
 			LevelUpRewardPanel.ShowDelay = 4.0f;
 			LevelUpRewardPanel.gameObject.SetActive(true);

@@ -13,8 +13,9 @@ public class ListConfig<TSpecs, TId> : MonoBehaviour where TSpecs : IListItem<TI
 	public TSpecs[] specs;
 
 	/// <summary>
-	/// Pooled copies per id. Created objects sit at the scene root, so they go with the scene;
-	/// createPools is run again when a level starts.
+	/// Pooled copies per id. Created objects sit under the scene's "PoolContainer_" + id type name
+	/// object (e.g. PoolContainer_PoolIds), so they go with the scene; createPools is run again when
+	/// a level starts.
 	/// </summary>
 	protected Dictionary<TId, GameObject[]> pool = new Dictionary<TId, GameObject[]>();
 
@@ -152,10 +153,16 @@ public class ListConfig<TSpecs, TId> : MonoBehaviour where TSpecs : IListItem<TI
 			return;
 		}
 
+		string containerName = "PoolContainer_" + typeof(TId).Name;
+		GameObject container = GameObject.Find(containerName);
+		if(container == null) {
+			container = new GameObject(containerName);
+		}
+
 		List<GameObject> objects = new List<GameObject>(instance.pool[specs.id]);
 
 		for(int i = 0; i < count; i++) {
-			GameObject obj = Instantiate(prefab);
+			GameObject obj = Instantiate(prefab, container.transform);
 			obj.SetActive(false);
 			objects.Add(obj);
 		}

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using System;
 
 /// <summary>
-/// Builds the event list from Swrve in Awake. Start then clears Horde progress once the stored
-/// Horde end time has passed, and schedules a reminder for the next event start.
+/// Clears Horde progress once the stored Horde end time has passed and builds the event list from
+/// Swrve in Awake. Start then schedules a reminder for the next event start.
 /// </summary>
 public class LiveEventsController : MonoBehaviour {
 
@@ -30,6 +30,8 @@ public class LiveEventsController : MonoBehaviour {
     }
 	// Use this for initialization
 	void Awake () {
+        // The played count is cleared before the events read it for their free first entry.
+        checkHordeLevelProgression();
         // Runs in Awake so _events is filled before any Start, including this one, which reads it
         // when scheduling the reminder.
         initializeEventsFromSWRVE();
@@ -37,7 +39,6 @@ public class LiveEventsController : MonoBehaviour {
 
     void Start()
     {
-        checkHordeLevelProgression();
         sheduleLocalNotification();
     }
 

@@ -157,13 +157,14 @@ public class PopupHandler : MonoBehaviour {
 	}
 
 	private void buttonPressed(Action action) {
-		// Closed first, so an action may open the next popup on this same window.
-		if(AutoCloseOnButtonClick) {
-			ClosePopup();
-		}
-
+		// The action runs while the popup is still open (the space base's Defend checks that it is,
+		// to go on to the base), then the popup closes.
 		if(action != null) {
 			action();
+		}
+
+		if(AutoCloseOnButtonClick) {
+			ClosePopup();
 		}
 	}
 }

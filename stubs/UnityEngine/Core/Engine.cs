@@ -40,6 +40,7 @@ namespace UnityEngine.StandIn
             Coroutines.Reset();
             Invokes.Reset();
             Time.ResetClock();
+            Random.InitState(0);
             SceneManager.ResetScenes(firstScene);
             Resources.ClearCache();
             PlayerPrefs.Reload();
