@@ -16,6 +16,7 @@ using UnityEngine.UI;
 public class HordeScene
 {
     public const int Waves = 3;
+    // One enemy from each of the two spawners.
     public const int EnemiesPerWave = 2;
     // The remote schedule's running event ends on 2099-12-31 23:59.
     public static readonly long RunningEventEnd = new DateTimeOffset(2099, 12, 31, 23, 59, 0, TimeSpan.Zero).ToUnixTimeSeconds();
@@ -44,7 +45,6 @@ public class HordeScene
         public WaveClearedPanelHandler WaveCleared;
         public HordeResultsScreen Results;
         public ChestOpeningPanelHandler ChestOpening;
-        public Button BackToMenuButton { get { return Results.backToMenuButton.GetComponent<Button>(); } }
         public Button ContinueButton { get { return Results.continueButton.GetComponent<Button>(); } }
     }
 
