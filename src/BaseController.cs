@@ -1053,16 +1053,7 @@ public class BaseController : MonoBehaviour
         {
             return Candidates[UnityEngine.Random.Range(0, Candidates.Count)];
         }
-        float Roll = UnityEngine.Random.Range(0f, Total);
-        for (int i = 0; i < Candidates.Count; i++)
-        {
-            Roll -= Weights[i];
-            if (Roll <= 0f)
-            {
-                return Candidates[i];
-            }
-        }
-        return Candidates[Candidates.Count - 1];
+        return Candidates[Utils.PickRandomIndex(Weights)];
     }
 
     /// <summary>

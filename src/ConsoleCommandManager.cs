@@ -9,17 +9,11 @@ using UnityEngine;
 /// </summary>
 public static class ConsoleCommandManager
 {
-    private class ConsoleCommand
-    {
-        public Action<string> action;
-        public string description;
-    }
-
-    private static readonly Dictionary<string, ConsoleCommand> commands = new Dictionary<string, ConsoleCommand>();
+    private static readonly Dictionary<string, Action<string>> commands = new Dictionary<string, Action<string>>();
 
     public static void RegisterConsoleCommand(string name, Action<string> action, string description)
     {
-        commands[name] = new ConsoleCommand { action = action, description = description };
+        commands[name] = action;
     }
 
     public static void RegisterConsoleCommand(string name, Action action, string description)
@@ -38,13 +32,13 @@ public static class ConsoleCommandManager
         int space = line.IndexOf(' ');
         string name = space < 0 ? line : line.Substring(0, space);
         string args = space < 0 ? string.Empty : line.Substring(space + 1).Trim();
-        ConsoleCommand command;
+        Action<string> command;
         if (!commands.TryGetValue(name, out command))
         {
             Debug.LogWarning("Unknown console command: " + name);
             return false;
         }
-        command.action(args);
+        command(args);
         return true;
     }
 }

@@ -20,7 +20,7 @@ public class DurationElement : MonoBehaviour
 	{
 		_owner = owner;
 		gameObject.SetActive(true);
-		followOwner();
+		HealthBarElement.followOwner(transform, _owner, offsetY);
 	}
 
 	public void SetDuration(float duration)
@@ -54,7 +54,7 @@ public class DurationElement : MonoBehaviour
 			return;
 		}
 
-		followOwner();
+		HealthBarElement.followOwner(transform, _owner, offsetY);
 
 		if (_counting)
 		{
@@ -68,19 +68,5 @@ public class DurationElement : MonoBehaviour
 				Destroy(gameObject);
 			}
 		}
-	}
-
-	private void followOwner()
-	{
-		LevelController levelController = LevelController.Instance;
-		if (CameraMain.main == null || levelController == null || levelController.uiCamera == null)
-		{
-			return;
-		}
-		Vector3 viewportPosition = CameraMain.main.WorldToViewportPoint(_owner.transform.position);
-		Vector3 position = levelController.uiCamera.ViewportToWorldPoint(viewportPosition);
-		position.z = transform.position.z;
-		transform.position = position;
-		transform.localPosition += Vector3.up * offsetY;
 	}
 }

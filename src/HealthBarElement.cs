@@ -23,7 +23,7 @@ public class HealthBarElement : MonoBehaviour
 	{
 		_owner = owner;
 		gameObject.SetActive(true);
-		followOwner();
+		followOwner(transform, _owner, offsetY);
 	}
 
 	void LateUpdate()
@@ -33,10 +33,11 @@ public class HealthBarElement : MonoBehaviour
 			Destroy(gameObject);
 			return;
 		}
-		followOwner();
+		followOwner(transform, _owner, offsetY);
 	}
 
-	private void followOwner()
+	// Also holds DurationElement above its owner.
+	public static void followOwner(Transform element, GameObject owner, float offsetY)
 	{
 		LevelController levelController = LevelController.Instance;
 		if (CameraMain.main == null || levelController == null || levelController.uiCamera == null)
@@ -44,10 +45,10 @@ public class HealthBarElement : MonoBehaviour
 			return;
 		}
 		// Through the viewport from the game camera into the UI camera, as the crystal counter does.
-		Vector3 viewportPosition = CameraMain.main.WorldToViewportPoint(_owner.transform.position);
+		Vector3 viewportPosition = CameraMain.main.WorldToViewportPoint(owner.transform.position);
 		Vector3 position = levelController.uiCamera.ViewportToWorldPoint(viewportPosition);
-		position.z = transform.position.z;
-		transform.position = position;
-		transform.localPosition += Vector3.up * offsetY;
+		position.z = element.position.z;
+		element.position = position;
+		element.localPosition += Vector3.up * offsetY;
 	}
 }

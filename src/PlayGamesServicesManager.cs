@@ -14,7 +14,6 @@ public class PlayGamesServicesManager
 	public bool IsSignedIn { get; private set; }
 
 	private HashSet<string> unlockedAchievements = new HashSet<string>();
-	public ICollection<string> UnlockedAchievements { get { return unlockedAchievements; } }
 
 	public void InitPlayGamesPlatform()
 	{

@@ -22,7 +22,7 @@ public class PopupHandler : MonoBehaviour {
 	public Text mainInputFieldPlaceholder;
 
 	/// <summary>
-	/// When set, any button closes the popup before running its action. Set back on every close.
+	/// When set, any button closes the popup after running its action. Set back on every close.
 	/// </summary>
 	[HideInInspector]
 	public bool AutoCloseOnButtonClick = true;

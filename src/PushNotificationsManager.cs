@@ -13,7 +13,6 @@ public class PushNotificationsManager : MonoBehaviour
 	{
 		public LocalPushNotificationIds Id;
 		public DateTime FireTime;
-		public string Title;
 		public string Body;
 	}
 
@@ -32,11 +31,6 @@ public class PushNotificationsManager : MonoBehaviour
 			return instance;
 		}
 	}
-
-	/// <summary>
-	/// True once the player has allowed notifications (asked in the daily reward tutorial).
-	/// </summary>
-	public bool IsRegistered { get; private set; }
 
 	private List<LocalNotification> scheduledNotifications = new List<LocalNotification>();
 	public List<LocalNotification> ScheduledNotifications { get { return scheduledNotifications; } }
@@ -60,9 +54,9 @@ public class PushNotificationsManager : MonoBehaviour
 			instance = null;
 	}
 
+	// The player allows notifications (daily reward tutorial); there is no device to tell.
 	public void Register()
 	{
-		IsRegistered = true;
 	}
 
 	/// <summary>
@@ -75,7 +69,6 @@ public class PushNotificationsManager : MonoBehaviour
 		{
 			Id = id,
 			FireTime = DateTime.UtcNow + delay,
-			Title = title,
 			Body = body
 		});
 		Debug.Log("PushNotificationsManager: " + id + " scheduled in " + (int)delay.TotalSeconds + " s: " + title + " - " + body);

@@ -58,7 +58,7 @@ public class ShopManager : MonoBehaviour, IStoreListener
 	}
 
 	// Offers bought once and owned for good; every other product is consumable.
-	static readonly List<string> nonConsumableSuffixes = new List<string>() { "wel_off_1", "wel_off_2", "ext_off_1", "ext_off_2" };
+	internal static readonly List<string> nonConsumableSuffixes = new List<string>() { "wel_off_1", "wel_off_2", "ext_off_1", "ext_off_2" };
 
 	// Product whose US dollar price is known, used to turn local prices into dollars.
 	public string ConversionReferenceProductSuffix = "small_hc";

@@ -53,8 +53,8 @@ public class TargetChaseHandler : MovementHandler
     void Update()
     {
         Vector3 destination;
-        float keepMax, keepMin;
-        if (!getDestination(out destination, out keepMax, out keepMin))
+        float keepMin;
+        if (!getDestination(out destination, out keepMin))
         {
             stopMoving();
             return;
@@ -64,7 +64,7 @@ public class TargetChaseHandler : MovementHandler
         offset.y = 0f;
         float distance = offset.magnitude;
 
-        bool tooFar = distance > keepMax || (requireLineOfSight && !hasLineOfSight());
+        bool tooFar = distance > maxDistance || (requireLineOfSight && !hasLineOfSight());
         bool tooClose = keepMin >= 0f && distance < keepMin;
 
         if (!tooFar && !tooClose)
@@ -100,10 +100,10 @@ public class TargetChaseHandler : MovementHandler
         if (maxAngleDelta < 0f || Vector3.Angle(transform.forward, wantedDirection) <= maxAngleDelta)
         {
             float step = speed * Time.deltaTime;
-            if (!tooClose && keepMax >= 0f)
+            if (!tooClose && maxDistance >= 0f)
             {
                 // Stops at the edge of maxDistance instead of overshooting it.
-                step = Mathf.Min(step, distance - keepMax);
+                step = Mathf.Min(step, distance - maxDistance);
             }
             transform.position += wantedDirection * Mathf.Max(step, 0f);
         }
@@ -112,9 +112,8 @@ public class TargetChaseHandler : MovementHandler
     /// <summary>
     /// Where to go: the position target, else the (led) target object, else the defend object.
     /// </summary>
-    private bool getDestination(out Vector3 destination, out float keepMax, out float keepMin)
+    private bool getDestination(out Vector3 destination, out float keepMin)
     {
-        keepMax = maxDistance;
         keepMin = minDistance;
         destination = Vector3.zero;
 
@@ -230,11 +229,11 @@ public class TargetChaseHandler : MovementHandler
     public override float getTimeToTarget()
     {
         Vector3 destination;
-        float keepMax, keepMin;
-        if (speed <= 0f || !getDestination(out destination, out keepMax, out keepMin))
+        float keepMin;
+        if (speed <= 0f || !getDestination(out destination, out keepMin))
         {
             return 0f;
         }
-        return Mathf.Max((destination - transform.position).magnitude - Mathf.Max(keepMax, 0f), 0f) / speed;
+        return Mathf.Max((destination - transform.position).magnitude - Mathf.Max(maxDistance, 0f), 0f) / speed;
     }
 }

@@ -248,9 +248,6 @@ public static class Utils {
 		popup.Show();
 	}
 
-	// Offers bought once and kept by the store account (the welcome and extra offers).
-	private static readonly string[] NonConsumableSuffixes = { "wel_off_1", "wel_off_2", "ext_off_1", "ext_off_2" };
-
 	/// <summary>
 	/// Runs again the restore that the store does by itself at start: every kept product that the
 	/// store holds a receipt for goes through ShopManager.RestorePurchase, e.g. after a profile
@@ -261,7 +258,7 @@ public static class Utils {
 			return;
 		}
 
-		foreach(string suffix in NonConsumableSuffixes) {
+		foreach(string suffix in ShopManager.nonConsumableSuffixes) {
 			string productId = ShopManager.ProductIdPrefix + suffix;
 			Product product = ShopManager.Instance.GetProduct(productId);
 

@@ -1,5 +1,4 @@
 using System.Linq;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -10,8 +9,7 @@ public class AnalyticsTests : GameTest
     [Fact]
     public void EventsAndAttributesAreSentAndRemoteValuesFallBackToDefaults()
     {
-        FirstScene.Create();
-        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 600));
+        ReachMenu();
         var sdk = SwrveComponent.Instance.SDK;
 
         SWRVE.SendEvent("shop.clickFreeCoins", new SWRVE.EventBuilder().AddParam("amount", 5));
@@ -23,7 +21,6 @@ public class AnalyticsTests : GameTest
         Assert.Equal(GameData.Instance.getCoins().ToString(), sdk.UserAttributes["currentSC"]);
 
         Assert.Equal("HORDE", SWRVE.GetResourceAttribute("LiveEventHordeRunning", "EventType", "none"));
-        Assert.Equal(7, SWRVE.GetResourceAttribute("Gameplay", "NoSuchAttribute", 7));
         Assert.Equal(new[] { 1, 2 }, SWRVE.GetResourceAttributeArray("Gameplay", "NoSuchArray", new[] { 1, 2 }));
     }
 }

@@ -147,7 +147,7 @@ public class BaseTests : GameTest
         // At its level, the list shown again lets it be built.
         Data.addXp(Data.getRemainingXpToLevelUp());
         Assert.Equal(BaseScene.TurretPlayerLevel, Data.getPlayerLevel());
-        BaseScene.PressBack();
+        MenuScene.PressBack();
         Assert.False(b.BuildingList.gameObject.activeSelf);
         b.TapSlot(2);
         turret = Assert.Single(b.ListedBuildings());

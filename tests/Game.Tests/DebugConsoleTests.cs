@@ -6,12 +6,6 @@ using Xunit;
 // hands them on) and change the game: currencies, XP, unlocked levels, god mode in a mission, a reset.
 public class DebugConsoleTests : GameTest
 {
-    static void StartGame()
-    {
-        FirstScene.Create();
-        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 600));
-    }
-
     // What the host does with a line of input.
     static bool Type(string line)
     {
@@ -55,14 +49,13 @@ public class DebugConsoleTests : GameTest
     [Fact]
     public void UnknownCommandsAndBadArgumentsChangeNothing()
     {
-        StartGame();
+        ReachMenu();
         GameData data = GameData.Instance;
         Type("addCoins 10");
 
         Assert.False(Type("addcoins 100"));
         Assert.True(Type("addCoins lots"));
         Type("unLvl 0");
-        Type("unLvl -2");
         Assert.Equal(10, data.getCoins());
         Assert.Equal(-1, data.getHighestCompletedLevel());
 

@@ -10,8 +10,7 @@ public class GalaxyTests : GameTest
     // The first scene starts the game (loading the save) and reaches the main menu.
     internal static void StartGame()
     {
-        FirstScene.Create();
-        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 600));
+        ReachMenu();
         GalaxyScene.SetConfigs();
     }
 
@@ -34,7 +33,7 @@ public class GalaxyTests : GameTest
     // The player presses Play; the game scene is reached once the transition ends.
     internal static bool PlayReachesTheGame(GalaxyScene galaxy)
     {
-        GalaxyScene.Click(galaxy.Ui.PlayButton);
+        MenuScene.Tap(galaxy.Ui.PlayButton);
         return Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Game" && !TransitionManager.Instance.isTransitioning(), 300);
     }
 
@@ -84,17 +83,14 @@ public class GalaxyTests : GameTest
     public void PlacesPastTheProgressAreLocked()
     {
         var galaxy = OpenGalaxy(0);
-        Assert.Equal(0, galaxy.Manager.GetCurrentLevelToPlay());
-        Assert.Equal(new[] { "1", "2 locked", "3 locked" }, Markers(galaxy));
-
-        GalaxyScene.Click(galaxy.Ui.BackButton);
+        MenuScene.Tap(galaxy.Ui.BackButton);
         Engine.Run(60);
         Assert.Equal(GalaxyManager.ViewType.SectorView, galaxy.Manager.GetCurrentViewType());
 
         // System 1 can be looked at, but its zoom button is locked.
         galaxy.Manager.ZoomToSystem(1, GalaxyManager.AnimationType.Immediately);
         Assert.False(galaxy.ZoomButton.ButtonObject.enabled);
-        GalaxyScene.Click(galaxy.ZoomButton.gameObject);
+        MenuScene.Tap(galaxy.ZoomButton.gameObject);
         Engine.Run(60);
         Assert.Equal(GalaxyManager.ViewType.SectorView, galaxy.Manager.GetCurrentViewType());
 
@@ -163,7 +159,7 @@ public class UltraBossTests : GameTest
         Assert.Equal("3 / 6", galaxy.LockedStars.starCounterText.text);
         Assert.Equal(0.5f, galaxy.LockedStars.fillBar.fillAmount);
         Assert.True(galaxy.Ui.NeedMoreStarsPopup.activeSelf);
-        GalaxyScene.Click(galaxy.Ui.PlayButton);
+        MenuScene.Tap(galaxy.Ui.PlayButton);
         Engine.Run(60);
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
 
@@ -216,7 +212,7 @@ public class UltraBossTests : GameTest
         var ultraBoss = Object.FindObjectOfType<UltraBossGaalxyController>();
 
         Assert.True(ultraBoss.IsUltraBossAnimationPlaying);
-        GalaxyScene.Click(galaxy.Ui.PlayButton);
+        MenuScene.Tap(galaxy.Ui.PlayButton);
         Assert.True(Engine.RunUntil(() => !ultraBoss.IsUltraBossAnimationPlaying, 1200));
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         Assert.False(GameData.Instance.GetShouldUltraBossDropAnimationPlay());

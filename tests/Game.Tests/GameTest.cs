@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 
 // Each test starts a fresh engine with its own empty persistentDataPath (tests run one at a time).
@@ -13,6 +14,13 @@ public abstract class GameTest : IDisposable
         Directory.CreateDirectory(DataPath);
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
         Engine.Reset();
+    }
+
+    // The first scene starts the game and reaches the main menu.
+    protected static void ReachMenu()
+    {
+        FirstScene.Create();
+        Xunit.Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && !TransitionManager.Instance.isTransitioning(), 600));
     }
 
     public void Dispose()

@@ -9,12 +9,6 @@ using Xunit;
 // from the table shows as such.
 public class LocalizationTests : GameTest
 {
-    static void StartGame()
-    {
-        FirstScene.Create();
-        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 600));
-    }
-
     static void TypeCommand(string line)
     {
         Assert.True(ConsoleCommandManager.ExecuteCommand(line));
@@ -34,7 +28,7 @@ public class LocalizationTests : GameTest
     [Fact]
     public void LabelsShowTheChosenLanguageAfterSetLangAndARestart()
     {
-        StartGame();
+        ReachMenu();
         Assert.Equal("Quit", Label("SYS_QUIT_TITLE").text);
         Assert.Equal("#NOTFOUND#NO_SUCH_TEXT", Label("NO_SUCH_TEXT").text);
 
@@ -44,7 +38,7 @@ public class LocalizationTests : GameTest
         Assert.Equal("Allez sur la planète 3\npour affronter Xeldar", string.Format(Label("PROCEED_TO_PLANET").text, 3));
 
         Engine.Reset();
-        StartGame();
+        ReachMenu();
         Assert.Equal("fr", GameData.Instance.GetPlayerLanguage());
         Assert.Equal("Pas de connexion", Label("SYS_NO_CONNECTION_TITLE").text);
         Assert.Empty(Engine.Exceptions);
@@ -53,7 +47,7 @@ public class LocalizationTests : GameTest
     [Fact]
     public void ALanguageWithoutATableFallsBackToEnglishAndTheKeyModeShowsKeys()
     {
-        StartGame();
+        ReachMenu();
         TypeCommand("setLang xx");
         Assert.Equal("Quit", Label("SYS_QUIT_TITLE").text);
 

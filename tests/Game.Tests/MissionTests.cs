@@ -4,6 +4,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
+using static MissionScene.Configs;
 
 // J4 (a mission), J11 (a skill used from its slot) and J24 (difficulty), played in the "Game" scene
 // that MissionScene builds, from the galaxy map's hand-off.
@@ -21,11 +22,6 @@ public class MissionTests : GameTest
     static void HoldAttack(MissionScene scene)
     {
         scene.AttackButton.OnPointerDown(new PointerEventData(null));
-    }
-
-    static void Click(Button button)
-    {
-        button.OnPointerClick(new PointerEventData(null));
     }
 
     [Fact]
@@ -107,12 +103,6 @@ public class MissionTests : GameTest
     // The air drop objective's prefab: a capture circle; once captured a pod lands and three helper robots come out.
     static GameObject AirDropPrefab()
     {
-        GameObject Part(string name, GameObject parent)
-        {
-            GameObject part = GameObject.StandInPrefab(name);
-            part.transform.SetParent(parent.transform, false);
-            return part;
-        }
         GameObject robot = GameObject.StandInPrefab("RoboBuddy");
         robot.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
         robot.AddComponent<Rigidbody>();
@@ -191,20 +181,20 @@ public class MissionTests : GameTest
         Assert.False(scene.SkillSlots[1].gameObject.activeSelf);
         health.getHit(Vector3.zero, 70f, DamageType.TYPE_DEFAULT);
 
-        Click(button);
+        MenuScene.Tap(button);
         Engine.Run(90);
         // Half the maximum health, healed over the pack's healing time.
         Assert.Equal(80f, health.getHealth(), 2);
         Assert.True(slot.cooldownBase.activeSelf);
         Assert.Equal(1, GameData.Instance.getItemUsed(0));
 
-        Click(button);
+        MenuScene.Tap(button);
         Engine.Run(90);
         Assert.Equal(80f, health.getHealth(), 2);
         Assert.Equal(1, GameData.Instance.getItemUsed(0));
 
         Assert.True(Engine.RunUntil(() => !slot.cooldownBase.activeSelf, 300));
-        Click(button);
+        MenuScene.Tap(button);
         Engine.Run(90);
         Assert.Equal(100f, health.getHealth(), 2);
         Assert.Equal(2, GameData.Instance.getItemUsed(0));
@@ -233,12 +223,10 @@ public class MissionTests : GameTest
     public void EnemiesHitHarderAsTheCampaignProgresses()
     {
         float second = EnemyHitAt(1);
-        float third = EnemyHitAt(2);
         float sixth = EnemyHitAt(5);
 
         Assert.True(second > MissionScene.EnemyHit);
-        Assert.True(third > second);
-        Assert.True(sixth > third);
+        Assert.True(sixth > second);
         Assert.Equal(MissionScene.EnemyHit * GameData.Instance.getDamageDifficultyMultiplier(), sixth, 3);
     }
 

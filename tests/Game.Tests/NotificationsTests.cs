@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
@@ -11,12 +10,6 @@ using Xunit;
 // shows while the daily free coins can be claimed.
 public class NotificationsTests : GameTest
 {
-    static void StartGame()
-    {
-        FirstScene.Create();
-        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && !TransitionManager.Instance.isTransitioning(), 600));
-    }
-
     // The menu's live-events panel; its Start schedules the reminder.
     static void OpenMenuWithLiveEvents()
     {
@@ -27,7 +20,7 @@ public class NotificationsTests : GameTest
     [Fact]
     public void TheLiveEventReminderIsScheduledOnceTheFirstTimeItIsAllowed()
     {
-        StartGame();
+        ReachMenu();
         OpenMenuWithLiveEvents();
         Assert.Empty(PushNotificationsManager.Instance.ScheduledNotifications);
 
@@ -36,7 +29,7 @@ public class NotificationsTests : GameTest
         GameData.Instance.allowedNotifications = true;
         Engine.Quit();
         Engine.Reset();
-        StartGame();
+        ReachMenu();
         OpenMenuWithLiveEvents();
         var reminder = Assert.Single(PushNotificationsManager.Instance.ScheduledNotifications);
         Assert.Equal(LocalPushNotificationIds.NOTIFY_LIVE_EVENTS, reminder.Id);
@@ -46,7 +39,7 @@ public class NotificationsTests : GameTest
 
         Engine.Quit();
         Engine.Reset();
-        StartGame();
+        ReachMenu();
         OpenMenuWithLiveEvents();
         Assert.Empty(PushNotificationsManager.Instance.ScheduledNotifications);
         Assert.Empty(Engine.Exceptions);
@@ -78,16 +71,9 @@ public class NotificationsTests : GameTest
         viewport.sizeDelta = new Vector2(600f, 200f);
         var content = Ui<RectTransform>("Content", viewport);
 
-        var tile = Ui<RectTransform>("FreeCoinsTile", content);
+        row.FreeCoinsTile = ShopScene.OfferwallTile(ShopScene.Item("FREE_COINS", coins: 100), content);
+        var tile = (RectTransform)row.FreeCoinsTile.transform;
         tile.localPosition = new Vector3(900f, 0f, 0f);
-        row.FreeCoinsTile = tile.gameObject.AddComponent<ShopOfferwallTileHandler>();
-        row.FreeCoinsTile.MoreText = Ui<Text>("More", tile).gameObject;
-        row.FreeCoinsTile.ClaimText = Ui<Text>("Claim", tile).gameObject;
-        row.FreeCoinsTile.FreeCoinsTimerFade = Ui<Image>("TimerFade", tile).gameObject;
-        row.FreeCoinsTile.FreeCoinsTimerText = Ui<Text>("Timer", tile);
-        row.FreeCoinsTile.CurrencyAmountText = Ui<Text>("Amount", tile);
-        row.FreeCoinsTile.ShopItem = ScriptableObject.CreateInstance<ShopItem>();
-        row.FreeCoinsTile.ShopItem.CoinsAmount = 100;
 
         var badge = Ui<FreeCoinsNotificationHandler>("FreeCoinsBadge", tile);
         row.Badge = badge.NotificationImage = Ui<Image>("Image", badge.transform).gameObject;
@@ -111,7 +97,7 @@ public class NotificationsTests : GameTest
     [Fact]
     public void TheFreeCoinsBadgeShowsUntilTheDailyCoinsAreClaimed()
     {
-        StartGame();
+        ReachMenu();
         ShopRow shop = OpenShop();
         Assert.True(shop.Badge.activeSelf);
         Assert.Equal("1", shop.RightCounterText.text);
@@ -125,7 +111,7 @@ public class NotificationsTests : GameTest
 
         Engine.Quit();
         Engine.Reset();
-        StartGame();
+        ReachMenu();
         shop = OpenShop();
         Assert.False(shop.Badge.activeSelf);
         Assert.True(shop.FreeCoinsTile.FreeCoinsTimerFade.activeSelf);

@@ -1,9 +1,7 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
-using UnityEngine.UI;
 using Xunit;
 
 // J18: sound and music switched off in the menu's settings silence the audio manager's sources, show as
@@ -18,11 +16,6 @@ public class SettingsAndAudioTests : GameTest
         var menu = AudioScene.Menu();
         Engine.Run(2);
         return menu;
-    }
-
-    static void Tap(Button button)
-    {
-        button.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
     }
 
     static AudioSource Music { get { return AudioManager.Instance._musics.Last(); } }
@@ -42,8 +35,8 @@ public class SettingsAndAudioTests : GameTest
         Assert.False(Click(menu).mute);
 
         menu.Settings.openSettings();
-        Tap(menu.SoundButton);
-        Tap(menu.MusicButton);
+        MenuScene.Tap(menu.SoundButton);
+        MenuScene.Tap(menu.MusicButton);
         Assert.True(Music.mute);
         Assert.True(Click(menu).mute);
         Assert.True(menu.Settings.soundDisabledImage.gameObject.activeSelf);
@@ -68,8 +61,8 @@ public class SettingsAndAudioTests : GameTest
     {
         AudioScene menu = StartInMenu();
         menu.Settings.openSettings();
-        Tap(menu.SoundButton);
-        Tap(menu.MusicButton);
+        MenuScene.Tap(menu.SoundButton);
+        MenuScene.Tap(menu.MusicButton);
 
         TransitionManager.Instance.transitionTo("Game");
         Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Game" && !TransitionManager.Instance.isTransitioning(), 600));
@@ -80,7 +73,7 @@ public class SettingsAndAudioTests : GameTest
 
         mission.Pause.togglePause();
         Assert.True(mission.Pause.musicDisabledImage.gameObject.activeSelf);
-        Tap(mission.MusicButton);
+        MenuScene.Tap(mission.MusicButton);
         Assert.False(Music.mute);
         Assert.False(mission.Pause.musicDisabledImage.gameObject.activeSelf);
         Assert.True(mission.Pause.soundDisabledImage.gameObject.activeSelf);

@@ -1,8 +1,6 @@
 using System.Linq;
 using Swim.Social;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
@@ -12,12 +10,6 @@ using Xunit;
 // no-connection popup shows while the device is offline.
 public class SmallScreensTests : GameTest
 {
-    static void StartGame()
-    {
-        FirstScene.Create();
-        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && !TransitionManager.Instance.isTransitioning(), 600));
-    }
-
     static T Ui<T>(string name, Transform parent = null, bool active = true) where T : Component
     {
         var go = new GameObject(name, typeof(RectTransform));
@@ -26,15 +18,10 @@ public class SmallScreensTests : GameTest
         return go.AddComponent<T>();
     }
 
-    static void Tap(Button button)
-    {
-        button.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
-    }
-
     [Fact]
     public void RateUsSupportCreditsAndTheLoadingRobotReachTheirResults()
     {
-        StartGame();
+        ReachMenu();
         Assert.True(Engine.RunUntil(() => SocialSDK.Instance != null && SocialSDK.Instance.IsCheckedIn, 300));
 
         var rateUs = Ui<RateUsPopupHandler>("RateUsPopup", active: false);
@@ -73,7 +60,7 @@ public class SmallScreensTests : GameTest
     [Fact]
     public void TheNoConnectionPopupShowsWhileTheDeviceIsOffline()
     {
-        StartGame();
+        ReachMenu();
         var menu = new GameObject("MenuStateManager");
         menu.SetActive(false);
         var check = menu.AddComponent<CheckInternetConnection>();
@@ -95,12 +82,12 @@ public class SmallScreensTests : GameTest
             Assert.Equal("RETRY", popup.PositiveButton.GetComponentInChildren<Text>().text);
             Assert.Contains(SwrveComponent.Instance.SDK.SentEvents, e => e.Name == "internet.connectionOff");
 
-            Tap(popup.PositiveButton);
+            MenuScene.Tap(popup.PositiveButton);
             Engine.Run(1);
             Assert.True(popup.IsOpened());
 
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-            Tap(popup.PositiveButton);
+            MenuScene.Tap(popup.PositiveButton);
             Engine.Run(5);
             Assert.False(popup.IsOpened());
         }

@@ -101,8 +101,7 @@ public class SocialAndCloudSaveTests : GameTest
     [Fact]
     public void AchievementsAreReportedForThePlayGamesUser()
     {
-        FirstScene.Create();
-        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 600));
+        ReachMenu();
         // The achievements list that Play Games shows is written to the log here.
         var shown = new List<string>();
         Application.LogCallback listen = (message, stack, type) => shown.Add(message);

@@ -13,8 +13,6 @@ namespace Swim.Social
             Result_Messages = new DataArray<SCMessage>(IntPtr.Zero);
         }
 
-        public bool Result_Succeded { get; private set; }
-
         /// <summary>
         /// Never null: an empty array until the answer arrives, and when the ask fails.
         /// </summary>
@@ -39,7 +37,6 @@ namespace Swim.Social
 
             ask.Result_Label = Label;
             ask.Result_Messages = messages;
-            ask.Result_Succeded = Succeded;
             ask.MarkAsFinished();
         }
     }

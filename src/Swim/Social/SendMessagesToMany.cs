@@ -17,8 +17,6 @@ namespace Swim.Social
 
         public List<int> AccountIDs { get; private set; }
 
-        public bool Result_Succeded { get; private set; }
-
         /// <summary>
         /// A durable message waits on the server until fetched; a non-durable one reaches only a
         /// device that is online now.
@@ -45,7 +43,6 @@ namespace Swim.Social
             }
 
             ask.Result_Label = Label;
-            ask.Result_Succeded = Succeded;
             ask.MarkAsFinished();
         }
     }

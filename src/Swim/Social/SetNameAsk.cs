@@ -9,8 +9,6 @@ namespace Swim.Social
     {
         public string NewName { get; set; }
 
-        public bool Result_Succeded { get; private set; }
-
         protected override void OnExecutionStart()
         {
             NativePlayerProfileFunctions.SetName(AskID, Utils.NotNullString(NewName), Callback_OnSetNameComplete);
@@ -27,7 +25,6 @@ namespace Swim.Social
             }
 
             ask.Result_Label = Label;
-            ask.Result_Succeded = Succeded;
             ask.MarkAsFinished();
         }
     }

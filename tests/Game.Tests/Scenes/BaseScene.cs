@@ -3,17 +3,18 @@
 // "BaseBuilding" scene (built on every load of it, BaseScene.Current), where the base is built and a
 // defence is fought like a mission. The base's config, BaseBuildingConfig, is a MonoBehaviour whose
 // inspector data the menu scene holds: two standard slots and a defence slot, a crystal generator and a
-// turret, one attack a day. The mission's configs (enemies, weapons, sounds, skills) are MissionScene's.
+// turret, one attack a day. The mission's configs (enemies, weapons, sounds, skills) and the defence's
+// player, camera, level and mission controllers are MissionScene's.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
-using UnityStandardAssets.Characters.ThirdPerson;
 using Xunit;
+using static MenuScene;
+using static MissionScene;
 
 public class BaseScene
 {
@@ -128,15 +129,9 @@ public class BaseScene
         return BuildingList.BuildingsContainer.GetComponentsInChildren<BaseBuildingPanel>();
     }
 
-    public static void PressBack()
-    {
-        Input.StandInPressKey(KeyCode.Escape);
-        Engine.Run(1);
-    }
-
     public static void Tap(Button button)
     {
-        button.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
+        MenuScene.Tap(button);
         Engine.Run(1);
     }
 
@@ -217,7 +212,7 @@ public class BaseScene
         tab.Badge = tab.Controller.MenuNotificationCount = Child("Count", badge).AddComponent<Text>();
         tab.Controller.MenuSpaceBaseNotificationHint = Child("BaseButtonHint", canvas);
 
-        tab.Popup = Ui<PopupHandler>("Popup", canvas);
+        tab.Popup = Ui<PopupHandler>("Popup", canvas.transform);
         tab.Popup.gameObject.SetActive(false);
 
         GameObject attackPopupGo = Child("AttackResultPopup", canvas);
@@ -361,11 +356,7 @@ public class BaseScene
         GameObject Root(string name) { var go = new GameObject(name); go.SetActive(false); roots.Add(go); return go; }
 
         Root("BackButton").AddComponent<BaseBuildingBackButtonHandler>();
-        GameObject cam = Root("Main Camera");
-        cam.tag = "MainCamera";
-        cam.AddComponent<Camera>();
-        cam.AddComponent<VignetteCameraEffect>();
-        cam.AddComponent<CameraMain>();
+        GameObject cam = MissionScene.MainCamera(Root);
         GameObject canvas = Root("BaseCanvas");
         canvas.AddComponent<Canvas>();
 
@@ -405,17 +396,17 @@ public class BaseScene
 
         s.GemsShop = c.GemsShopPanel = Child("GemsShop", canvas);
         s.GemsShop.SetActive(false);
-        Ui<BaseShpPanelSnapHandler>("Snap", s.GemsShop, h =>
+        Ui<BaseShpPanelSnapHandler>("Snap", s.GemsShop.transform, h =>
         {
             h.BaseController = c;
             h.scrollRect = h.gameObject.AddComponent<ScrollRect>();
             h.BlackBackgroundClickable = Child("Background", h.gameObject);
             h.BlackBackgroundClickable.AddComponent<Image>();
-            h.contentPanel = Rect("Content", h.gameObject);
-            h.CrystalsFirstElement = Rect("CrystalsFirst", h.contentPanel.gameObject);
-            h.GemsFirstElement = Rect("GemsFirst", h.contentPanel.gameObject);
+            h.contentPanel = Widget<RectTransform>(h, "Content");
+            h.CrystalsFirstElement = Widget<RectTransform>(h.contentPanel, "CrystalsFirst");
+            h.GemsFirstElement = Widget<RectTransform>(h.contentPanel, "GemsFirst");
         });
-        s.Popup = c.Popup = Ui<PopupHandler>("Popup", canvas);
+        s.Popup = c.Popup = Ui<PopupHandler>("Popup", canvas.transform);
         s.Popup.gameObject.SetActive(false);
 
         // The tutorial's hint, shown until the first building is done.
@@ -425,49 +416,9 @@ public class BaseScene
 
         // The defence, fought as a mission: the player, the level and mission controllers, the results.
         GameObject player = Root("Player");
-        player.tag = "Player";
-        player.layer = LayerMask.NameToLayer("Player");
-        var box = player.AddComponent<BoxCollider>();
-        box.size = new Vector3(1f, 2f, 1f);
-        box.center = new Vector3(0f, 1f, 0f);
-        player.AddComponent<Rigidbody>();
-        player.AddComponent<Animator>();
-        var health = player.AddComponent<PlayerHealthHandler>();
-        health.type = HealthType.TYPE_FRIENDLY;
-        health.autoHealTickRate = 1;
-        health.shieldFill = Child("ShieldFill", canvas).AddComponent<Image>();
-        health.healthBarRoot = Child("HealthBar", player);
-        health.bodyPosition = box;
-        health.deathBloodEffect = Child("DeathBlood", player).AddComponent<ParticleSystem>();
-        health.deathBloodPuddle = Child("BloodPuddle", player).AddComponent<ParticleSystem>();
-        health.hitBloodEffect = Child("HitBlood", player).AddComponent<ParticleSystem>();
-        Child("Body", player).AddComponent<SkinnedMeshRenderer>();
-        player.AddComponent<OverheatHandler>();
-        var shooting = player.AddComponent<PlayerShootingHandler>();
-        shooting.weaponId = WeaponIds.WEAPON_PLAYER_DEFAULT;
-        shooting.isOverheatSystemAvaible = true;
-        shooting.bulletSpawn = Child("BulletSpawn", player).transform;
-        shooting.bulletSpawn.localPosition = new Vector3(0f, 1f, 0.5f);
-        s.AttackButton = shooting.attackButton = Child("AttackButton", canvas).AddComponent<AttackButton>();
-        player.AddComponent<ThirdPersonCharacter>();
-        player.AddComponent<TapToMove>().speed = 5f;
-        player.AddComponent<StatusEffectHandler>();
-        var text = player.AddComponent<IngameTextHandler>();
-        text.textBase = Child("TextBase", player).transform;
-        text.text = Child("Text", text.textBase.gameObject).AddComponent<Text>();
-        var playerController = player.AddComponent<PlayerController>();
-        playerController.heldGun = Child("HeldGun", player);
-        playerController.standaloneGun = Child("StandaloneGun", player);
-        playerController.standaloneGun.SetActive(false);
+        s.AttackButton = MissionScene.BuildPlayer(player, canvas).GetComponent<PlayerShootingHandler>().attackButton;
         GameObject slots = Child("SkillSlots", canvas);
-
-        GameObject pathfinder = Root("Pathfinder");
-        var finder = pathfinder.AddComponent<Pathfinder>();
-        finder.nodeSize = 2f;
-        finder.pieceSize = MissionScene.Configs.PieceSize;
-        finder.maxIterations = 500;
-        finder.mapPixelSize = 1;
-        Root("LevelInfo").AddComponent<LevelInfo>();
+        MissionScene.AddPathfinder(Root);
         GameObject ground = Root("Ground");
         ground.layer = LayerMask.NameToLayer("TerrainPlane");
         var groundBox = ground.AddComponent<BoxCollider>();
@@ -493,48 +444,20 @@ public class BaseScene
 
         GameObject levelGo = Root("LevelController");
         var level = levelGo.AddComponent<BaseBuildingLevelController>();
-        level.player = player;
         level.BaseMissionResultsScreen = s.Results;
-        level.tutorialMessageBox = Child("TutorialMessageBox", canvas);
-        level.skillSlotsBase = slots;
-        level.crystalsCounter = Child("CrystalsCounter", canvas).AddComponent<Image>();
-        Child("Icon", level.crystalsCounter.gameObject);
-        level.crystalsTween = Child("CrystalsTween", canvas).AddComponent<Image>();
-        level.crystalsCountText = Child("CrystalsCount", canvas).AddComponent<Text>();
-        level.uiCamera = cam.GetComponent<Camera>();
         // The level's own spawner sends no waves: the enemies come in the attack's capsules.
         levelGo.AddComponent<EnemySpawner>().numberOfWaves = 0;
-        var follow = cam.AddComponent<CameraFollow>();
-        follow.player = player.transform;
-        follow.playerObject = player;
-        playerController.levelController = level;
+        CameraFollow follow = MissionScene.BuildLevel(level, player, canvas, slots, cam);
 
-        GameObject missionGo = Root("MissionController");
-        var mission = missionGo.AddComponent<BaseBuildingMissionController>();
-        mission.MandatoryObjectivesColors = new List<Color> { Color.red, Color.blue, Color.green };
-        mission.OptionalObjectivesColor = Color.yellow;
-        mission.BossObjectiveColor = Color.magenta;
-        mission.BossHealthUI = Child("BossHealthUI", canvas);
-        mission.ObjectivesTracker = Child("ObjectivesTracker", canvas);
+        var mission = MissionScene.BuildMission<BaseBuildingMissionController>(Root, canvas);
         Ui<BaseBuildingObjectivesTracker>(mission.ObjectivesTracker, t =>
         {
-            t.TemplateDisplay = ObjectiveRow("Template", t.gameObject).gameObject;
-            t.MandatoryObjectivesHeader = ObjectiveRow("MandatoryHeader", t.gameObject);
-            t.OptionalObjectivesHeader = ObjectiveRow("OptionalHeader", t.gameObject);
-            t.HideArrow = Rect("HideArrow", t.gameObject);
+            t.TemplateDisplay = Ui<ObjectiveDisplay>("Template", t.transform).gameObject;
+            t.MandatoryObjectivesHeader = Ui<ObjectiveDisplay>("MandatoryHeader", t.transform);
+            t.OptionalObjectivesHeader = Ui<ObjectiveDisplay>("OptionalHeader", t.transform);
         });
 
-        GameObject beaconGo = Root("PlayerBeacon");
-        var beacon = beaconGo.AddComponent<PlayerBeacon>();
-        level.playerBeacon = beacon;
-        beacon.player = player;
-        beacon.levelController = level;
-        beacon.HidePlayerBeacon = true;
-        beacon.beaconSpeed = 40f;
-        beacon.activatePlayerDelay = 0.5f;
-        beacon.trail = Child("Trail", beaconGo);
-        beacon.cameraScript = follow;
-        Child("Model", beaconGo).AddComponent<MeshRenderer>();
+        MissionScene.Beacon(Root, level, follow);
 
         foreach (GameObject root in roots) root.SetActive(true);
         return s;
@@ -561,52 +484,6 @@ public class BaseScene
         p.TutorialCover = null;
         p.FakeButton = null;
         return p;
-    }
-
-    // ---- building blocks ----
-
-    // A component on a new child object whose empty UI fields (objects, texts, images, buttons) get
-    // children of their own, as the scene file's widgets; set fills in the rest.
-    static T Ui<T>(string name, GameObject parent, Action<T> set = null) where T : Component
-    {
-        return Ui(Child(name, parent), set);
-    }
-
-    static T Ui<T>(GameObject go, Action<T> set) where T : Component
-    {
-        T component = go.GetComponent<T>() ?? go.AddComponent<T>();
-        set?.Invoke(component);
-        foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public))
-        {
-            if (f.FieldType == typeof(GameObject) && f.GetValue(component) as GameObject == null) f.SetValue(component, Child(f.Name, go));
-            else if ((f.FieldType == typeof(Text) || f.FieldType == typeof(Image) || f.FieldType == typeof(RawImage) || f.FieldType == typeof(Button))
-                && f.GetValue(component) as Component == null)
-            {
-                GameObject child = Child(f.Name, go);
-                if (f.FieldType == typeof(Button)) Child("Label", child).AddComponent<Text>();
-                f.SetValue(component, child.AddComponent(f.FieldType));
-            }
-        }
-        return component;
-    }
-
-    static ObjectiveDisplay ObjectiveRow(string name, GameObject parent)
-    {
-        return Ui<ObjectiveDisplay>(name, parent, d => d.ColorMarker = Child("Color", d.gameObject).AddComponent<Image>());
-    }
-
-    static RectTransform Rect(string name, GameObject parent)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent.transform, false);
-        return go.GetComponent<RectTransform>();
-    }
-
-    static GameObject Child(string name, GameObject parent)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go;
     }
 }
 

@@ -9,6 +9,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using static MissionScene;
 
 public class BossScene
 {
@@ -136,13 +137,6 @@ public class BossScene
         return s;
     }
 
-    static GameObject Child(string name, GameObject parent)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-
     // ---- the configs a boss level adds ----
 
     static void Configs(GameData data, BossFightConfig fight)
@@ -152,7 +146,7 @@ public class BossScene
         var enemies = UnityEngine.Object.FindObjectOfType<EnemyConfig>();
         enemies.specs = enemies.specs.Concat(new[] { Gorilla() }).ToArray();
         var pools = UnityEngine.Object.FindObjectOfType<PoolConfig>();
-        pools.specs = pools.specs.Concat(new[] { BossBullet(), Pool(PoolIds.POOLED_SCALEABLE_EXPLOSION, "Effects/Particles/ScaleableExplosion", typeof(ParticleSystem)) }).ToArray();
+        pools.specs = pools.specs.Concat(new[] { BossBullet(), MissionScene.Configs.Pool(PoolIds.POOLED_SCALEABLE_EXPLOSION, "Effects/Particles/ScaleableExplosion", 30, typeof(ParticleSystem)) }).ToArray();
         GameObject gem = MissionScene.Configs.Prefab("Prefabs/3dgem", typeof(CapsuleCollider), typeof(Rigidbody));
         var gemHandler = gem.AddComponent<CollectibleHandler>();
         gemHandler.currencyType = GameCurrency.GEMS;
@@ -187,12 +181,7 @@ public class BossScene
         ai.enemyId = EnemyIds.ENEMY_JUNGLE_TANK;
         ai.isAnimationControllerActive = true;
         ai.spawnEffect = PoolIds.POOLED_UNNASSIGNED;
-        foreach (string bone in new[] { "Body", "Spine4", "PistolEnd_L", "PistolEnd_R" })
-        {
-            GameObject child = GameObject.StandInPrefab(bone);
-            child.transform.SetParent(prefab.transform, false);
-            child.transform.localPosition = new Vector3(0f, 1f, 0.5f);
-        }
+        foreach (string bone in new[] { "Body", "Spine4", "PistolEnd_L", "PistolEnd_R" }) MissionScene.Configs.Part(bone, prefab, new Vector3(0f, 1f, 0.5f));
         prefab.transform.Find("Body").gameObject.AddComponent<SkinnedMeshRenderer>();
         return new EnemySpecs
         {
@@ -203,7 +192,7 @@ public class BossScene
 
     static PoolSpecs BossBullet()
     {
-        PoolSpecs specs = Pool(PoolIds.POOLED_BOSS_DESERT_BULLET, "Prefabs/Bullets/BossBullet", typeof(Rigidbody), typeof(LinearMovementHandler), typeof(BulletHandler));
+        PoolSpecs specs = MissionScene.Configs.Pool(PoolIds.POOLED_BOSS_DESERT_BULLET, "Prefabs/Bullets/BossBullet", 30, typeof(Rigidbody), typeof(LinearMovementHandler), typeof(BulletHandler));
         GameObject bullet = Resources.Load<GameObject>(specs.resourcePath);
         bullet.GetComponent<BulletHandler>().type = HealthType.TYPE_HOSTILE;
         bullet.GetComponent<Rigidbody>().isKinematic = true;
@@ -211,11 +200,5 @@ public class BossScene
         collider.radius = 0.3f;
         collider.isTrigger = true;
         return specs;
-    }
-
-    static PoolSpecs Pool(PoolIds id, string path, params Type[] components)
-    {
-        MissionScene.Configs.Prefab(path, components);
-        return new PoolSpecs { id = id, name = id.ToString(), resourcePath = path, poolSize = 30, initialPoolSize = 30 };
     }
 }

@@ -7,7 +7,6 @@ using System;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public class GalaxyScene
@@ -241,11 +240,11 @@ public class GalaxyScene
         Add<CinemaStripes>("CinemaStripes", ui);
         Add<GalaxyWarp>("GalaxyWarp", world.transform);
         var background = Add<GalaxyMapBackgroundGenerator>("Background", world.transform);
-        Set(background, "galaxyMapBackgroundRenderer", Add<MeshRenderer>("Nebula", world.transform));
-        Set(background, "galaxyMapSectorTravelRendererRight", Add<MeshRenderer>("TravelRight", world.transform));
-        Set(background, "galaxyMapSectorTravelRendererLeft", Add<MeshRenderer>("TravelLeft", world.transform));
-        Set(background, "decorativeObjectPositions", Go("DecorativePosition", world.transform).transform);
-        Set(background, "cameraGlowObjectPosition", Go("GlowPosition", world.transform).transform);
+        ShopScene.SetField(background, "galaxyMapBackgroundRenderer", Add<MeshRenderer>("Nebula", world.transform));
+        ShopScene.SetField(background, "galaxyMapSectorTravelRendererRight", Add<MeshRenderer>("TravelRight", world.transform));
+        ShopScene.SetField(background, "galaxyMapSectorTravelRendererLeft", Add<MeshRenderer>("TravelLeft", world.transform));
+        ShopScene.SetField(background, "decorativeObjectPositions", Go("DecorativePosition", world.transform).transform);
+        ShopScene.SetField(background, "cameraGlowObjectPosition", Go("GlowPosition", world.transform).transform);
 
         world.SetActive(true);
         canvasObject.SetActive(true);
@@ -273,18 +272,6 @@ public class GalaxyScene
         counter.proceedToPlanetText = Add<Text>("ProceedToPlanet", ribbon.transform);
         counter.fillBar = Add<Image>("Fill", ribbon.transform);
         return counter;
-    }
-
-    // A [SerializeField] private field, as the scene file sets it.
-    static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
-    }
-
-    // A tap on a UI button, through the event system's click.
-    public static void Click(GameObject button)
-    {
-        button.GetComponent<Button>().OnPointerClick(new PointerEventData(null) { button = PointerEventData.InputButton.Left });
     }
 
     public ProgressIndicatorElement[] MissionMarkers

@@ -6,12 +6,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
+using static MenuScene;
+using static MissionScene.Configs;
 
 public class HordeScene
 {
@@ -85,24 +85,21 @@ public class HordeScene
         return Menu;
     }
 
-    public static void Tap(Button button)
-    {
-        button.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
-    }
+    public static void Tap(Button button) { MenuScene.Tap(button); }
 
     // ---- the main menu's live-events panel ----
 
     static LiveEventsMenu BuildMenu()
     {
         var menu = new LiveEventsMenu();
-        GameObject root = Go("LiveEvents", null);
-        root.SetActive(false);
-        menu.Controller = root.AddComponent<LiveEventsController>();
+        Transform root = Go("LiveEvents", null).transform;
+        root.gameObject.SetActive(false);
+        menu.Controller = root.gameObject.AddComponent<LiveEventsController>();
 
         menu.EntrancePopup = Ui<LiveEventsEntrancePopupHandler>("EntrancePopup", root, p => ButtonObject(p, "Start", p.startClicked), active: false);
         menu.InfoPanel = Ui<LiveEventsHordeInfoPanelHandler>("InfoPanel", root, p =>
         {
-            p.RewardProgressBarHandler = RewardBar("Rewards", p.gameObject);
+            p.RewardProgressBarHandler = RewardBar("Rewards", p.transform);
             p.RewardChest = Configs.Chest;
             ButtonObject(p, "Play", p.PlayClicked);
             ButtonObject(p, "Close", p.Close);
@@ -115,7 +112,7 @@ public class HordeScene
             ButtonObject(t, "Play", t.PlayClicked);
             ButtonObject(t, "Info", t.InfoClicked);
         })).ToArray();
-        root.SetActive(true);
+        root.gameObject.SetActive(true);
         return menu;
     }
 
@@ -124,9 +121,8 @@ public class HordeScene
     static HordeGame BuildGame(MissionScene mission)
     {
         var game = new HordeGame { Mission = mission };
-        GameObject canvas = Go("HordeCanvas", null);
-        canvas.SetActive(false);
-        canvas.AddComponent<Canvas>();
+        Transform canvas = Go("HordeCanvas", null, typeof(Canvas)).transform;
+        canvas.gameObject.SetActive(false);
 
         game.RewardBar = RewardBar("RewardProgressBar", canvas);
         var countDown = Go("CountDownText", canvas);
@@ -135,25 +131,27 @@ public class HordeScene
         game.CountDown = countDown.AddComponent<FullScreenCountDownHandler>();
         var waveCleared = Go("WaveClearedPanel", canvas);
         waveCleared.tag = "HordeModeWaveClearedPanel";
-        game.WaveCleared = Ui<WaveClearedPanelHandler>("WaveCleared", waveCleared, active: false);
+        game.WaveCleared = Ui<WaveClearedPanelHandler>("WaveCleared", waveCleared.transform, active: false);
 
-        game.ChestOpening = ChestOpening(canvas);
+        game.ChestOpening = ChestOpeningPanel(canvas, Ui<SkillCardHandler>("SkillCard", null, active: false).gameObject);
+        game.ChestOpening.ChestsConfigs = new List<TokenCurrencyChest> { Configs.Chest };
+        game.ChestOpening.ChestsForAnimation = new List<GameObject>();
         game.Results = Ui<HordeResultsScreen>("HordeResultsScreen", canvas, r =>
         {
             r.chestOpeningPanel = game.ChestOpening;
-            r.failureScreen = Ui<FailureScreenHandler>("FailureScreen", r.gameObject, active: false);
-            r.resultsPanel = Go("ResultsPanel", r.gameObject);
+            r.failureScreen = Ui<FailureScreenHandler>("FailureScreen", r.transform, active: false);
+            r.resultsPanel = Go("ResultsPanel", r.transform);
             r.resultsPanel.SetActive(false);
-            r.resultsScreenRewards = RewardBar("Rewards", r.resultsPanel);
-            r.xpProgressBar = Ui<XpLevelProgressHandler>("XpBar", r.resultsPanel, x => x.parentCanvas = canvas.GetComponent<Canvas>());
-            r.victoryPanel = Go("VictoryPanel", r.gameObject, typeof(CanvasGroup), typeof(Button));
-            Go("Particles", r.victoryPanel, typeof(ParticleSystem));
+            r.resultsScreenRewards = RewardBar("Rewards", r.resultsPanel.transform);
+            r.xpProgressBar = Ui<XpLevelProgressHandler>("XpBar", r.resultsPanel.transform, x => x.parentCanvas = canvas.GetComponent<Canvas>());
+            r.victoryPanel = Go("VictoryPanel", r.transform, typeof(CanvasGroup), typeof(Button));
+            Go("Particles", r.victoryPanel.transform, typeof(ParticleSystem));
             r.victoryPanel.GetComponent<Button>().onClick.AddListener(() => r.showHordeResults(true));
             r.victoryPanel.SetActive(false);
             r.backToMenuButton = ButtonObject(r.resultsPanel, "BackToMenu", r.backToMenu);
             r.repeatButton = ButtonObject(r.resultsPanel, "Repeat", r.repeatMission);
             r.continueButton = ButtonObject(r.resultsPanel, "Continue", r.backToMenu);
-            r.LevelUpRewardPanel = Ui<LevelUpRewardPanel>("LevelUpRewardPanel", r.gameObject, l =>
+            r.LevelUpRewardPanel = Ui<LevelUpRewardPanel>("LevelUpRewardPanel", r.transform, l =>
             {
                 l.ChestOpeningPanel = game.ChestOpening;
                 l.RewardChest = Configs.Chest;
@@ -164,44 +162,24 @@ public class HordeScene
 
         mission.Level.hordeResultsScreen = game.Results;
         mission.Level.rewardProgressbar = game.RewardBar;
-        canvas.SetActive(true);
+        canvas.gameObject.SetActive(true);
         return game;
     }
 
-    // The chest panel of the results (the menu's, as MenuScene builds it).
-    static ChestOpeningPanelHandler ChestOpening(GameObject canvas)
-    {
-        GameObject card = Go("SkillCard", null);
-        card.SetActive(false);
-        Ui<SkillCardHandler>(card, null);
-        return Ui<ChestOpeningPanelHandler>("ChestOpening", canvas, c =>
-        {
-            c.ChestsConfigs = new List<TokenCurrencyChest> { Configs.Chest };
-            c.SkillCardPrefab = card;
-            c.CardsGrid = Go("CardsGrid", c.gameObject);
-            c.TokensGridLayoutGroup = c.CardsGrid.AddComponent<GridLayoutGroup>();
-            c.CurrencyObject = Go("Currency", c.CardsGrid);
-            c.TapToOpen = ButtonObject(c, "TapToOpen", c.TapToOpenClicked);
-            c.ContinueButton = ButtonObject(c, "Continue", c.OnContinueClicked);
-            c.ChestsParent = Go("Chests", c.gameObject);
-            c.ChestsForAnimation = new List<GameObject>();
-        }, active: false);
-    }
-
     // A reward bar 600 wide with room for five rewards 100 wide.
-    static RewardProgressBar RewardBar(string name, GameObject parent)
+    static RewardProgressBar RewardBar(string name, Transform parent)
     {
         return Ui<RewardProgressBar>(name, parent, b =>
         {
-            b.fillbar = Go("Fill", b.gameObject, typeof(Image)).GetComponent<Image>();
+            b.fillbar = Go("Fill", b.transform, typeof(Image)).GetComponent<Image>();
             b.fillbar.rectTransform.sizeDelta = new Vector2(600f, 20f);
             b.rewardContainers = Enumerable.Range(0, 5).Select(i =>
             {
-                GameObject container = Go("Reward" + i, b.gameObject);
-                container.GetComponent<RectTransform>().sizeDelta = new Vector2(100f, 100f);
+                Transform container = Go("Reward" + i, b.transform).transform;
+                ((RectTransform)container).sizeDelta = new Vector2(100f, 100f);
                 return new RewardProgressBar.RewardContainer
                 {
-                    rewardContainer = container,
+                    rewardContainer = container.gameObject,
                     rewardBG = Go("Background", container, typeof(Image)).GetComponent<Image>(),
                     rewardIcon = Go("Icon", container, typeof(Image)).GetComponent<Image>(),
                     rewardAmount = Go("Amount", container, typeof(Text)).GetComponent<Text>(),
@@ -210,55 +188,6 @@ public class HordeScene
                 };
             }).ToList();
         });
-    }
-
-    // ---- building blocks ----
-
-    static GameObject Go(string name, GameObject parent, params Type[] components)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        if (parent != null) go.transform.SetParent(parent.transform, false);
-        foreach (Type type in components) go.AddComponent(type);
-        return go;
-    }
-
-    // A component on a new object: set fills the fields the scene file sets by hand, then every field
-    // still empty that is a GameObject, Text, Image, Button or ParticleSystem gets an (inactive) child.
-    static T Ui<T>(string name, GameObject parent, Action<T> set = null, bool active = true) where T : Component
-    {
-        GameObject go = Go(name, parent);
-        go.SetActive(false);
-        T component = Ui(go, set);
-        go.SetActive(active);
-        return component;
-    }
-
-    static T Ui<T>(GameObject go, Action<T> set) where T : Component
-    {
-        T component = go.GetComponent<T>() ?? go.AddComponent<T>();
-        set?.Invoke(component);
-        for (Type type = component.GetType(); type.Assembly != typeof(MonoBehaviour).Assembly; type = type.BaseType)
-            foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (!field.IsPublic && !field.IsDefined(typeof(SerializeField))) continue;
-                if ((field.GetValue(component) as UnityEngine.Object) != null) continue;
-                if (field.FieldType == typeof(GameObject)) { GameObject child = Go(field.Name, go); child.SetActive(false); field.SetValue(component, child); }
-                else if (new[] { typeof(Text), typeof(Image), typeof(Button), typeof(ParticleSystem) }.Contains(field.FieldType))
-                    field.SetValue(component, Go(field.Name, go, field.FieldType).GetComponent(field.FieldType));
-            }
-        return component;
-    }
-
-    static GameObject ButtonObject(Component parent, string name, UnityEngine.Events.UnityAction action)
-    {
-        return ButtonObject(parent.gameObject, name, action);
-    }
-
-    static GameObject ButtonObject(GameObject parent, string name, UnityEngine.Events.UnityAction action)
-    {
-        GameObject go = Go(name, parent, typeof(Button));
-        go.GetComponent<Button>().onClick.AddListener(action);
-        return go;
     }
 
     /// <summary>
@@ -276,8 +205,8 @@ public class HordeScene
             layout.planetTypeId = PlanetIds.PLANET_JUNGLE;
             layout.mapSize = new Vector2(2, 2);
             layout.levelPieces = data.campaign.Missions[0].levelPieces;
-            GameObject capsule = MissionScene.Configs.Prefab("Prefabs/Horde/Capsule", typeof(HordeCapsuleHandler));
-            capsule.GetComponent<HordeCapsuleHandler>().landedParticles = Child("LandedParticles", capsule).AddComponent<ParticleSystem>();
+            GameObject capsule = Prefab("Prefabs/Horde/Capsule", typeof(HordeCapsuleHandler));
+            capsule.GetComponent<HordeCapsuleHandler>().landedParticles = Part("LandedParticles", capsule).AddComponent<ParticleSystem>();
             layout.spawners = new List<HordeLevelConfig.HordeSpawnerConfig>
             {
                 new HordeLevelConfig.HordeSpawnerConfig { spawnerPosition = new Vector2(-4f, 4f), capsulePrefab = capsule },
@@ -328,12 +257,12 @@ public class HordeScene
             var health = turret.AddComponent<HealthHandler>();
             health.type = HealthType.TYPE_FRIENDLY;
             health.maxHealth = 100;
-            health.healthBarRoot = Child("HealthBar", turret);
-            health.healthbar = Child("Fill", health.healthBarRoot).AddComponent<Image>();
+            health.healthBarRoot = Part("HealthBar", turret);
+            health.healthbar = Part("Fill", health.healthBarRoot).AddComponent<Image>();
             var gun = turret.AddComponent<TurretShootingHandler>();
             gun.weaponId = WeaponIds.WEAPON_TURRET_HORDE;
-            gun.rotatedTransform = Child("Head", turret).transform;
-            gun.bulletSpawn = Child("BulletSpawn", gun.rotatedTransform.gameObject).transform;
+            gun.rotatedTransform = Part("Head", turret).transform;
+            gun.bulletSpawn = Part("BulletSpawn", gun.rotatedTransform.gameObject).transform;
             gun.bulletSpawn.localPosition = new Vector3(0f, 1f, 0.5f);
             var ai = turret.AddComponent<TurretAI>();
             ai.targetType = HealthType.TYPE_HOSTILE;
@@ -341,27 +270,20 @@ public class HordeScene
             ai.spawnEffect = PoolIds.POOLED_UNNASSIGNED;
             ai.attackSoundLoop = SoundIds.SOUND_NONE;
             var text = turret.AddComponent<IngameTextHandler>();
-            text.textBase = Child("TextBase", turret).transform;
-            text.text = Child("Text", text.textBase.gameObject).AddComponent<Text>();
+            text.textBase = Part("TextBase", turret).transform;
+            text.text = Part("Text", text.textBase.gameObject).AddComponent<Text>();
             var handler = turret.AddComponent<HordeTurretHandler>();
-            handler.destroyedParticlesParent = Child("DestroyedParticles", turret);
-            Child("Smoke", handler.destroyedParticlesParent).AddComponent<ParticleSystem>();
-            handler.progressBase = Child("RepairBar", turret);
-            handler.progressFill = Child("Fill", handler.progressBase).AddComponent<Image>();
+            handler.destroyedParticlesParent = Part("DestroyedParticles", turret);
+            Part("Smoke", handler.destroyedParticlesParent).AddComponent<ParticleSystem>();
+            handler.progressBase = Part("RepairBar", turret);
+            handler.progressFill = Part("Fill", handler.progressBase).AddComponent<Image>();
             handler.timeToHeal = 2f;
             handler.DisplayText = "HORDE_REPAIR_TURRET";
             handler.ProgressText = "HORDE_REPAIRING_TURRET";
-            GameObject circle = Child("RepairCircle", turret);
+            GameObject circle = Part("RepairCircle", turret);
             circle.AddComponent<LineRenderer>();
             circle.AddComponent<ObjectiveCircle>().Radius = 2f;
             return turret;
-        }
-
-        static GameObject Child(string name, GameObject parent)
-        {
-            GameObject child = GameObject.StandInPrefab(name);
-            child.transform.SetParent(parent.transform, false);
-            return child;
         }
     }
 }

@@ -12,6 +12,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
+using static MissionScene.Configs;
 
 public class MenuScene
 {
@@ -109,16 +110,7 @@ public class MenuScene
         FreeChest = Chest("FreeChest", 0, 40, 80, 20, 0);
         LevelUpChest = Chest("LevelUpChest", 0, 150, 60, 30, 10);
 
-        ChestOpening = Ui<ChestOpeningPanelHandler>("ChestOpening", canvas, c =>
-        {
-            c.SkillCardPrefab = skillCard;
-            c.CardsGrid = Child(c, "CardsGrid", true);
-            c.TokensGridLayoutGroup = c.CardsGrid.AddComponent<GridLayoutGroup>();
-            c.CurrencyObject = Child(c.CardsGrid, "Currency", false);
-            c.TapToOpen = ButtonObject(c, "TapToOpen", c.TapToOpenClicked);
-            c.ContinueButton = ButtonObject(c, "Continue", c.OnContinueClicked);
-            c.ChestsParent = Child(c, "Chests", true);
-        }, active: false);
+        ChestOpening = ChestOpeningPanel(canvas, skillCard);
         LevelUpReward = Ui<LevelUpRewardPanel>("LevelUpReward", canvas, l =>
         {
             l.RewardChest = LevelUpChest;
@@ -175,6 +167,21 @@ public class MenuScene
         RateUsPopup = State.RateUsPopup;
         navigation.SetActive(true);
         menu.SetActive(true);
+    }
+
+    // The chest opening panel (the horde's results have one too).
+    internal static ChestOpeningPanelHandler ChestOpeningPanel(Transform canvas, GameObject skillCard)
+    {
+        return Ui<ChestOpeningPanelHandler>("ChestOpening", canvas, c =>
+        {
+            c.SkillCardPrefab = skillCard;
+            c.CardsGrid = Child(c, "CardsGrid", true);
+            c.TokensGridLayoutGroup = c.CardsGrid.AddComponent<GridLayoutGroup>();
+            c.CurrencyObject = Child(c.CardsGrid, "Currency", false);
+            c.TapToOpen = ButtonObject(c, "TapToOpen", c.TapToOpenClicked);
+            c.ContinueButton = ButtonObject(c, "Continue", c.OnContinueClicked);
+            c.ChestsParent = Child(c, "Chests", true);
+        }, active: false);
     }
 
     MenuPanel Panel(string name)
@@ -325,7 +332,7 @@ public class MenuScene
     // Two reward tiers: from player level 1, and a bigger one from level 4.
     TokenCurrencyChest Chest(string name, int gemsCost, int coins, float common, float rare, float epic)
     {
-        return Configs.Asset<TokenCurrencyChest>(name, c =>
+        return Asset<TokenCurrencyChest>(name, c =>
         {
             c.ChestName = name.ToUpper();
             c.GemsCost = gemsCost;
@@ -349,7 +356,7 @@ public class MenuScene
     static int placed;
     static Vector3 NextPlace() { return new Vector3(++placed * 10f, 0f, 0f); }
 
-    static GameObject Go(string name, Transform parent, params Type[] components)
+    internal static GameObject Go(string name, Transform parent, params Type[] components)
     {
         var go = new GameObject(name, typeof(RectTransform));
         if (parent != null) go.transform.SetParent(parent, false);
@@ -357,9 +364,9 @@ public class MenuScene
         return go;
     }
 
-    static GameObject Child(Component parent, string name, bool active) { return Child(parent.gameObject, name, active); }
+    internal static GameObject Child(Component parent, string name, bool active) { return Child(parent.gameObject, name, active); }
 
-    static GameObject Child(GameObject parent, string name, bool active)
+    internal static GameObject Child(GameObject parent, string name, bool active)
     {
         var go = Go(name, parent.transform);
         go.SetActive(active);
@@ -369,7 +376,7 @@ public class MenuScene
     // A component on a new object: set runs first (the fields the scene file sets by hand), then every
     // widget field still empty (texts, images, buttons, child objects) gets a child of its own; child
     // objects start inactive, as windows and badges do. The object is activated last.
-    static T Ui<T>(string name, Transform parent, Action<T> set = null, bool active = true, Type extra = null) where T : Component
+    internal static T Ui<T>(string name, Transform parent, Action<T> set = null, bool active = true, Type extra = null) where T : Component
     {
         var go = Go(name, parent);
         go.SetActive(false);
@@ -379,7 +386,7 @@ public class MenuScene
         return component;
     }
 
-    static T Ui<T>(GameObject go, Action<T> set) where T : Component
+    internal static T Ui<T>(GameObject go, Action<T> set) where T : Component
     {
         T component = go.GetComponent<T>() ?? go.AddComponent<T>();
         set?.Invoke(component);
@@ -399,7 +406,7 @@ public class MenuScene
             }
     }
 
-    static T Widget<T>(Component parent, string name) where T : Component { return (T)Widget(parent, name, typeof(T)); }
+    internal static T Widget<T>(Component parent, string name) where T : Component { return (T)Widget(parent, name, typeof(T)); }
 
     static Component Widget(Component parent, string name, Type type)
     {
@@ -413,9 +420,9 @@ public class MenuScene
     }
 
     // A button wired in the scene to call action.
-    static GameObject ButtonObject(Component parent, string name, UnityEngine.Events.UnityAction action) { return ButtonObject(parent.gameObject, name, action); }
+    internal static GameObject ButtonObject(Component parent, string name, UnityEngine.Events.UnityAction action) { return ButtonObject(parent.gameObject, name, action); }
 
-    static GameObject ButtonObject(GameObject parent, string name, UnityEngine.Events.UnityAction action)
+    internal static GameObject ButtonObject(GameObject parent, string name, UnityEngine.Events.UnityAction action)
     {
         var go = Go(name, parent.transform, typeof(Button));
         go.transform.localPosition = NextPlace();
@@ -463,10 +470,8 @@ public class MenuScene
                 new WeaponSpecs { id = WeaponIds.WEAPON_PLAYER_DEFAULT, name = "Assault rifle", WeaponUpgradeSkills = new[] { s.AssaultRifle } },
                 new WeaponSpecs { id = WeaponIds.WEAPON_PLAYER_SHOTGUN, name = "Shotgun", WeaponUpgradeSkills = new[] { s.Shotgun } },
             };
-            Prefab("Prefabs/Sound", typeof(AudioSource));
             Prefab("Effects/Particles/VFX_UI_Fireworks", typeof(ParticleSystem));
-            configs.AddComponent<SoundConfig>().specs = Enum.GetValues(typeof(SoundIds)).Cast<SoundIds>().Distinct()
-                .Select(id => new SoundSpecs { id = id, name = id.ToString(), resourcePath = "Prefabs/Sound", poolSize = 1, sounds = new[] { new AudioClip() } }).ToArray();
+            AddSounds(configs);
             configs.SetActive(true);
         }
 
@@ -518,34 +523,6 @@ public class MenuScene
             skills.Shotgun = Make("Shotgun", skills.WeaponSkill, PriceListIds.LIST_PRICE_RARE, "WEAPON_PLAYER_SHOTGUN", skills.WeaponDamage);
             Awake(skills);
             return skills;
-        }
-
-        // A prefab that code loads by path, with the components the code uses.
-        static void Prefab(string path, params Type[] components)
-        {
-            var prefab = GameObject.StandInPrefab(path.Substring(path.LastIndexOf('/') + 1));
-            foreach (var type in components) prefab.AddComponent(type);
-            Resources.StandInAdd(path, prefab);
-        }
-
-        // A ScriptableObject asset: its fields are read (fill) before Awake and OnEnable run, as Unity loads assets.
-        public static T Asset<T>(string name, Action<T> fill, bool awake = true) where T : ScriptableObject
-        {
-            var asset = (T)Activator.CreateInstance(typeof(T));
-            asset.name = name;
-            fill(asset);
-            if (awake) Awake(asset);
-            return asset;
-        }
-
-        static void Awake(ScriptableObject asset)
-        {
-            foreach (string message in new[] { "Awake", "OnEnable" })
-                for (Type t = asset.GetType(); t != typeof(ScriptableObject); t = t.BaseType)
-                {
-                    MethodInfo m = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                    if (m != null) { m.Invoke(asset, null); break; }
-                }
         }
     }
 }
