@@ -1,3 +1,4 @@
+// Stand-in for the Swim social SDK's ISwimConnectionService (the SDK's managed part, vendored beside SocialSDK).
 namespace Swim.Social
 {
     /// <summary>

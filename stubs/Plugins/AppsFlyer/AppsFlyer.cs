@@ -1,15 +1,12 @@
 // Stand-in for the AppsFlyer Unity plugin (attribution and event tracking). No network: every call
-// is recorded in Calls (readable by tests) and logged; no conversion data ever arrives.
+// is logged; no conversion data ever arrives.
 using System.Collections.Generic;
 using UnityEngine;
 
 public static class AppsFlyer
 {
-    public static readonly List<string> Calls = new List<string>();
-
     private static void Record(string call)
     {
-        Calls.Add(call);
         Debug.Log("AppsFlyer stand-in: " + call);
     }
 

@@ -15,24 +15,22 @@ namespace Facebook.Unity
     public delegate void HideUnityDelegate(bool isUnityShown);
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET }
 
     public interface IResult
     {
         string Error { get; }
         bool Cancelled { get; }
         IDictionary<string, object> ResultDictionary { get; }
-        string RawResult { get; }
     }
-    public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
-    public interface IAccessTokenRefreshResult : IResult { AccessToken AccessToken { get; } }
+    public interface ILoginResult : IResult { }
+    public interface IAccessTokenRefreshResult : IResult { }
     public interface IGraphResult : IResult { }
 
     public class AccessToken
     {
         public static AccessToken CurrentAccessToken { get; internal set; }
         public string UserId { get; internal set; }
-        public string TokenString { get; internal set; }
     }
 
     class StandInResult : ILoginResult, IAccessTokenRefreshResult, IGraphResult
@@ -40,8 +38,6 @@ namespace Facebook.Unity
         public string Error { get; set; }
         public bool Cancelled { get; set; }
         public IDictionary<string, object> ResultDictionary { get; set; } = new Dictionary<string, object>();
-        public string RawResult { get; set; }
-        public AccessToken AccessToken { get; set; }
     }
 
     public static class FB
@@ -94,9 +90,7 @@ namespace Facebook.Unity
             {
                 result.ResultDictionary["id"] = AccessToken.CurrentAccessToken.UserId;
                 result.ResultDictionary["name"] = UserName;
-                result.RawResult = Newtonsoft.Json.JsonConvert.SerializeObject(result.ResultDictionary);
             }
-            if (result.Error != null) result.RawResult = "{\"error\":\"" + result.Error + "\"}";
             callback?.Invoke(result);
         }
 
@@ -111,16 +105,13 @@ namespace Facebook.Unity
         static AccessToken MakeToken(string userId)
         {
             if (string.IsNullOrEmpty(userId)) return null;
-            return new AccessToken { UserId = userId, TokenString = "standin-token-" + userId };
+            return new AccessToken { UserId = userId };
         }
 
         static StandInResult TokenResult()
         {
-            var t = AccessToken.CurrentAccessToken;
-            var r = new StandInResult { AccessToken = t };
-            if (t == null) r.Error = "Not logged in";
-            else { r.ResultDictionary["user_id"] = t.UserId; r.ResultDictionary["access_token"] = t.TokenString; }
-            r.RawResult = Newtonsoft.Json.JsonConvert.SerializeObject(r.ResultDictionary);
+            var r = new StandInResult();
+            if (!IsLoggedIn) r.Error = "Not logged in";
             return r;
         }
     }

@@ -56,9 +56,10 @@ namespace Swim.Social.Internal
     {
         public delegate void LogDelegate(string Line);
 
-        public static void SetLogDelegate(int LogLevel, LogDelegate Delegate) { SwimStandIn.SetLogLevel(LogLevel); SwimStandIn.OnLog = Delegate; }
-        public static void ChangeLogLevel(int LogLevel) { SwimStandIn.SetLogLevel(LogLevel); }
-        public static void CheckLogs() { SwimStandIn.FlushLogs(); }
+        // The game keeps the log level at None, so the stand-in writes no log lines.
+        public static void SetLogDelegate(int LogLevel, LogDelegate Delegate) { }
+        public static void ChangeLogLevel(int LogLevel) { }
+        public static void CheckLogs() { }
     }
 
     public static class NativeCheckInFunctions

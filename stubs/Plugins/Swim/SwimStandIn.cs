@@ -46,7 +46,6 @@ namespace Swim.Social.Internal
         // Delegates handed over by the managed SDK.
         internal static NativeCoreFunctions.ConnectionStateChangedDelegate OnConnection;
         internal static NativeCoreFunctions.SocialEventDelegate OnSocial;
-        internal static NativeLogFunctions.LogDelegate OnLog;
         internal static NativeMessageFunctions.OnGetMessagesListenerCompleteDelegate OnMessage;
 
         const byte CarrierId = 4; // ENetworkType.CarrierID: the device itself, not a network account
@@ -56,8 +55,6 @@ namespace Swim.Social.Internal
         static string s_UserName;
         static byte s_AutoType;
         static string s_AutoId;
-        static int s_LogLevel;
-        static readonly List<string> s_Logs = new List<string>();
         static readonly List<Action> s_Steps = new List<Action>();
         static readonly List<Action> s_AskReplies = new List<Action>();
         static readonly Dictionary<string, IntPtr> s_Strings = new Dictionary<string, IntPtr>();
@@ -122,8 +119,8 @@ namespace Swim.Social.Internal
 
         internal static void CleanUp()
         {
-            s_Steps.Clear(); s_AskReplies.Clear(); s_Logs.Clear();
-            OnConnection = null; OnSocial = null; OnLog = null; OnMessage = null;
+            s_Steps.Clear(); s_AskReplies.Clear();
+            OnConnection = null; OnSocial = null; OnMessage = null;
             s_Settings = null; s_State = EConnectionState.Disconnected;
             s_AccountId = 0; s_DeviceId = 0; s_UserName = null; s_AutoType = 0; s_AutoId = null;
             foreach (var p in s_Strings.Values) Marshal.FreeHGlobal(p);
@@ -134,25 +131,11 @@ namespace Swim.Social.Internal
         static void SetState(EConnectionState state)
         {
             s_State = state;
-            Log(4, "Connection state: " + state);
             if (OnConnection != null) OnConnection((int)state, string.Empty, 0);
         }
         static void Social(ESocialEvent e)
         {
-            Log(4, "Social event: " + e);
             if (OnSocial != null) OnSocial((int)e);
-        }
-
-        // ---- log ----
-        internal static void SetLogLevel(int level) { s_LogLevel = level; }
-        static void Log(int level, string line)
-        {
-            if (s_LogLevel != 0 && level <= s_LogLevel) s_Logs.Add("SocialSDK stand-in: " + line);
-        }
-        internal static void FlushLogs()
-        {
-            var lines = s_Logs.ToList(); s_Logs.Clear();
-            if (OnLog != null) foreach (var l in lines) OnLog(l);
         }
 
         // ---- strings handed out as native char* ----
@@ -173,7 +156,6 @@ namespace Swim.Social.Internal
             s_Settings = settings.Copy();
             s_AutoType = settings.NetworkTypeUsedForAutoCheckin;
             s_AutoId = settings.NetworkIdUsedForAutoCheckin;
-            Log(4, "Setup: app " + settings.AppId + ", server " + settings.ServerAddress + ":" + settings.ServerPort + " (served in-process)");
         }
         internal static bool ChangeSettings(SDKSettingsData settings) { Setup(settings); return true; }
 

@@ -12,8 +12,8 @@ namespace Swim.Social
     // States in order: every state at or after CheckedIn counts as checked in (SocialSDK.IsCheckedIn).
     public enum EConnectionState { Disconnected, WaitingForManualReconnect, Connecting, Connected, CheckingIn, CheckedIn }
     public enum ESocialEvent { CheckInComplete, CheckInFailed, CheckOutComplete }
-    public enum ESCLogLevel { None, Error, Warning, Info, Debug, Verbose }
-    public enum EErrorType { None, VersionTooOld, MaintenanceMode, CheckInFromAnotherDevice }
+    public enum ESCLogLevel { None }
+    public enum EErrorType { None }
     public enum LoginType { Initial, ContinueWithLocalProfile, ContinueWithRemoteProfile }
 
     public static class SWIMLogger
@@ -163,7 +163,6 @@ namespace Swim
     // clash with UnityEngine.Debug or the game's own Utils in files outside Swim.
     public static class Debug
     {
-        public static void Log(object message) { UnityEngine.Debug.Log(message); }
         public static void LogWarning(object message) { UnityEngine.Debug.LogWarning(message); }
         public static void LogError(object message) { UnityEngine.Debug.LogError(message); }
     }

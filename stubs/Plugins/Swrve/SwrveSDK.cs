@@ -124,17 +124,13 @@ public class IapRewards
 {
 }
 
-// In-app message listeners the game registers; the stand-in shows no in-app messages.
+// In-app message listeners the game registers; the stand-in shows no in-app messages, so it never calls them.
 public interface ISwrveMessageListener
 {
-    void OnShow(SwrveMessageFormat format);
-    void OnShowing(SwrveMessageFormat format);
-    void OnDismiss(SwrveMessageFormat format);
 }
 
 public interface ISwrveCustomButtonListener
 {
-    void OnAction(string customAction);
 }
 
 public class SwrveMessageFormat

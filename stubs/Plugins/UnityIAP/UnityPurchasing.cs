@@ -6,23 +6,18 @@
 // InitiatePurchase.
 // No receipt is invented (hasReceipt false, receipt null); restoring finds nothing to restore.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { Consumable, NonConsumable }
 
-    public enum PurchaseFailureReason
-    {
-        PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid,
-        UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown
-    }
+    public enum PurchaseFailureReason { ProductUnavailable, PaymentDeclined }
 
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseProcessingResult { Complete }
 
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum InitializationFailureReason { NoProductsAvailable }
 
     public interface IStoreListener
     {
@@ -36,8 +31,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
-        void ConfirmPendingPurchase(Product product);
     }
 
     public interface IStoreExtension { }
@@ -60,19 +53,6 @@ namespace UnityEngine.Purchasing
         public static StandardPurchasingModule Instance() { return instance; }
     }
 
-    public static class GooglePlay { public const string Name = "GooglePlay"; }
-    public static class AppleAppStore { public const string Name = "AppleAppStore"; }
-
-    // Store-specific product ids: new IDs { { "id", GooglePlay.Name } }.
-    public class IDs : IEnumerable<KeyValuePair<string, string>>
-    {
-        private readonly Dictionary<string, string> ids = new Dictionary<string, string>();
-        public void Add(string id, params string[] stores) { foreach (string store in stores) ids[store] = id; }
-        internal string For(string store) { return ids.TryGetValue(store, out string id) ? id : null; }
-        public IEnumerator<KeyValuePair<string, string>> GetEnumerator() { return ids.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return ids.GetEnumerator(); }
-    }
-
     public class ConfigurationBuilder
     {
         public HashSet<ProductDefinition> products { get; } = new HashSet<ProductDefinition>();
@@ -84,12 +64,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            return AddProduct(id, type, null);
-        }
-
-        public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
-        {
-            products.Add(new ProductDefinition(id, storeIDs?.For(GooglePlay.Name) ?? id, type));
+            products.Add(new ProductDefinition(id));
             return this;
         }
     }
@@ -97,15 +72,8 @@ namespace UnityEngine.Purchasing
     public class ProductDefinition
     {
         public string id { get; private set; }
-        public string storeSpecificId { get; private set; }
-        public ProductType type { get; private set; }
 
-        public ProductDefinition(string id, string storeSpecificId, ProductType type)
-        {
-            this.id = id;
-            this.storeSpecificId = storeSpecificId;
-            this.type = type;
-        }
+        public ProductDefinition(string id) { this.id = id; }
 
         public override bool Equals(object obj) { return obj is ProductDefinition other && other.id == id; }
         public override int GetHashCode() { return id.GetHashCode(); }
@@ -114,7 +82,6 @@ namespace UnityEngine.Purchasing
     public class ProductMetadata
     {
         public string localizedPriceString { get; internal set; }
-        public string localizedTitle { get; internal set; }
         public string isoCurrencyCode { get; internal set; }
         public decimal localizedPrice { get; internal set; }
     }
@@ -140,7 +107,6 @@ namespace UnityEngine.Purchasing
     {
         private readonly Product[] products;
         internal ProductCollection(Product[] products) { this.products = products; }
-        public Product[] all { get { return products; } }
         public Product WithID(string id) { return products.FirstOrDefault(p => p.definition.id == id); }
     }
 
@@ -165,7 +131,6 @@ namespace UnityEngine.Purchasing
                 localizedPrice = StandInStore.LocalPrice,
                 localizedPriceString = StandInStore.LocalPriceString,
                 isoCurrencyCode = StandInStore.CurrencyCode,
-                localizedTitle = d.id,
             })).ToArray();
             Debug.Log("UnityIAP stand-in: initialised with " + products.Length + " product(s)");
             StandInStore.Controller controller = new StandInStore.Controller(listener, new ProductCollection(products));
@@ -213,8 +178,6 @@ namespace UnityEngine.Purchasing
                 this.products = products;
             }
 
-            public void InitiatePurchase(string productId) { InitiatePurchase(products.WithID(productId)); }
-
             public void InitiatePurchase(Product product)
             {
                 if (product == null || !product.availableToPurchase)
@@ -233,11 +196,6 @@ namespace UnityEngine.Purchasing
                 product.transactionID = "standin-" + Guid.NewGuid().ToString("N");
                 Debug.Log("UnityIAP stand-in: purchase of " + product.definition.id + " approved by the test");
                 answers.Add(() => listener.ProcessPurchase(new PurchaseEventArgs(product)));
-            }
-
-            public void ConfirmPendingPurchase(Product product)
-            {
-                Debug.Log("UnityIAP stand-in: confirmed " + product?.definition.id);
             }
 
             public T GetExtension<T>() where T : IStoreExtension

@@ -6,6 +6,6 @@ namespace VGRATSDK
     public delegate void GetScreenInfoCallback();
     public delegate string GetPlayerProfileCallback();
 
-    public enum LogLevel { Verbose, Debug, Info, Warning, Error }
-    public enum ScreenshotType { None, Normal }
+    public enum LogLevel { }
+    public enum ScreenshotType { }
 }

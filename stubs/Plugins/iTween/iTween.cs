@@ -131,13 +131,7 @@ public class iTween : MonoBehaviour
     private static Color GetColor(Hashtable args, Color current)
     {
         if (args.Contains("color") && args["color"] is Color c) current = c;
-        else
-        {
-            current.r = GetFloat(args, "r", current.r);
-            current.g = GetFloat(args, "g", current.g);
-            current.b = GetFloat(args, "b", current.b);
-            current.a = GetFloat(args, "a", current.a);
-        }
+        else current.a = GetFloat(args, "a", current.a);
         if (args.Contains("amount")) current.a = GetFloat(args, "amount", current.a);
         else if (args.Contains("alpha")) current.a = GetFloat(args, "alpha", current.a);
         return current;
@@ -225,18 +219,22 @@ public class iTween : MonoBehaviour
         Launch(target, CleanArgs(args), "rotate", "add");
     }
 
+    // Unless "includechildren" is false, each child gets the same tween, marked "ischild" (it calls no callbacks).
+    private static void TweenChildren(GameObject target, Hashtable args, Action<GameObject, Hashtable> tween)
+    {
+        if (!GetBool(args, "includechildren", true)) return;
+        foreach (Transform child in target.transform)
+        {
+            Hashtable childArgs = (Hashtable)args.Clone();
+            childArgs["ischild"] = true;
+            tween(child.gameObject, childArgs);
+        }
+    }
+
     public static void ColorTo(GameObject target, Hashtable args)
     {
         args = CleanArgs(args);
-        if (GetBool(args, "includechildren", true))
-        {
-            foreach (Transform child in target.transform)
-            {
-                Hashtable childArgs = (Hashtable)args.Clone();
-                childArgs["ischild"] = true;
-                ColorTo(child.gameObject, childArgs);
-            }
-        }
+        TweenChildren(target, args, ColorTo);
         if (!args.Contains("easetype")) args["easetype"] = EaseType.linear;
         Launch(target, args, "color", "to");
     }
@@ -244,15 +242,7 @@ public class iTween : MonoBehaviour
     public static void ColorFrom(GameObject target, Hashtable args)
     {
         args = CleanArgs(args);
-        if (GetBool(args, "includechildren", true))
-        {
-            foreach (Transform child in target.transform)
-            {
-                Hashtable childArgs = (Hashtable)args.Clone();
-                childArgs["ischild"] = true;
-                ColorFrom(child.gameObject, childArgs);
-            }
-        }
+        TweenChildren(target, args, ColorFrom);
         if (!args.Contains("easetype")) args["easetype"] = EaseType.linear;
         var getters = new List<Func<Color>>();
         var setters = new List<Action<Color>>();

@@ -1,5 +1,5 @@
 // The engine stand-in: coroutines (yield null, WaitForSeconds, WaitForSecondsRealtime, WaitForEndOfFrame,
-// WaitUntil/WaitWhile, nested IEnumerator and Coroutine, AsyncOperation) and Invoke/InvokeRepeating.
+// nested IEnumerator and Coroutine, AsyncOperation) and Invoke/InvokeRepeating.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,15 +14,14 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour m_Owner;
         internal readonly IEnumerator m_Root;
-        internal readonly string m_MethodName;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal object m_Waiting;
         internal double m_ResumeAt;
         internal bool m_Done;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            m_Owner = owner; m_Root = routine; m_MethodName = methodName;
+            m_Owner = owner; m_Root = routine;
             m_Stack.Push(routine);
         }
     }
@@ -33,7 +32,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -45,32 +43,14 @@ namespace UnityEngine
     public class WaitForSecondsRealtime : CustomYieldInstruction
     {
         float m_WaitUntil;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; m_WaitUntil = Time.realtimeSinceStartup + time; }
+        public WaitForSecondsRealtime(float time) { m_WaitUntil = Time.realtimeSinceStartup + time; }
         public override bool keepWaiting { get { return Time.realtimeSinceStartup < m_WaitUntil; } }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return !m_Predicate(); } }
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return m_Predicate(); } }
     }
 
     public class AsyncOperation : YieldInstruction
     {
-        internal Action m_Complete;
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-        public event Action<AsyncOperation> completed { add { if (isDone) value(this); else m_Complete += () => value(this); } remove { } }
-        internal void Finish() { isDone = true; var c = m_Complete; m_Complete = null; c?.Invoke(); }
+        internal void Finish() { isDone = true; }
     }
 
     internal static class Coroutines
@@ -79,9 +59,9 @@ namespace UnityEngine
 
         internal static void Reset() { s_Running.Clear(); }
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine(owner, routine, methodName);
+            var c = new Coroutine(owner, routine);
             s_Running.Add(c);
             Step(c);
             return c;
@@ -159,7 +139,6 @@ namespace UnityEngine
             s_Entries.Add(new Entry { Owner = owner, Method = method, At = Time.timeAsDouble + time, Rate = rate });
         }
         internal static void Cancel(MonoBehaviour owner, string method) { s_Entries.RemoveAll(e => e.Owner == (object)owner && (method == null || e.Method == method)); }
-        internal static bool IsInvoking(MonoBehaviour owner, string method) { return s_Entries.Any(e => e.Owner == (object)owner && (method == null || e.Method == method)); }
 
         internal static void Run()
         {

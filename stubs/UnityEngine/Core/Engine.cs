@@ -266,11 +266,6 @@ namespace UnityEngine.StandIn
                 if (!go.m_Destroyed && go.m_SceneHandle == handle && go.transform.m_Parent == null) DestroyNow(go);
         }
 
-        internal static IEnumerable<GameObject> RootsOfScene(int handle)
-        {
-            return s_Objects.Where(g => !g.m_Destroyed && g.m_SceneHandle == handle && g.transform.m_Parent == null).ToList();
-        }
-
         // Runs game code; an exception is logged and kept, as Unity logs it and goes on.
         internal static void Call(Object context, Action action, Action onError = null)
         {

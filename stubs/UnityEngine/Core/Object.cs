@@ -10,7 +10,7 @@ using UnityEngine.StandIn;
 namespace UnityEngine
 {
     [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+    public enum HideFlags { HideInHierarchy = 1 }
 
     public partial class Object
     {
@@ -70,12 +70,10 @@ namespace UnityEngine
                 if (type.IsInstanceOfType(so)) result.Add(so);
             return result.ToArray();
         }
-        public static Object[] FindObjectsOfTypeAll(Type type) { return FindObjectsOfType(type); }
 
         // ---- Instantiate ----
         public static Object Instantiate(Object original) { return CloneObject(original, null, false, null, null); }
         public static Object Instantiate(Object original, Transform parent) { return CloneObject(original, parent, false, null, null); }
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return CloneObject(original, parent, instantiateInWorldSpace, null, null); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return CloneObject(original, null, false, position, rotation); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return CloneObject(original, parent, false, position, rotation); }
         public static T Instantiate<T>(T original) where T : Object { return (T)CloneObject(original, null, false, null, null); }

@@ -9,7 +9,6 @@ using UnityEngine.StandIn;
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single = 0, Additive = 1 }
-    public enum UnloadSceneOptions { None = 0, UnloadAllEmbeddedSceneObjects = 1 }
 
     public struct Scene
     {
@@ -17,12 +16,7 @@ namespace UnityEngine.SceneManagement
         internal Scene(int handle) { m_Handle = handle; }
         public int handle { get { return m_Handle; } }
         public string name { get { return SceneManager.NameOf(m_Handle); } }
-        public string path { get { return "Assets/Scenes/" + name + ".unity"; } }
-        public int buildIndex { get { return -1; } }
         public bool isLoaded { get { return SceneManager.IsLoaded(m_Handle); } }
-        public int rootCount { get { return GetRootGameObjects().Length; } }
-        public bool IsValid() { return SceneManager.NameOf(m_Handle) != null; }
-        public GameObject[] GetRootGameObjects() { return Engine.RootsOfScene(m_Handle).ToArray(); }
         public static bool operator ==(Scene a, Scene b) { return a.m_Handle == b.m_Handle; }
         public static bool operator !=(Scene a, Scene b) { return a.m_Handle != b.m_Handle; }
         public override bool Equals(object o) { return o is Scene s && s == this; }
@@ -40,12 +34,9 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene> sceneUnloaded;
         public static event UnityAction<Scene, Scene> activeSceneChanged;
 
-        // The names of the scenes loaded so far, in order (the host and tests follow the flow with it).
-        public static readonly List<string> LoadHistory = new List<string>();
-
         internal static void ResetScenes(string firstScene)
         {
-            s_Names.Clear(); s_Loaded.Clear(); s_Pending.Clear(); LoadHistory.Clear();
+            s_Names.Clear(); s_Loaded.Clear(); s_Pending.Clear();
             sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null;
             s_NextHandle = 0;
             s_Names[s_NextHandle++] = "DontDestroyOnLoad";
@@ -57,17 +48,13 @@ namespace UnityEngine.SceneManagement
             int h = s_NextHandle++;
             s_Names[h] = name;
             s_Loaded.Add(h);
-            LoadHistory.Add(name);
             return h;
         }
 
         internal static string NameOf(int handle) { return s_Names.TryGetValue(handle, out var n) ? n : null; }
         internal static bool IsLoaded(int handle) { return s_Loaded.Contains(handle) || handle == Engine.DontDestroyScene; }
 
-        public static int sceneCount { get { return s_Loaded.Count; } }
-        public static int sceneCountInBuildSettings { get { return s_Loaded.Count; } }
         public static Scene GetActiveScene() { return new Scene(s_Active); }
-        public static Scene GetSceneAt(int index) { return new Scene(s_Loaded[index]); }
         public static Scene GetSceneByName(string name)
         {
             foreach (int h in s_Loaded) if (s_Names[h] == name) return new Scene(h);
@@ -82,11 +69,6 @@ namespace UnityEngine.SceneManagement
             return true;
         }
 
-        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-        public static void LoadScene(int sceneBuildIndex) { LoadScene("Scene" + sceneBuildIndex, LoadSceneMode.Single); }
-        // Unity loads a scene at the end of the frame; so does the stand-in.
-        public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             var op = new AsyncOperation();
@@ -120,7 +102,6 @@ namespace UnityEngine.SceneManagement
             s_Pending.Add(() => { DoUnload(scene.handle); op.Finish(); });
             return op;
         }
-        [Obsolete] public static bool UnloadScene(string sceneName) { DoUnload(GetSceneByName(sceneName).handle); return true; }
 
         static void DoUnload(int handle)
         {

@@ -3,13 +3,13 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static double s_Time, s_Unscaled, s_Fixed, s_SinceLevel;
+        static double s_Time, s_Unscaled, s_SinceLevel;
         static float s_Delta, s_UnscaledDelta;
         static float s_TimeScale = 1f;
 
         internal static void ResetClock()
         {
-            s_Time = s_Unscaled = s_Fixed = s_SinceLevel = 0; s_Delta = s_UnscaledDelta = 0; s_TimeScale = 1f; frameCount = 0;
+            s_Time = s_Unscaled = s_SinceLevel = 0; s_Delta = s_UnscaledDelta = 0; s_TimeScale = 1f; frameCount = 0;
         }
         internal static void Advance(float frame)
         {
@@ -18,7 +18,6 @@ namespace UnityEngine
             s_Unscaled += frame;
             s_Time += s_Delta;
             s_SinceLevel += s_Delta;
-            s_Fixed = s_Time;
             frameCount++;
         }
         internal static void LevelLoaded() { s_SinceLevel = 0; }
@@ -30,13 +29,9 @@ namespace UnityEngine
         public static float unscaledTime { get { return (float)s_Unscaled; } }
         public static float smoothDeltaTime { get { return s_Delta; } }
         public static float fixedDeltaTime { get { return StandIn.Engine.FrameTime * s_TimeScale; } set { } }
-        public static float fixedTime { get { return (float)s_Fixed; } }
-        public static float fixedUnscaledDeltaTime { get { return StandIn.Engine.FrameTime; } }
         public static float realtimeSinceStartup { get { return (float)s_Unscaled; } }
         public static float timeSinceLevelLoad { get { return (float)s_SinceLevel; } }
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static int frameCount { get; private set; }
-        public static bool inFixedTimeStep { get { return false; } }
         public static float timeScale
         {
             get { return s_TimeScale; }

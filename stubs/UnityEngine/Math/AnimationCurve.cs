@@ -7,19 +7,16 @@ namespace UnityEngine
     [Serializable]
     public partial struct Keyframe
     {
-        [SerializeField] float m_Time, m_Value, m_InTangent, m_OutTangent, m_InWeight, m_OutWeight;
+        [SerializeField] float m_Time, m_Value, m_InTangent, m_OutTangent;
 
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f, 1f / 3f, 1f / 3f) { }
-        public Keyframe(float time, float value, float inTangent, float outTangent) : this(time, value, inTangent, outTangent, 1f / 3f, 1f / 3f) { }
-        public Keyframe(float time, float value, float inTangent, float outTangent, float inWeight, float outWeight)
-        { m_Time = time; m_Value = value; m_InTangent = inTangent; m_OutTangent = outTangent; m_InWeight = inWeight; m_OutWeight = outWeight; }
+        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
+        public Keyframe(float time, float value, float inTangent, float outTangent)
+        { m_Time = time; m_Value = value; m_InTangent = inTangent; m_OutTangent = outTangent; }
 
         public float time { get => m_Time; set => m_Time = value; }
         public float value { get => m_Value; set => m_Value = value; }
         public float inTangent { get => m_InTangent; set => m_InTangent = value; }
         public float outTangent { get => m_OutTangent; set => m_OutTangent = value; }
-        public float inWeight { get => m_InWeight; set => m_InWeight = value; }
-        public float outWeight { get => m_OutWeight; set => m_OutWeight = value; }
     }
 
     [Serializable]
@@ -41,7 +38,6 @@ namespace UnityEngine
             }
         }
         public int length => m_Keys.Count;
-        public Keyframe this[int index] => m_Keys[index];
 
         public int AddKey(Keyframe key)
         {
@@ -58,12 +54,6 @@ namespace UnityEngine
             if (idx >= 0) SmoothTangents(idx, 0f);
             return idx;
         }
-        public int MoveKey(int index, Keyframe key)
-        {
-            m_Keys.RemoveAt(index);
-            return AddKey(key);
-        }
-        public void RemoveKey(int index) { m_Keys.RemoveAt(index); }
         public void SmoothTangents(int index, float weight)
         {
             Keyframe k = m_Keys[index];
@@ -101,11 +91,6 @@ namespace UnityEngine
             if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
             float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
         }
         public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => Linear(timeStart, value, timeEnd, value);
 

@@ -10,8 +10,6 @@ namespace UnityEngine
     [Serializable]
     public partial struct LayerMask
     {
-        [SerializeField] int m_Mask;
-
         static readonly string[] s_Names = BuildNames();
         static string[] BuildNames()
         {
@@ -23,27 +21,10 @@ namespace UnityEngine
             return n;
         }
 
-        public int value { get => m_Mask; set => m_Mask = value; }
-
-        public static implicit operator int(LayerMask mask) => mask.m_Mask;
-        public static implicit operator LayerMask(int intVal) { LayerMask mask; mask.m_Mask = intVal; return mask; }
-
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? s_Names[layer] : "";
         public static int NameToLayer(string layerName)
         {
             if (string.IsNullOrEmpty(layerName)) return -1;
             return Array.IndexOf(s_Names, layerName);
-        }
-        public static int GetMask(params string[] layerNames)
-        {
-            if (layerNames == null) throw new ArgumentNullException(nameof(layerNames));
-            int mask = 0;
-            foreach (string name in layerNames)
-            {
-                int layer = NameToLayer(name);
-                if (layer != -1) mask |= 1 << layer;
-            }
-            return mask;
         }
     }
 }

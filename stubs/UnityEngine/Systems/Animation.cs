@@ -1,4 +1,4 @@
-// Engine stand-in (not Unity): Animator keeps its parameters and current state; legacy Animation
+// Engine stand-in (not Unity): Animator keeps its parameters; legacy Animation
 // keeps its clips and which one plays (a clip with a length stops after it unless it loops).
 // Nothing is really animated and no animation events are fired.
 using System;
@@ -7,77 +7,39 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
-    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-    public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
+    public enum WrapMode { Once = 1, Default = 0 }
+    public enum PlayMode { StopSameLayer = 0 }
 
     public class Motion : Object { }
 
     public class AnimationClip : Motion
     {
         public float length { get; set; }
-        public float frameRate { get; set; } = 60f;
         public WrapMode wrapMode { get; set; }
-        public bool legacy { get; set; }
-        List<AnimationEvent> _events = new List<AnimationEvent>();
-        public AnimationEvent[] events { get => _events.ToArray(); set => _events = new List<AnimationEvent>(value ?? new AnimationEvent[0]); }
         public void SampleAnimation(GameObject go, float time) { }
     }
 
     public struct AnimatorClipInfo
     {
-        public AnimationClip clip { get; set; }
         public float weight { get; set; }
     }
 
     public class AnimationEvent
     {
-        public string functionName { get; set; } = "";
-        public string stringParameter { get; set; } = "";
-        public float floatParameter { get; set; }
-        public int intParameter { get; set; }
-        public Object objectReferenceParameter { get; set; }
-        public float time { get; set; }
         public AnimatorClipInfo animatorClipInfo { get; set; }
     }
 
     public class Avatar : Object
     {
-        public bool isValid { get; set; } = true;
-    }
-
-    public class RuntimeAnimatorController : Object
-    {
-        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
-    }
-
-    public struct AnimatorStateInfo
-    {
-        internal int m_FullPath, m_Name;
-        internal float m_Time, m_Length, m_Speed;
-        public int fullPathHash => m_FullPath;
-        public int shortNameHash => m_Name;
-        public float normalizedTime => m_Time;
-        public float length => m_Length;
-        public float speed => m_Speed;
-        public bool IsName(string name) { int h = Animator.StringToHash(name); return h == m_Name || h == m_FullPath; }
     }
 
     public class Animator : Behaviour
     {
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public Avatar avatar { get; set; }
-        public float speed { get; set; } = 1f;
-        public bool applyRootMotion { get; set; }
-        public AnimatorCullingMode cullingMode { get; set; }
-        public int layerCount => 1;
 
         Dictionary<int, float> _floats = new Dictionary<int, float>();
-        Dictionary<int, int> _ints = new Dictionary<int, int>();
         Dictionary<int, bool> _bools = new Dictionary<int, bool>();
         Dictionary<int, bool> _triggers = new Dictionary<int, bool>(); // set triggers
-        string _state = "";
-        float _stateStart, _stateOffset;
 
         // Unity's hash of a name: CRC-32 of its characters.
         static uint[] s_Crc;
@@ -95,12 +57,10 @@ namespace UnityEngine
         }
 
         public void SetBool(string name, bool value) => _bools[StringToHash(name)] = value;
-        public void SetBool(int id, bool value) => _bools[id] = value;
         public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => (_bools.TryGetValue(id, out var v) && v) || _triggers.ContainsKey(id);
 
         public void SetFloat(string name, float value) => _floats[StringToHash(name)] = value;
-        public void SetFloat(int id, float value) => _floats[id] = value;
         public void SetFloat(string name, float value, float dampTime, float deltaTime) => SetFloat(StringToHash(name), value, dampTime, deltaTime);
         public void SetFloat(int id, float value, float dampTime, float deltaTime)
         {
@@ -110,48 +70,15 @@ namespace UnityEngine
         public float GetFloat(string name) => GetFloat(StringToHash(name));
         public float GetFloat(int id) => _floats.TryGetValue(id, out var v) ? v : 0f;
 
-        public void SetInteger(string name, int value) => _ints[StringToHash(name)] = value;
-        public void SetInteger(int id, int value) => _ints[id] = value;
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-        public int GetInteger(int id) => _ints.TryGetValue(id, out var v) ? v : 0;
+        public void SetInteger(string name, int value) { } // nothing reads integer parameters here
 
         public void SetTrigger(string name) => _triggers[StringToHash(name)] = true;
-        public void SetTrigger(int id) => _triggers[id] = true;
-        public void ResetTrigger(string name) => _triggers.Remove(StringToHash(name));
-        public void ResetTrigger(int id) => _triggers.Remove(id);
 
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Enter(stateName, normalizedTime);
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Enter(stateNameHash.ToString(), normalizedTime, stateNameHash);
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) => Enter(stateName, normalizedTimeOffset);
-        public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) => Enter(stateHashName.ToString(), normalizedTimeOffset, stateHashName);
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
 
-        int _stateHash;
-        void Enter(string name, float normalizedTime, int? hash = null)
-        {
-            _state = name ?? "";
-            _stateHash = hash ?? StringToHash(_state);
-            _stateStart = Time.time;
-            _stateOffset = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
-        }
-
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            string shortName = _state;
-            return new AnimatorStateInfo
-            {
-                m_Name = _stateHash,
-                m_FullPath = StringToHash("Base Layer." + shortName),
-                m_Time = _stateOffset + (Time.time - _stateStart) * speed,
-                m_Length = 1f,
-                m_Speed = speed,
-            };
-        }
-
-        public void Update(float deltaTime) { _stateOffset += deltaTime * speed; }
         public void Rebind()
         {
-            _floats.Clear(); _ints.Clear(); _bools.Clear(); _triggers.Clear();
-            _state = ""; _stateHash = 0; _stateStart = Time.time; _stateOffset = 0f;
+            _floats.Clear(); _bools.Clear(); _triggers.Clear();
         }
     }
 
@@ -161,13 +88,9 @@ namespace UnityEngine
         internal bool m_Playing;
         float _time, _stamp;
         public string name { get; set; }
-        public AnimationClip clip => m_Clip;
         public float speed { get; set; } = 1f;
-        public bool enabled { get => m_Playing; set { if (value && !m_Playing) Start(); else if (!value) m_Playing = false; } }
         public WrapMode wrapMode { get; set; }
         public float length => m_Clip != null ? m_Clip.length : 0f;
-        public float time { get { Sync(); return _time; } set { Sync(); _time = value; } }
-        public float normalizedTime { get => length > 0f ? time / length : 0f; set => time = value * length; }
 
         internal void Start() { _time = 0f; _stamp = Time.time; m_Playing = true; }
         void Sync()
@@ -189,7 +112,6 @@ namespace UnityEngine
     {
         readonly List<AnimationState> _states = new List<AnimationState>();
         AnimationClip _clip;
-        public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
 
         public AnimationClip clip
@@ -223,13 +145,11 @@ namespace UnityEngine
             if (_clip == null) _clip = clip;
         }
         public AnimationClip GetClip(string name) => Find(name)?.m_Clip;
-        public int GetClipCount() => _states.Count;
 
         public bool isPlaying { get { foreach (var s in _states) if (s.Playing) return true; return false; } }
         public bool IsPlaying(string name) => Find(name)?.Playing ?? false;
 
         public bool Play() => _clip != null && Play(_clip.name);
-        public bool Play(PlayMode mode) => Play();
         public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer)
         {
             var s = Find(animation);
@@ -238,10 +158,7 @@ namespace UnityEngine
             s.Start();
             return true;
         }
-        public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) => Play(animation, mode);
-        public void Stop() { foreach (var s in _states) { s.m_Playing = false; s.time = 0f; } }
-        public void Stop(string name) { var s = Find(name); if (s != null) { s.m_Playing = false; s.time = 0f; } }
-        public void Sample() { }
+        public void Stop() { foreach (var s in _states) s.m_Playing = false; }
         public IEnumerator GetEnumerator() => new List<AnimationState>(_states).GetEnumerator();
     }
 }

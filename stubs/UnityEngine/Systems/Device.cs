@@ -23,31 +23,19 @@ namespace UnityEngine
             }
         }
         public static string deviceModel => "StandIn Device";
-        public static string deviceName => Environment.MachineName;
         public static string operatingSystem => Environment.OSVersion.ToString();
         public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
         public static int processorCount => Environment.ProcessorCount;
         public static int processorFrequency => 2000;
-        public static int graphicsMemorySize => 1024;
-        public static bool supportsGyroscope => false;
-        public static bool supportsAccelerometer => false;
-        public static bool supportsRenderTextures => true;
         public static bool SupportsRenderTextureFormat(RenderTextureFormat format) => true;
     }
 
     public class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject(string className, params object[] args) { }
-        public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) => Default<T>();
         public void CallStatic(string methodName, params object[] args) { }
-        public T CallStatic<T>(string methodName, params object[] args) => Default<T>();
-        public T Get<T>(string fieldName) => Default<T>();
-        public void Set<T>(string fieldName, T val) { }
         public T GetStatic<T>(string fieldName) => Default<T>();
-        public void SetStatic<T>(string fieldName, T val) { }
         public IntPtr GetRawObject() => IntPtr.Zero;
-        public IntPtr GetRawClass() => IntPtr.Zero;
         public void Dispose() { }
 
         // A Java object asked for is a do-nothing object (not null), so chained calls go on.
@@ -65,30 +53,21 @@ namespace UnityEngine
         public AndroidJavaClass(string className) : base(className) { }
     }
 
-    public static class AndroidJNI
-    {
-        public static int AttachCurrentThread() => 0;
-        public static int DetachCurrentThread() => 0;
-        public static IntPtr FindClass(string name) => IntPtr.Zero;
-    }
-
     public class WWW : IDisposable
     {
         public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "").Replace("%20", "+");
         public void Dispose() { }
     }
 
-    public enum DetailRenderMode { GrassBillboard = 0, VertexLit = 1, Grass = 2 }
+    public enum DetailRenderMode { GrassBillboard = 0 }
 
     public class SplatPrototype
     {
         public Texture2D texture { get; set; }
-        public Vector2 tileSize { get; set; } = new Vector2(15, 15);
     }
 
     public class DetailPrototype
     {
-        public GameObject prototype { get; set; }
         public Texture2D prototypeTexture { get; set; }
         public DetailRenderMode renderMode { get; set; }
     }
@@ -96,7 +75,6 @@ namespace UnityEngine
     public class TerrainData : Object
     {
         float[,] _heights = new float[33, 33];
-        float[,,] _alpha = new float[0, 0, 0];
         public Vector3 size { get; set; } = new Vector3(1000, 600, 1000);
         public int heightmapResolution
         {
@@ -123,7 +101,7 @@ namespace UnityEngine
             x = Mathf.Clamp(x, 0, heightmapWidth - 1); y = Mathf.Clamp(y, 0, heightmapHeight - 1);
             return _heights[y, x] * size.y;
         }
-        public void SetAlphamaps(int x, int y, float[,,] map) { _alpha = map; }
+        public void SetAlphamaps(int x, int y, float[,,] map) { }
         public void RefreshPrototypes() { }
     }
 
@@ -144,9 +122,6 @@ namespace UnityEngine.Profiling
 {
     public static class Profiler
     {
-        public static bool enabled { get; set; }
-        public static void BeginSample(string name) { }
-        public static void EndSample() { }
         public static uint GetTotalAllocatedMemory() => (uint)Math.Min(GC.GetTotalMemory(false), uint.MaxValue);
         public static long GetTotalAllocatedMemoryLong() => GC.GetTotalMemory(false);
     }

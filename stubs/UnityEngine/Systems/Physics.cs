@@ -6,16 +6,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-    public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
+    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1 }
+    public enum QueryTriggerInteraction { UseGlobal = 0, Collide = 2 }
 
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0,
         FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
-        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
-        FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126,
     }
 
     public class Rigidbody : Component
@@ -23,20 +20,11 @@ namespace UnityEngine
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
         public float mass { get; set; } = 1f;
-        public float drag { get; set; }
         public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
         public RigidbodyConstraints constraints { get; set; }
-        bool _sleeping;
 
         public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
         public void MovePosition(Vector3 position) { transform.position = position; }
-        public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
-
-        public void Sleep() { _sleeping = true; }
-        public void WakeUp() { _sleeping = false; }
-        public bool IsSleeping() => _sleeping;
 
         Vector3 Change(Vector3 f, ForceMode mode)
         {
@@ -58,25 +46,6 @@ namespace UnityEngine
             if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) dv.y = 0;
             if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) dv.z = 0;
             velocity += dv;
-            _sleeping = false;
-        }
-
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
-        {
-            if (isKinematic) return;
-            angularVelocity += Change(torque, mode);
-            _sleeping = false;
-        }
-
-        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force)
-        {
-            Vector3 dir = position - explosionPosition;
-            float dist = dir.magnitude;
-            if (explosionRadius > 0f && dist > explosionRadius) return;
-            float falloff = explosionRadius > 0f ? 1f - dist / explosionRadius : 1f;
-            dir = dist > 1e-6f ? dir / dist : Vector3.up;
-            if (upwardsModifier != 0f) dir = (dir + Vector3.up * upwardsModifier).normalized;
-            AddForce(dir * (explosionForce * falloff), mode);
         }
     }
 
@@ -117,8 +86,6 @@ namespace UnityEngine
             Vector3 s = transform.lossyScale;
             return Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
         }
-
-        public Vector3 ClosestPoint(Vector3 position) => Physics.Clamp(position, bounds);
 
         internal bool IsLive => !m_Destroyed && enabled && m_GameObject != null && !m_GameObject.m_Destroyed && !m_GameObject.m_IsAsset && m_GameObject.activeInHierarchy;
     }
@@ -170,39 +137,19 @@ namespace UnityEngine
     {
         internal Collider m_Collider;
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider => m_Collider;
         public Transform transform => m_Collider != null ? m_Collider.transform : null;
-        public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
-    }
-
-    public struct ContactPoint
-    {
-        internal Vector3 m_Point, m_Normal;
-        internal Collider m_This, m_Other;
-        public Vector3 point => m_Point;
-        public Vector3 normal => m_Normal;
-        public Collider thisCollider => m_This;
-        public Collider otherCollider => m_Other;
     }
 
     public class Collision
     {
         internal Collider m_Collider;
-        internal ContactPoint[] m_Contacts = new ContactPoint[0];
-        internal Vector3 m_RelativeVelocity;
-        public Collider collider => m_Collider;
         public GameObject gameObject => m_Collider != null ? m_Collider.gameObject : null;
-        public Transform transform => m_Collider != null ? m_Collider.transform : null;
-        public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
-        public Vector3 relativeVelocity => m_RelativeVelocity;
-        public ContactPoint[] contacts => m_Contacts;
     }
 
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~(1 << 2);
         public const int AllLayers = -1;
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
@@ -246,12 +193,12 @@ namespace UnityEngine
         }
 
         // Ray (normalized dir) against the box grown by `grow`; the ray must start outside it.
-        static bool CastBox(Vector3 o, Vector3 d, Bounds b, float grow, float maxDistance, out float dist, out Vector3 normal)
+        static bool CastBox(Vector3 o, Vector3 d, Bounds b, float grow, float maxDistance, out float dist)
         {
             Vector3 min = b.min - new Vector3(grow, grow, grow), max = b.max + new Vector3(grow, grow, grow);
             float tEnter = float.NegativeInfinity, tExit = float.PositiveInfinity;
-            int axis = -1; float sign = 0f;
-            dist = 0f; normal = Vector3.zero;
+            int axis = -1;
+            dist = 0f;
             for (int i = 0; i < 3; i++)
             {
                 if (Mathf.Abs(d[i]) < 1e-9f)
@@ -261,13 +208,11 @@ namespace UnityEngine
                 }
                 float t1 = (min[i] - o[i]) / d[i], t2 = (max[i] - o[i]) / d[i];
                 float near = Mathf.Min(t1, t2), far = Mathf.Max(t1, t2);
-                if (near > tEnter) { tEnter = near; axis = i; sign = d[i] > 0 ? -1f : 1f; }
+                if (near > tEnter) { tEnter = near; axis = i; }
                 if (far < tExit) tExit = far;
             }
             if (axis < 0 || tEnter > tExit || tEnter < 0f || tEnter > maxDistance) return false;
             dist = tEnter;
-            Vector3 n = Vector3.zero; n[axis] = sign;
-            normal = n;
             return true;
         }
 
@@ -280,9 +225,9 @@ namespace UnityEngine
             {
                 if (!Candidate(c, layerMask, q)) continue;
                 Bounds b = c.bounds;
-                if (!CastBox(origin, d, b, radius, maxDistance, out float dist, out Vector3 n)) continue;
+                if (!CastBox(origin, d, b, radius, maxDistance, out float dist)) continue;
                 Vector3 center = origin + d * dist;
-                var hit = new RaycastHit { m_Collider = c, distance = dist, normal = n, point = radius > 0f ? Clamp(center, b) : center };
+                var hit = new RaycastHit { m_Collider = c, distance = dist, point = radius > 0f ? Clamp(center, b) : center };
                 hits.Add(hit);
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
@@ -297,9 +242,6 @@ namespace UnityEngine
             return hits.Count > 0;
         }
 
-        // ---- Raycast ----
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => First(origin, 0f, direction, out _, maxDistance, layerMask, queryTriggerInteraction);
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => First(origin, 0f, direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
         public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -309,24 +251,13 @@ namespace UnityEngine
 
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => Cast(origin, 0f, direction, maxDistance, layerMask, queryTriggerInteraction, true).ToArray();
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Cast(ray.origin, 0f, ray.direction, maxDistance, layerMask, queryTriggerInteraction, true).ToArray();
-
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => First(start, 0f, end - start, out _, (end - start).magnitude, layerMask, queryTriggerInteraction);
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => First(start, 0f, end - start, out hitInfo, (end - start).magnitude, layerMask, queryTriggerInteraction);
 
         // ---- SphereCast ----
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => First(origin, radius, direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-        public static bool SphereCast(Ray ray, float radius, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => First(ray.origin, radius, ray.direction, out _, maxDistance, layerMask, queryTriggerInteraction);
         public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => First(ray.origin, radius, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
 
-        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Cast(origin, radius, direction, maxDistance, layerMask, queryTriggerInteraction, true).ToArray();
         public static RaycastHit[] SphereCastAll(Ray ray, float radius, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => Cast(ray.origin, radius, ray.direction, maxDistance, layerMask, queryTriggerInteraction, true).ToArray();
 
@@ -340,12 +271,6 @@ namespace UnityEngine
                 if ((Clamp(position, c.bounds) - position).sqrMagnitude <= radius * radius) res.Add(c);
             }
             return res.ToArray();
-        }
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            foreach (Collider c in PhysicsContacts.All())
-                if (Candidate(c, layerMask, queryTriggerInteraction) && (Clamp(position, c.bounds) - position).sqrMagnitude <= radius * radius) return true;
-            return false;
         }
     }
 }

@@ -107,26 +107,8 @@ namespace UnityEngine
         static void SendCollision(Pair p, string message)
         {
             if (!p.A.IsLive || !p.B.IsLive) return;
-            Collision forA = Make(p.A, p.B), forB = Make(p.B, p.A);
-            Send(p.A, message, forA);
-            if (p.A.IsLive) Send(p.B, message, forB);
-        }
-
-        // The collision as seen by `self`: the other collider, one contact in the middle of the overlap,
-        // its normal along the axis of least overlap pointing from the other towards self.
-        static Collision Make(Collider self, Collider other)
-        {
-            Bounds a = self.bounds, b = other.bounds;
-            Vector3 min = Vector3.Max(a.min, b.min), max = Vector3.Min(a.max, b.max);
-            Vector3 size = max - min;
-            int axis = 0;
-            for (int i = 1; i < 3; i++) if (size[i] < size[axis]) axis = i;
-            Vector3 normal = Vector3.zero;
-            normal[axis] = a.center[axis] >= b.center[axis] ? 1f : -1f;
-            Rigidbody ra = self.attachedRigidbody, rb = other.attachedRigidbody;
-            Vector3 va = ra != null ? ra.velocity : Vector3.zero, vb = rb != null ? rb.velocity : Vector3.zero;
-            var contact = new ContactPoint { m_Point = (min + max) * 0.5f, m_Normal = normal, m_This = self, m_Other = other };
-            return new Collision { m_Collider = other, m_Contacts = new[] { contact }, m_RelativeVelocity = vb - va };
+            Send(p.A, message, new Collision { m_Collider = p.B });
+            if (p.A.IsLive) Send(p.B, message, new Collision { m_Collider = p.A });
         }
     }
 }

@@ -4,8 +4,7 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-    public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
+    public enum ScreenOrientation { Portrait = 1 }
 
     public class Camera : Behaviour
     {
@@ -18,10 +17,6 @@ namespace UnityEngine
                 return null;
             }
         }
-        public static Camera[] allCameras
-        {
-            get { var l = new List<Camera>(); foreach (var c in FindObjectsOfType<Camera>()) if (c.isActiveAndEnabled) l.Add(c); return l.ToArray(); }
-        }
 
         float m_Aspect = -1f;
 
@@ -30,10 +25,6 @@ namespace UnityEngine
         public float farClipPlane { get; set; } = 1000f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
-        public float depth { get; set; }
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public int cullingMask { get; set; } = -1;
         public RenderTexture targetTexture { get; set; }
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
@@ -76,7 +67,6 @@ namespace UnityEngine
         public Vector3 ViewportToScreenPoint(Vector3 position) { var r = pixelRect; return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z); }
         public Vector3 ScreenToViewportPoint(Vector3 position) { var r = pixelRect; return new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z); }
         public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
-        public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
 
         // The ray starts on the near plane, as in Unity.
         public Ray ViewportPointToRay(Vector3 position)
@@ -131,13 +121,6 @@ namespace UnityEngine
         }
     }
 
-    public struct Resolution
-    {
-        public int width { get; set; }
-        public int height { get; set; }
-        public int refreshRate { get; set; }
-    }
-
     // A portrait phone screen, 1080 x 1920; Engine.Reset puts it back.
     public static class Screen
     {
@@ -145,13 +128,9 @@ namespace UnityEngine
         public static int height { get; set; }
         public static float dpi { get; set; }
         public static ScreenOrientation orientation { get; set; }
-        public static int sleepTimeout { get; set; }
-        public static bool fullScreen { get; set; }
         static Screen() { ResetToDefaults(); Engine.OnReset += ResetToDefaults; }
-        static void ResetToDefaults() { width = 1080; height = 1920; dpi = 420f; orientation = ScreenOrientation.Portrait; sleepTimeout = -2; fullScreen = true; }
-        public static Rect safeArea { get { return new Rect(0f, 0f, width, height); } }
-        public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
-        public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; fullScreen = fullscreen; }
+        static void ResetToDefaults() { width = 1080; height = 1920; dpi = 420f; orientation = ScreenOrientation.Portrait; }
+        public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; }
     }
 }
 
@@ -167,7 +146,6 @@ namespace UnityEngine
 {
     public static class QualitySettings
     {
-        public static int currentLevel { get; private set; }
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { currentLevel = index; }
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { }
     }
 }

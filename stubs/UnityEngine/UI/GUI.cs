@@ -1,8 +1,8 @@
 // Engine stand-in: immediate-mode GUI and Gizmos (draw calls do nothing; buttons are never pressed).
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum TextAnchor { MiddleLeft = 3, MiddleCenter = 4 }
+    public enum FontStyle { Bold = 1 }
 
     public class GUIStyle
     {
@@ -18,13 +18,10 @@ namespace UnityEngine
         public static void Label(Rect position, string text, GUIStyle style) { }
         public static void DrawTexture(Rect position, Texture image) { }
         public static bool Button(Rect position, string text) { return false; }
-        public static bool Button(Rect position, string text, GUIStyle style) { return false; }
     }
 
     public static class Gizmos
     {
-        public static Color color { get; set; } = Color.white;
-        public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
     }
 }

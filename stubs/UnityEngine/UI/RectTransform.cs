@@ -4,9 +4,6 @@ namespace UnityEngine
 {
     public partial class RectTransform
     {
-        public enum Axis { Horizontal, Vertical }
-        public enum Edge { Left, Right, Top, Bottom }
-
         [SerializeField] Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
         [SerializeField] Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
         [SerializeField] Vector2 m_SizeDelta = new Vector2(100f, 100f);
@@ -68,34 +65,6 @@ namespace UnityEngine
             }
         }
 
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var ps = ParentSize();
-            var d = m_SizeDelta;
-            if (axis == Axis.Horizontal) d.x = size - ps.x * (m_AnchorMax.x - m_AnchorMin.x);
-            else d.y = size - ps.y * (m_AnchorMax.y - m_AnchorMin.y);
-            m_SizeDelta = d;
-        }
-
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            bool vertical = edge == Edge.Top || edge == Edge.Bottom;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            float anchor = end ? 1f : 0f;
-            var a = anchoredPosition;
-            if (vertical)
-            {
-                m_AnchorMin.y = anchor; m_AnchorMax.y = anchor; m_SizeDelta.y = size;
-                a.y = end ? -inset - size * (1f - m_Pivot.y) : inset + size * m_Pivot.y;
-            }
-            else
-            {
-                m_AnchorMin.x = anchor; m_AnchorMax.x = anchor; m_SizeDelta.x = size;
-                a.x = end ? -inset - size * (1f - m_Pivot.x) : inset + size * m_Pivot.x;
-            }
-            anchoredPosition = a;
-        }
-
         public void GetLocalCorners(Vector3[] fourCornersArray)
         {
             var r = rect;
@@ -148,7 +117,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+    public enum RenderMode { ScreenSpaceCamera = 1, WorldSpace = 2 }
 
     [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
@@ -166,7 +135,6 @@ namespace UnityEngine
         [SerializeField] float m_Alpha = 1f;
         public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
         public bool ignoreParentGroups { get; set; }
     }
 }

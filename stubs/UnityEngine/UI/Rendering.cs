@@ -1,15 +1,12 @@
-// Engine stand-in: textures, sprites, materials, shaders, meshes, renderers and lights (plain state holders).
+// Engine stand-in: textures, sprites, materials, shaders, meshes and renderers (plain state holders).
 using System.Collections.Generic;
-using UnityEngine.Rendering;
 
-namespace UnityEngine.Rendering
-{
-    public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
-}
+// src/ names UnityEngine.Rendering only in a using line; a type is needed for the namespace to exist.
+namespace UnityEngine.Rendering { internal static class NamespaceMarker { } }
 
 namespace UnityEngine
 {
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, RGB565 = 4, ARGB4444 = 5, ARGB1555 = 6, Default = 7 }
+    public enum RenderTextureFormat { ARGB32 = 0, ARGB1555 = 6, Default = 7 }
 
     public class Texture : Object
     {
@@ -37,51 +34,25 @@ namespace UnityEngine
         // Reads outside the texture clamp to the edge; writes outside it are dropped.
         public Color GetPixel(int x, int y) { return m_Pixels.Length == 0 ? Color.clear : m_Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) m_Pixels[y * width + x] = color; }
-        public Color[] GetPixels() { return (Color[])m_Pixels.Clone(); }
-        public void SetPixels(Color[] colors) { System.Array.Copy(colors, m_Pixels, System.Math.Min(colors.Length, m_Pixels.Length)); }
-        public void Apply() { }
-        public void ReadPixels(Rect source, int destX, int destY) { }
     }
 
     public class RenderTexture : Texture
     {
-        public static RenderTexture active { get; set; }
-
         public RenderTexture() : this(256, 256, 0) { }
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { this.width = width; this.height = height; this.depth = depth; this.format = format; }
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { this.width = width; this.height = height; }
 
-        public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
         public int antiAliasing { get; set; } = 1;
         public bool Create() { return true; }
-        public void Release() { }
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), name = texture != null ? texture.name : "" };
-        }
-    }
-
-    public class Font : Object
-    {
-        public Font() { }
-        public Font(string name) { this.name = name; }
     }
 
     public class Shader : Object
     {
         static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
-        static readonly List<string> s_Names = new List<string>();
-        static readonly Dictionary<string, object> s_Globals = new Dictionary<string, object>();
-        static Shader() { StandIn.Engine.OnReset += () => s_Globals.Clear(); }
 
         // Every name is found: the shader is a named placeholder, the same one for each call.
         public static Shader Find(string name)
@@ -92,32 +63,18 @@ namespace UnityEngine
             return s;
         }
 
-        public static int PropertyToID(string name)
-        {
-            int id = s_Names.IndexOf(name);
-            if (id < 0) { id = s_Names.Count; s_Names.Add(name); }
-            return id;
-        }
-        internal static string IdToName(int id) { return id >= 0 && id < s_Names.Count ? s_Names[id] : id.ToString(); }
-
-        public static void SetGlobalFloat(string name, float value) { s_Globals[name] = value; }
-        public static void SetGlobalFloat(int nameID, float value) { s_Globals[IdToName(nameID)] = value; }
-        public static void SetGlobalInt(string name, int value) { s_Globals[name] = (float)value; }
-        public static void SetGlobalColor(string name, Color value) { s_Globals[name] = value; }
-        public static void SetGlobalColor(int nameID, Color value) { s_Globals[IdToName(nameID)] = value; }
-        public static void SetGlobalVector(string name, Vector4 value) { s_Globals[name] = value; }
-        public static void SetGlobalVector(int nameID, Vector4 value) { s_Globals[IdToName(nameID)] = value; }
-        public static void SetGlobalTexture(string name, Texture value) { s_Globals[name] = value; }
-        public static float GetGlobalFloat(string name) { object v; return s_Globals.TryGetValue(name, out v) && v is float f ? f : 0f; }
+        // Nothing reads global shader values here, so they are not kept.
+        public static void SetGlobalFloat(string name, float value) { }
+        public static void SetGlobalColor(string name, Color value) { }
+        public static void SetGlobalVector(string name, Vector4 value) { }
     }
 
-    // Property values live in dictionaries; colours and vectors share one store, as in Unity.
+    // Colour, vector and texture values live in dictionaries; colours and vectors share one store, as in
+    // Unity. Nothing reads float values here, so they are not kept.
     public class Material : Object
     {
-        Dictionary<string, float> m_Floats = new Dictionary<string, float>();
         Dictionary<string, Vector4> m_Vectors = new Dictionary<string, Vector4>();
         Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
-        List<string> m_Keywords = new List<string>();
         internal Renderer m_Owner;
 
         public Material() : this(Shader.Find("Standard")) { }
@@ -127,10 +84,8 @@ namespace UnityEngine
             if (source == null) return;
             name = source.name; shader = source.shader;
             mainTextureOffset = source.mainTextureOffset; mainTextureScale = source.mainTextureScale;
-            m_Floats = new Dictionary<string, float>(source.m_Floats);
             m_Vectors = new Dictionary<string, Vector4>(source.m_Vectors);
             m_Textures = new Dictionary<string, Texture>(source.m_Textures);
-            m_Keywords = new List<string>(source.m_Keywords);
         }
 
         public Shader shader { get; set; }
@@ -139,35 +94,19 @@ namespace UnityEngine
         public Vector2 mainTextureOffset { get; set; }
         public Vector2 mainTextureScale { get; set; } = Vector2.one;
 
-        public bool HasProperty(string name) { return m_Floats.ContainsKey(name) || m_Vectors.ContainsKey(name) || m_Textures.ContainsKey(name); }
-
-        public void SetFloat(string name, float value) { m_Floats[name] = value; }
-        public void SetFloat(int nameID, float value) { SetFloat(Shader.IdToName(nameID), value); }
-        public float GetFloat(string name) { float v; return m_Floats.TryGetValue(name, out v) ? v : 0f; }
+        public void SetFloat(string name, float value) { }
         public void SetInt(string name, int value) { SetFloat(name, value); }
-        public int GetInt(string name) { return (int)GetFloat(name); }
         public void SetColor(string name, Color value) { m_Vectors[name] = new Vector4(value.r, value.g, value.b, value.a); }
-        public void SetColor(int nameID, Color value) { SetColor(Shader.IdToName(nameID), value); }
         public Color GetColor(string name) { var v = GetVector(name); return new Color(v.x, v.y, v.z, v.w); }
         public void SetVector(string name, Vector4 value) { m_Vectors[name] = value; }
         public Vector4 GetVector(string name) { Vector4 v; return m_Vectors.TryGetValue(name, out v) ? v : Vector4.zero; }
         public void SetTexture(string name, Texture value) { m_Textures[name] = value; }
         public Texture GetTexture(string name) { Texture v; return m_Textures.TryGetValue(name, out v) ? v : null; }
-
-        public void EnableKeyword(string keyword) { if (!m_Keywords.Contains(keyword)) m_Keywords.Add(keyword); }
-        public void DisableKeyword(string keyword) { m_Keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return m_Keywords.Contains(keyword); }
     }
 
     public sealed class MaterialPropertyBlock
     {
-        internal Material m_Values = new Material((Shader)null);
-        public void SetFloat(string name, float value) { m_Values.SetFloat(name, value); }
-        public void SetColor(string name, Color value) { m_Values.SetColor(name, value); }
-        public void SetColor(int nameID, Color value) { m_Values.SetColor(nameID, value); }
-        public float GetFloat(string name) { return m_Values.GetFloat(name); }
-        public Color GetColor(string name) { return m_Values.GetColor(name); }
-        public void Clear() { m_Values = new Material((Shader)null); }
+        public void SetColor(string name, Color value) { }
     }
 
     public class Mesh : Object
@@ -179,12 +118,11 @@ namespace UnityEngine
         public int[] triangles { get; set; } = new int[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
         public Vector3[] normals { get; set; } = new Vector3[0];
-        public Color[] colors { get; set; } = new Color[0];
         public Bounds bounds { get; set; }
 
         public void Clear()
         {
-            m_Vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; normals = new Vector3[0]; colors = new Color[0];
+            m_Vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; normals = new Vector3[0];
             bounds = new Bounds();
         }
 
@@ -220,30 +158,14 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material[] m_Materials = new Material[0];
-        MaterialPropertyBlock m_PropertyBlock;
 
         public bool enabled { get; set; } = true;
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-        public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
-        public int sortingOrder { get; set; }
-
-        public Material sharedMaterial
-        {
-            get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
-            set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; }
-        }
-        public Material[] sharedMaterials { get { return (Material[])m_Materials.Clone(); } set { m_Materials = value != null ? (Material[])value.Clone() : new Material[0]; } }
 
         // Reading material gives this renderer its own copy once, as in Unity; with none set it gets a new default one.
         public Material material
         {
             get { if (m_Materials.Length == 0) m_Materials = new Material[1]; return m_Materials[0] = Own(m_Materials[0]); }
-            set { sharedMaterial = value; if (value != null && value.m_Owner == null) value.m_Owner = this; }
-        }
-        public Material[] materials
-        {
-            get { for (int i = 0; i < m_Materials.Length; i++) m_Materials[i] = Own(m_Materials[i]); return (Material[])m_Materials.Clone(); }
-            set { sharedMaterials = value; }
+            set { if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; if (value != null && value.m_Owner == null) value.m_Owner = this; }
         }
         Material Own(Material m)
         {
@@ -253,8 +175,7 @@ namespace UnityEngine
             return copy;
         }
 
-        public void GetPropertyBlock(MaterialPropertyBlock properties) { properties.m_Values = new Material(m_PropertyBlock != null ? m_PropertyBlock.m_Values : null); }
-        public void SetPropertyBlock(MaterialPropertyBlock properties) { m_PropertyBlock = properties == null ? null : new MaterialPropertyBlock { m_Values = new Material(properties.m_Values) }; }
+        public void SetPropertyBlock(MaterialPropertyBlock properties) { }
 
         // World-space box around the local bounds' corners taken through the transform; a point at the position without a mesh.
         public Bounds bounds
@@ -283,8 +204,6 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Renderer
     {
         public Mesh sharedMesh { get; set; }
-        public Transform[] bones { get; set; } = new Transform[0];
-        public Transform rootBone { get; set; }
         internal override bool TryGetLocalBounds(out Bounds local)
         {
             local = sharedMesh != null ? sharedMesh.bounds : new Bounds();
@@ -294,7 +213,6 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
     }
 
@@ -313,7 +231,6 @@ namespace UnityEngine
         public float widthMultiplier { get; set; } = 1f;
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
-        public Gradient colorGradient { get; set; } = new Gradient();
         public bool useWorldSpace { get; set; } = true;
 
         internal override bool TryGetLocalBounds(out Bounds local)
@@ -330,19 +247,11 @@ namespace UnityEngine
 
     public class TrailRenderer : Renderer
     {
-        public float time { get; set; } = 5f;
         public void Clear() { }
-    }
-
-    public class Light : Behaviour
-    {
-        public Color color { get; set; } = Color.white;
-        public float intensity { get; set; } = 1f;
     }
 
     public static class Graphics
     {
-        public static void Blit(Texture source, RenderTexture dest) { }
         public static void Blit(Texture source, RenderTexture dest, Material mat) { }
     }
 }
