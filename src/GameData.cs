@@ -590,10 +590,11 @@ public class GameData : MonoBehaviour
         playerData.starsCount++;
     }
 
-    /// <summary>Absolute index of the system that holds the session's level.</summary>
+    /// <summary>Absolute index of the system that holds the level chosen on the galaxy map while
+    /// the map is there, else the session's level.</summary>
     public int getCurrentGalaxyAbsoluteSystemIndex()
     {
-        int level = sessionData.activeLevel;
+        int level = GalaxyManager.Instance ? GalaxyManager.Instance.GetCurrentLevelToPlay() : sessionData.activeLevel;
         return GalaxyConfigPrefab.RelativeSystemToAbsolute(GalaxyConfigPrefab.GetSectorOfLevel(level), GalaxyConfigPrefab.GetSystemOfLevel(level));
     }
 

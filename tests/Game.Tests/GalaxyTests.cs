@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
@@ -48,6 +49,57 @@ public class GalaxyTests : GameTest
     static string[] Markers(GalaxyScene galaxy)
     {
         return galaxy.MissionMarkers.Select(m => m.CustomText.text + (m.IsBrowsable() ? "" : " locked")).ToArray();
+    }
+
+    // A tap on a marker, handed by the event system to the handler above the touched object.
+    static void TapMarker(ProgressIndicatorElement marker)
+    {
+        marker.GetComponentInParent<HorizontalBrowser>().OnPointerClick(new PointerEventData(EventSystem.current) { rawPointerPress = marker.gameObject });
+    }
+
+    [Fact]
+    public void ATapOnAMarkerChoosesItsLevelForPlay()
+    {
+        // Levels 0-6 are won: the map is on level 7 of system 2 (levels 6-8).
+        var galaxy = OpenGalaxy(7);
+        Assert.Equal(new[] { "7", "8", "9 locked" }, Markers(galaxy));
+        TapMarker(galaxy.MissionMarkers[0]);
+        Assert.Equal(6, galaxy.Manager.GetCurrentLevelToPlay());
+        Assert.True(PlayReachesTheGame(galaxy));
+        Assert.Equal(6, GameData.Instance.getSessionLevel());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ALockedMarkerCannotBeChosen()
+    {
+        var galaxy = OpenGalaxy(7);
+        TapMarker(galaxy.MissionMarkers[2]);
+        galaxy.Ui.PlanetProgressIndicator.Browser.ActivateElement(galaxy.MissionMarkers[2]);
+        Assert.Equal(7, galaxy.Manager.GetCurrentLevelToPlay());
+        Assert.True(PlayReachesTheGame(galaxy));
+        Assert.Equal(7, GameData.Instance.getSessionLevel());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheBossPanelShowsTheGoalsOfTheBossOnTheMap()
+    {
+        StartGame();
+        GameData.Instance.completeTutorial();
+        GameData.Instance.setCompletedLevels(8);
+        var fights = GameData.Instance.campaign.BossFights;
+        fights[0].starConditions[0] = BossScene.Asset<LifeMaintainStarCondition>(c => c.minimumLifeLevel = 0.5f);
+        fights[2].starConditions[0] = BossScene.Asset<LifeMaintainStarCondition>(c => c.minimumLifeLevel = 0.8f);
+        GameData.Instance.setStar(0, 0);
+
+        // The map opens on level 8, system 2's boss; the session still holds level 0 of system 0.
+        var galaxy = OpenMap();
+        var panel = galaxy.Ui.bossPanel;
+        Assert.True(panel.gameObject.activeSelf);
+        Assert.Equal("Keep your health above 80%", panel.starConditionRows[0].description.text);
+        Assert.False(panel.starConditionRows[0].starIcon.gameObject.activeSelf);
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]

@@ -41,6 +41,8 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public InputButton button { get; set; }
+        // The object under the pointer when it was pressed, whether or not it handles the press.
+        public GameObject rawPointerPress { get; set; }
     }
 
     public interface IEventSystemHandler { }

@@ -209,6 +209,8 @@ public class GalaxyScene
         planets.UltraBossElementPrefab = Marker("UltraBossMission");
         planets.ConnectorPrefab = Prefab("Connector", typeof(ProgressIndicatorElement)).GetComponent<ProgressIndicatorElement>();
         planets.BossReminder = Go("BossReminder", planets.transform).transform;
+        // The reminder line stands right of the markers, which the layout keeps at the left.
+        planets.BossReminder.localPosition = new Vector3(1000f, 0f, 0f);
         Add<ProgressIndicatorElement>("BossMarker", planets.BossReminder);
         Add<ProgressIndicatorElement>("UltraBossMarker", planets.BossReminder);
         planets.CompletedColor = Color.green;
