@@ -50,16 +50,6 @@ public class ChestOpeningPanelHandler : MonoBehaviour
     
     protected virtual void Awake()
     {
-        // Built once, from the chest at the front of the queue when Awake runs. Chests opened
-        // later from the queue reuse these weights, because Awake does not run again.
-        raritiesFrequencies = new Dictionary<PriceListIds, float>()
-        {
-            {PriceListIds.LIST_PRICE_COMMON, this.getCurrentChestConfig().CommonTokenFrequency},
-            {PriceListIds.LIST_PRICE_RARE, this.getCurrentChestConfig().RareTokenFrequency},
-            {PriceListIds.LIST_PRICE_EPIC, this.getCurrentChestConfig().EpicTokenFrequency},
-            {PriceListIds.LIST_PRICE_GALACTIC, this.getCurrentChestConfig().GalacticTokenFrequency}
-        };
-
         SkillCardHandlers = new List<SkillCardHandler>();
         // Seven card slots are created up front. A chest's DisplayedCardsAmount above 7 would
         // index past SkillCardHandlers in OnEnable.
@@ -76,6 +66,14 @@ public class ChestOpeningPanelHandler : MonoBehaviour
     protected virtual void OnEnable()
 	{
         GameData.Instance.disableAndroidBackButton();
+
+        raritiesFrequencies = new Dictionary<PriceListIds, float>()
+        {
+            {PriceListIds.LIST_PRICE_COMMON, this.getCurrentChestConfig().CommonTokenFrequency},
+            {PriceListIds.LIST_PRICE_RARE, this.getCurrentChestConfig().RareTokenFrequency},
+            {PriceListIds.LIST_PRICE_EPIC, this.getCurrentChestConfig().EpicTokenFrequency},
+            {PriceListIds.LIST_PRICE_GALACTIC, this.getCurrentChestConfig().GalacticTokenFrequency}
+        };
 
         // Rolling the chest also writes tokens to GameData right away. Set ForcedTokensCount
         // before enabling, because it is read here and reset on tap.
@@ -236,6 +234,7 @@ public class ChestOpeningPanelHandler : MonoBehaviour
             int amount = selectedSkillCardsAmounts[i];
             SkillCardHandlers[i].SetMultipleAmount(amount);
             SkillCardHandlers[i].setSkill(selectedSkillCards[i]);
+            SkillCardHandlers[i].Refresh();
         }
 
         GameData.Instance.SendSkillStatusEvent();

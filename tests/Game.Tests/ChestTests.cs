@@ -129,4 +129,44 @@ public class ChestTests : GameTest
         Assert.False(menu.ChestOpening.gameObject.activeSelf);
         Assert.Empty(Engine.Exceptions);
     }
+
+    // A rare-only chest opened after a wooden one draws with its own weights.
+    [Fact]
+    public void QueuedChestsEachDrawWithTheirOwnRarityWeights()
+    {
+        var menu = OpenShop(0);
+        menu.FreeChest.CommonTokenFrequency = 0;
+        menu.FreeChest.RareTokenFrequency = 100;
+        menu.ChestOpening.ChestsConfigs = new List<TokenCurrencyChest> { menu.WoodenChest, menu.FreeChest };
+        menu.ChestOpening.gameObject.SetActive(true);
+
+        OpenAndContinue(menu);
+        MenuScene.Tap(menu.ChestOpening.TapToOpen);
+        MenuScene.Wait(5);
+        Assert.All(menu.ChestOpening.CardsGrid.GetComponentsInChildren<SkillCardHandler>(), card => Assert.Equal(PriceListIds.LIST_PRICE_RARE, card.Skill.UpgradePrices));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // Two weapon-only chests in a row, the first capped at one token a card: each card of the second
+    // shows the tokens that chest gave, though the same skill stood in the same slot before.
+    [Fact]
+    public void EachCardShowsTheTokensItsOwnChestGave()
+    {
+        var menu = OpenShop(0);
+        menu.FreeChest.BannedCategories.AddRange(new[] { GameData.Instance.getSkills().PassiveSkill, GameData.Instance.getSkills().ActiveSkill });
+        menu.ChestOpening.ChestsConfigs = new List<TokenCurrencyChest> { menu.FreeChest, menu.FreeChest };
+        menu.ChestOpening.ForcedTokensCount = 1;
+        menu.ChestOpening.gameObject.SetActive(true);
+
+        OpenAndContinue(menu);
+        MenuScene.Tap(menu.ChestOpening.TapToOpen);
+        MenuScene.Wait(5);
+        Dictionary<string, int> cards = ShownCards(menu);
+        Assert.Equal(2, cards.Count);
+        foreach (var card in cards)
+        {
+            Assert.Equal(GameData.Instance.getTokenCount(card.Key) - 1, card.Value);
+        }
+        Assert.Empty(Engine.Exceptions);
+    }
 }

@@ -38,6 +38,7 @@ public class SkillsAndGearTests : GameTest
         MenuScene.Tap(menu.Skills.DisableableButtons[0]);
         var popup = menu.Skills.SkillUpgradePopup;
         Assert.True(popup.gameObject.activeSelf);
+        Assert.Equal("Increased health", popup.HeaderText.text);
         Assert.Equal("Upgrade for 100", popup.UpgradeCostText.text);
         MenuScene.Tap(popup.UpgradeButton);
         MenuScene.Wait(3);
@@ -48,10 +49,13 @@ public class SkillsAndGearTests : GameTest
         MenuScene.PressBack();
         Assert.False(popup.gameObject.activeSelf);
 
+        // The rest in French: the slot popup names the gear.
+        Localizer.Instance.loadStrings("fr");
         MenuScene.Tap(menu.GearButton);
         Engine.Run(10);
         Select(menu.Gear, Skills.Turret);
         MenuScene.Tap(menu.Gear.EquipButton);
+        Assert.Equal("Choisissez un emplacement pour Tourelle", menu.Gear.PopupSelectEquipSlot.SelectSlotText.text);
         MenuScene.Tap(menu.Gear.PopupSelectEquipSlot.EquipSlotButtons[0]);
         Engine.Run(1);
         Assert.Equal(SkillIds.PLAYER_SKILL_TURRET_BASIC, GameData.Instance.getActiveSkills()[0]);
