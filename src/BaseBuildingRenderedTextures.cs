@@ -50,8 +50,8 @@ public class BaseBuildingRenderedTextures : MonoBehaviour
 
     /// <summary>
     /// Reads BaseBuildingConfig.Instance, so that singleton's Awake must already have run or this
-    /// throws. BASE_DRY is never rendered, and each type is listed once even if several configs
-    /// share it.
+    /// throws. BUILDING_NONE is never rendered, and each type is listed once even if several
+    /// configs share it.
     /// </summary>
     void Start()
     {

@@ -1206,6 +1206,7 @@ public class BaseController : MonoBehaviour
             Spawner.largeEnemiesPerWaveCurve = Override ? FlatCurve(Enemies.largeEnemiesPerWave) : Config.largeEnemiesPerWaveCurve;
             Spawner.smallEnemiesPerGroupCurve = Override ? FlatCurve(Enemies.smallEnemiesPerGroup) : Config.smallEnemiesPerGroupCurve;
             Spawner.waveIntervalCurve = Override ? FlatCurve(Enemies.waveInterval) : Config.waveIntervalCurve;
+            Spawner.healthMultiplier = Config.enemyHealthMultiplier.Evaluate(Level);
             Spawner.setActive(true);
             enemyCapsules.Add(Capsule);
         }

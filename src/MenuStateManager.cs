@@ -455,9 +455,9 @@ public class MenuStateManager : MonoBehaviour {
 
 	private void Update() {
 		if (Input.GetKeyDown(KeyCode.Escape)) {
-			// Conditions run in order. The registered back action only runs when PopupScreen is
-			// inactive, and the back key does nothing during the tutorial.
-			if(!PopupScreen.gameObject.activeSelf && !GameData.Instance.executeAndroidBackButtonAction() && GameData.Instance.isTutorialCompleted()) {
+			// Conditions run in order: the registered back action runs first, and the back key does
+			// nothing else while PopupScreen is open or during the tutorial.
+			if(!GameData.Instance.executeAndroidBackButtonAction() && !PopupScreen.gameObject.activeSelf && GameData.Instance.isTutorialCompleted()) {
 				if(this._panelsManager.currentActivePanel == this.mainPanel) {
 					if(GalaxyManager.Instance.GetCurrentViewType() == GalaxyManager.ViewType.SystemView && galaxyUIHandler != null) {
 						galaxyUIHandler.ZoomOutOfSystem();

@@ -2,9 +2,10 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Google Play Games sign-in and achievements. The platform is not on this machine, so the
-/// manager keeps its state itself: the platform is activated, a local user signs in, and unlocked
-/// achievement ids are recorded for the signed-in user.
+/// The game's own Google Play Games manager (sign-in and achievements), which also keeps the
+/// platform's part: the platform is not on this machine, so the manager keeps its state itself:
+/// the platform is activated, a local user signs in, and unlocked achievement ids are recorded for
+/// the signed-in user.
 /// </summary>
 public class PlayGamesServicesManager
 {

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Local notifications of the game (live-event reminder, test pushes). There is no device here:
-/// the scheduled notifications are kept in ScheduledNotifications, one per id, as the device's
-/// notification centre would hold them.
+/// The game's own manager of its local notifications (live-event reminder, test pushes), which
+/// also keeps the platform's part: there is no device here, so the scheduled notifications are
+/// kept in ScheduledNotifications, one per id, as the device's notification list would hold them.
 /// </summary>
 public class PushNotificationsManager : MonoBehaviour
 {

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -12,6 +13,8 @@ public class AdsAndFreeRewardsTests : GameTest
     public void FreeCoinsAreClaimedOnceADayAndARewardedVideoGrantsThemOnceMore()
     {
         ShopScene.StartGame();
+        // The offerwall switched off remotely, so the offerwall tile counts down once its coins are taken.
+        SwrveComponent.Instance.SDK.ResourceManager.UserResources["AdsOfferwall_Android"] = new Dictionary<string, string> { { "MenuActive", "false" } };
         var tile = ShopScene.FreeRewardTile(false, ShopScene.Item("FREE_COINS", coins: 100));
         var gemsTile = ShopScene.FreeRewardTile(true, ShopScene.Item("FREE_GEMS", gems: 3));
         var offerwall = ShopScene.OfferwallTile(ShopScene.Item("FREE_COINS", coins: 100));
@@ -40,6 +43,23 @@ public class AdsAndFreeRewardsTests : GameTest
         offerwall.ClaimButtonClicked();
         Engine.Run(2);
         Assert.Equal(200, GameData.Instance.getCoins());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void OnceItsFreeCoinsAreTakenTheOfferwallTileOpensTheOfferwall()
+    {
+        ShopScene.StartGame();
+        var offerwall = ShopScene.OfferwallTile(ShopScene.Item("FREE_COINS", coins: 100));
+        Engine.Run(5);
+        offerwall.ClaimButtonClicked();
+        Engine.Run(2);
+        Assert.True(offerwall.MoreText.activeSelf);
+        Assert.False(offerwall.FreeCoinsTimerFade.activeSelf);
+
+        offerwall.ClaimButtonClicked();
+        Assert.Contains(SwrveComponent.Instance.SDK.SentEvents, e => e.Name == "ads.offerwallShow");
+        Assert.Equal(100, GameData.Instance.getCoins());
         Assert.Empty(Engine.Exceptions);
     }
 

@@ -103,6 +103,19 @@ public class BaseTests : GameTest
     }
 
     [Fact]
+    public void TheDefencesEnemiesGetTheConfigsHealthMultiplierAtThePlayersLevel()
+    {
+        BaseScene.StartGame(save: () => BaseUnderAttack(0));
+        BaseBuildingConfig.Instance.enemyHealthMultiplier = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(BaseScene.PlayerLevel, 3f), new Keyframe(100f, 10f));
+        BaseScene.Defend();
+
+        HealthHandler enemy = null;
+        Assert.True(Engine.RunUntil(() => (enemy = UnityEngine.Object.FindObjectsOfType<HealthHandler>().FirstOrDefault(h => h.type == HealthType.TYPE_HOSTILE)) != null, 600));
+        Assert.Equal(300, enemy.getMaxHealth());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void WithTooFewCrystalsTheMissingOnesAreBoughtWithGemsOrTheGemsShopOpens()
     {
         BaseScene.StartGame();

@@ -42,6 +42,23 @@ public class MainMenuTests : GameTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    [Fact]
+    public void ASecondBackClosesTheQuitPopup()
+    {
+        MenuScene.StartGame();
+        MenuScene.ReturningPlayer(4);
+        var menu = MenuScene.Load();
+        // Back leaves the system view, then asks to quit.
+        MenuScene.PressBack();
+        Engine.RunUntil(() => GalaxyManager.Instance.GetCurrentViewType() == GalaxyManager.ViewType.SectorView && !GalaxyUIHandler.IsUILocked, 200);
+
+        MenuScene.PressBack();
+        Assert.True(menu.Popup.IsOpened());
+        MenuScene.PressBack();
+        Assert.False(menu.Popup.IsOpened());
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // Each queued popup shows only once and only for its mission: the rate-us prompt after mission 5
     // and not again once seen.
     [Fact]

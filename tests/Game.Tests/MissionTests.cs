@@ -77,6 +77,44 @@ public class MissionTests : GameTest
     }
 
     [Fact]
+    public void ADeadPlayerIsRevivedForGemsOrOnceForAVideoAndTheMissionGoesOn()
+    {
+        MissionScene.StartGame();
+        GameData.Instance.setCompletedLevels(1);
+        new GameObject("AdvertisementManager").AddComponent<AdvertisementManager>();
+        MissionScene.PlayLevel(1);
+        MissionScene scene = MissionScene.Current;
+        FailureScreenHandler failure = scene.Failure;
+        HealthHandler health = scene.Player.GetComponent<HealthHandler>();
+        Assert.True(Engine.RunUntil(() => failure.gameObject.activeInHierarchy, 1200));
+
+        // Too few gems: nothing is spent and the player stays dead.
+        GameData.Instance.addGems(failure.GemsForRevive - 1, "Test", false);
+        failure.reviveForHC();
+        Assert.Equal(failure.GemsForRevive - 1, GameData.Instance.getGems());
+        Assert.True(failure.gameObject.activeInHierarchy);
+
+        failure.reviveForVideo();
+        Engine.Run(2);
+        Assert.False(failure.gameObject.activeInHierarchy);
+        Assert.True(scene.Player.activeSelf);
+        Assert.Equal(health.getMaxHealth(), health.getHealth());
+
+        // The enemies fight on and kill the player again: the video revive is spent, the gems revive.
+        Assert.True(Engine.RunUntil(() => failure.gameObject.activeInHierarchy, 1200));
+        failure.reviveForVideo();
+        Engine.Run(2);
+        Assert.True(failure.gameObject.activeInHierarchy);
+        GameData.Instance.addGems(1, "Test", false);
+        failure.reviveForHC();
+        Assert.Equal(0, GameData.Instance.getGems());
+        Assert.False(failure.gameObject.activeInHierarchy);
+        Assert.True(scene.Level.gameRunning);
+        Assert.Equal(health.getMaxHealth(), health.getHealth());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void PausingFreezesTheFightUntilResumedAndExitingLeavesForTheMenu()
     {
         MissionScene scene = PlayWithCompleted(1, 1);

@@ -1,6 +1,7 @@
-// Stand-in for the Tapjoy Unity plugin (TapjoyUnity): connecting succeeds at once, a placement's
-// content is ready as soon as it is requested, showing it opens and dismisses it straight away, and
-// the offerwall currency balance is always 0 (nothing was earned).
+// Stand-in for the Tapjoy Unity plugin (TapjoyUnity): connected from the start, as the plug-in
+// connects itself when the app starts, and a reconnect succeeds at once; a placement's content is
+// ready as soon as it is requested, showing it opens and dismisses it straight away, and the
+// offerwall currency balance is always 0 (nothing was earned).
 using UnityEngine;
 
 namespace TapjoyUnity
@@ -12,12 +13,12 @@ namespace TapjoyUnity
 
         public const string CurrencyName = "Coins";
 
-        public static bool IsConnected { get; private set; }
+        public static bool IsConnected { get; private set; } = true;
 
-        // A new run of the program (Engine.Reset) starts unconnected, with no handlers.
+        // A new run of the program (Engine.Reset) starts connected, with no handlers.
         static Tapjoy()
         {
-            UnityEngine.StandIn.Engine.OnReset += () => { IsConnected = false; OnGetCurrencyBalanceResponse = null; TJPlacement.ClearHandlers(); };
+            UnityEngine.StandIn.Engine.OnReset += () => { IsConnected = true; OnGetCurrencyBalanceResponse = null; TJPlacement.ClearHandlers(); };
         }
 
         public static void Connect()

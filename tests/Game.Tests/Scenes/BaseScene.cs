@@ -294,6 +294,7 @@ public class BaseScene
         c.largeEnemiesPerWaveCurve = AnimationCurve.Constant(0f, 100f, 0f);
         c.smallEnemiesPerGroupCurve = AnimationCurve.Constant(0f, 100f, AttackEnemies);
         c.waveIntervalCurve = AnimationCurve.Constant(0f, 100f, 5f);
+        c.enemyHealthMultiplier = AnimationCurve.Constant(0f, 100f, 1f);
         c.AttackParamsTable = new[] { new BaseAttackAndDefenceParam { Level = 0, MinRandom = AttackStrength, MaxRandom = AttackStrength } };
         c.DefenceParamsTable = new[] { new BaseAttackAndDefenceParam { Level = 0, MinRandom = 1f, MaxRandom = 1f } };
         c.RewardsTable = new[] { new BaseAttackRewardTableElement { Level = 0, SCMin = RewardCoins, SCMax = RewardCoins, ResMin = RewardCrystals, ResMax = RewardCrystals } };
