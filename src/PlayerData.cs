@@ -504,6 +504,8 @@ public class PlayerData
     public void PostConstruct()
     {
         playerName = "PLAYER" + UnityEngine.Random.Range(100000, 999999);
+        equippedActiveSkills[0] = SkillIds.PLAYER_SKILL_GRENADE;
+        equippedActiveSkills[1] = SkillIds.PLAYER_SKILL_TURRET_BASIC;
 	}
 
 	/// <summary>

@@ -216,7 +216,7 @@ public class MissionTests : GameTest
         Button button = slot.GetComponent<Button>();
         HealthHandler health = scene.Player.GetComponent<HealthHandler>();
         Assert.True(slot.gameObject.activeSelf);
-        Assert.False(scene.SkillSlots[1].gameObject.activeSelf);
+        Assert.False(scene.SkillSlots[2].gameObject.activeSelf);
         health.getHit(Vector3.zero, 70f, DamageType.TYPE_DEFAULT);
 
         MenuScene.Tap(button);

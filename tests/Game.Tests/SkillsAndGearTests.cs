@@ -53,12 +53,12 @@ public class SkillsAndGearTests : GameTest
         Localizer.Instance.loadStrings("fr");
         MenuScene.Tap(menu.GearButton);
         Engine.Run(10);
-        Select(menu.Gear, Skills.Turret);
+        Select(menu.Gear, Skills.HealthPack);
         MenuScene.Tap(menu.Gear.EquipButton);
-        Assert.Equal("Choisissez un emplacement pour Tourelle", menu.Gear.PopupSelectEquipSlot.SelectSlotText.text);
+        Assert.Equal("Choisissez un emplacement pour Trousse de soins", menu.Gear.PopupSelectEquipSlot.SelectSlotText.text);
         MenuScene.Tap(menu.Gear.PopupSelectEquipSlot.EquipSlotButtons[0]);
         Engine.Run(1);
-        Assert.Equal(SkillIds.PLAYER_SKILL_TURRET_BASIC, GameData.Instance.getActiveSkills()[0]);
+        Assert.Equal(SkillIds.PLAYER_SKILL_HEALTH_PACK, GameData.Instance.getActiveSkills()[0]);
         Assert.True(menu.Gear.EqippedIndicator.activeSelf);
 
         MenuScene.Tap(menu.WeaponsButton);
@@ -73,7 +73,7 @@ public class SkillsAndGearTests : GameTest
         MenuScene.StartGame();
         Assert.Equal(1, GameData.Instance.getSkillLevel(health));
         Assert.Equal(900, GameData.Instance.getCoins());
-        Assert.Equal(SkillIds.PLAYER_SKILL_TURRET_BASIC, GameData.Instance.getActiveSkills()[0]);
+        Assert.Equal(SkillIds.PLAYER_SKILL_HEALTH_PACK, GameData.Instance.getActiveSkills()[0]);
         Assert.Equal(WeaponIds.WEAPON_PLAYER_SHOTGUN, GameData.Instance.getActiveWeapon().id);
     }
 

@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -129,6 +130,34 @@ public class TutorialTests : GameTest
         Engine.Reset();
         MissionScene.StartGame();
         Assert.True(GameData.Instance.tutorialMedkitGameplayCompleted);
+    }
+
+    // A new profile's first mission starts with the grenade and the turret in the lesson's slots; at the
+    // nest the lesson pauses the game on the turret slot and a tap on it places the turret and goes on.
+    [Fact]
+    public void TheFirstMissionsTurretStepGoesOnOnceTheTurretSlotIsTapped()
+    {
+        MissionScene.StartGame();
+        MissionScene.PlayLevel(0);
+        SkillSlot[] slots = MissionScene.Current.SkillSlots;
+        Assert.Equal(SkillIds.PLAYER_SKILL_GRENADE, slots[0].id);
+        Assert.Equal(SkillIds.PLAYER_SKILL_TURRET_BASIC, slots[1].id);
+
+        InGameTutorial tutorial = AddInGameTutorial();
+        new GameObject("OBJECTIVE_DESTROY_NEST").transform.position = MissionScene.Current.Player.transform.position;
+        Engine.Run(1);
+        // The lesson's earlier steps (moving, the arrow, the first ambush, shooting) are skipped.
+        typeof(InGameTutorial).GetField("_tutorialState", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tutorial, 8);
+        MenuScene.Wait(2);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(slots[1].gameObject.activeSelf);
+        Assert.Equal(slots[1].transform.position, tutorial.handIndicator.transform.position);
+
+        MenuScene.Tap(slots[1]);
+        Engine.Run(2);
+        Assert.Equal(1, slots[1].getInstanceCount());
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Empty(Engine.Exceptions);
     }
 
     // The Game scene's tutorial object, and the robot buddy whose speech bubble it quiets (the buddy's
