@@ -283,7 +283,8 @@ public class BaseScene
         c.RobotWorkshopIngameParams = new BaseBuildingConfigRobotWorkshopParams[0];
         c.CoinDropBonusIngameParams = new BaseBuildingConfigCoinDropBonusParams[0];
 
-        c.AttackHours = new[] { "12:00" };
+        // Half a day from now, so that no attack falls in the hours that TimePasses winds back.
+        c.AttackHours = new[] { DateTime.Now.AddHours(12).ToString("HH:mm") };
         c.AttackTimeUnit = TimeUnit.TIMEUNIT_HOUR;
         c.AttackTimeLength = 1;
         c.MinimumAttackGapTimeUnit = TimeUnit.TIMEUNIT_HOUR;
