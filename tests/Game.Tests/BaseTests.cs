@@ -180,7 +180,7 @@ public class BaseTests : GameTest
 
         b.TapSlot(0);
         Assert.True(b.InProgressPanel.gameObject.activeSelf);
-        Assert.Equal("1M", b.InProgressPanel.BuildingTime.text);
+        Assert.Equal("2M", b.InProgressPanel.BuildingTime.text);
         Assert.Equal("1", b.InProgressPanel.GemsAmount.text);
         BaseScene.Tap(b.InProgressPanel.InstantUpgradeButton);
         Assert.True(b.GemsShop.activeSelf);

@@ -22,7 +22,7 @@ public class BaseScene
     public const int PlayerLevel = 7;
     public const int StartCoins = 1000, StartCrystals = 100;
     // The crystal generator: level 1, then level 2.
-    public const int BuildCoins = 100, BuildCrystals = 10, BuildSeconds = 60;
+    public const int BuildCoins = 100, BuildCrystals = 10, BuildSeconds = 120;
     public const int UpgradeCoins = 200, UpgradeCrystals = 20, UpgradeSeconds = 120;
     public const int CrystalsPerHour = 60;
     // The base stores this many crystals.
