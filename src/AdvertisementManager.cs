@@ -63,6 +63,7 @@ public class AdvertisementManager : MonoBehaviour
 
     private static bool loadRewardedAfterTwoSeconds = false;
     private static bool interstitialJustClosed;
+    private static bool interstitialFailedToLoad;
 
     public static Func<bool> ConnectionCheckDelegate;
     public static Action SendVideoCancelledAnalyticsEvent;
@@ -692,6 +693,12 @@ public class AdvertisementManager : MonoBehaviour
             }
         }
 
+        if (interstitialFailedToLoad)
+        {
+            interstitialFailedToLoad = false;
+            InvokeAtUnscaledTime(Instance, "ReleaseFailedInterstitial", 2);
+        }
+
         // Temporary low memory guard
         // Cause of ad loading coupling with unity time instead of unscaled it may cause explosive growth of messages - DoS style
         if (interstitialAd == null && requestInterstitial && onlineNow && !isSuspended && IsMemoryAvailableGuard())
@@ -795,6 +802,7 @@ public class AdvertisementManager : MonoBehaviour
                 interstitialAd = null;
             }
             var ad = new InterstitialAd(adUnit);
+            ad.OnAdFailedToLoad += InterstitialAdOnOnAdFailedToLoad;
             AdRequest request = CreateAdRequest();
             ad.LoadAd(request);
 
@@ -936,8 +944,8 @@ public class AdvertisementManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Tapjoy is not involved; the result callback gets false at once when nothing is loaded,
-    /// otherwise true later from Update after the close.
+    /// Tapjoy is not involved; the result callback gets false at once when nothing is loaded or
+    /// Show throws, otherwise true later from Update after the close.
     /// </summary>
     public void ShowInterstitial(Action<bool> result = null)
     {
@@ -972,6 +980,13 @@ public class AdvertisementManager : MonoBehaviour
             {
                 LogInternal("ADManager Error InterstitialAd.Show()");
                 // Swallow - google ad provider tend to throw on network unreachable, we want to prevent it because it is part of SDK design
+                interstitialAd.OnAdClosed -= InterstitialAdOnOnAdClosed;
+                showInterstitialResult = null;
+                ResumeGame();
+                if (result != null)
+                {
+                    result(false);
+                }
             }
 
         }
@@ -1003,6 +1018,29 @@ public class AdvertisementManager : MonoBehaviour
         resumeActionQueued = true;
         interstitialJustClosed = true;
         AppsFlyerIntegration.TrackEvent("ad_view_interstitial");
+    }
+
+    private static void InterstitialAdOnOnAdFailedToLoad(object sender, AdFailedToLoadEventArgs e)
+    {
+        LogInternal("ADManager interstitial failed to load");
+        interstitialFailedToLoad = true;
+    }
+
+    private void ReleaseFailedInterstitial()
+    {
+        if (interstitialAd != null && !interstitialAd.IsLoaded())
+        {
+            interstitialAd.OnAdFailedToLoad -= InterstitialAdOnOnAdFailedToLoad;
+            try
+            {
+                interstitialAd.Destroy();
+            }
+            catch (Exception)
+            {
+                LogInternal("ADManager interstitial destroying error");
+            }
+            interstitialAd = null;
+        }
     }
 
     public string LogAdvertisementSystemState(bool toOutputLog = false)
@@ -1042,8 +1080,8 @@ public class AdvertisementManager : MonoBehaviour
             return;
         }
 
-        // The callback is stored, not called here; it fires from Update when the close arrives, or
-        // at once with false when no video is loaded.
+        // The callback is stored; it fires from Update when the close arrives, or at once with
+        // false when no video is loaded or Show throws.
         if (rewardBasedVideo != null && rewardBasedVideo.IsLoaded())
         {
             LogInternal("ADManager ShowRewardedVideo() " + gameObject.GetInstanceID());
@@ -1060,6 +1098,12 @@ public class AdvertisementManager : MonoBehaviour
             {
                 LogInternal("ADManager Error RewardBasedVideo.Show()");
                 // Swallow - google ad provider tend to throw on network unreachable, we want to prevent it because it is part of SDK design
+                showRewardVideoResult = null;
+                ResumeGame();
+                if (result != null)
+                {
+                    result(false);
+                }
             }
         }
         else
