@@ -161,7 +161,7 @@ public class AudioManager : MonoBehaviour {
 	public void playSound(AudioSource sound, float Pitch = 1, float PitchShiftRangeFrom =1, float PitchShiftRangeTo =1, SoundSpecs specs = null)
 	{
 		if (sound.outputAudioMixerGroup == null) Debug.LogWarning("Playing "+sound+" which doesn't use AudioMixer");
-		if (!GameData.Instance.isSoundEnabled()) sound.mute = true;
+		sound.mute = !GameData.Instance.isSoundEnabled();
 		_sounds.Add(sound);
 
         float totalShift = Pitch;
@@ -204,7 +204,7 @@ public class AudioManager : MonoBehaviour {
 	/// </summary>
 	public void stopSound(AudioSource sound, SoundSpecs specs = null)
 	{
-		List<AudioSource> matchingSingleSound = _sounds.FindAll(x => x.name.Contains(sound.name));
+		List<AudioSource> matchingSingleSound = _sounds.FindAll(x => x != null && x.name.Contains(sound.name));
 		if(matchingSingleSound.Count> 0)
 		{
 			foreach(AudioSource source in matchingSingleSound)
