@@ -49,7 +49,8 @@ public class AvoidOverheatStarCondition : StarConditionScript
 
 		if (_boss == null)
 		{
-			_boss = FindObjectOfType<BossEnemyHandler>().gameObject;
+			BossEnemyHandler bossHandler = FindObjectOfType<BossEnemyHandler>();
+			_boss = bossHandler != null ? bossHandler.gameObject : null;
 			if (_boss)
 				_boss.GetComponent<HealthHandler>().addOnDeathCallback(bossDefeated);
 		}
