@@ -83,7 +83,7 @@ public class BigMechAI : PilotedMechAI
 	/// </summary>
 	protected override void Update()
 	{
-		if (!_attackHandler.isAttacking() && _attackHandler.getTarget() != null
+		if (!_laserAttackActive && !_attackHandler.isAttacking() && _attackHandler.getTarget() != null
 			&& Time.time - _laserStamp > laserAttackCooldown && _attackHandler.getCurrentAngle() < 2.5f)
 		{
 			startLaserAttack();
