@@ -8,6 +8,7 @@ public class CheckInternetConnection : MonoBehaviour
     public  bool checkConnectionInTheBackground = true;
     public  bool showNoConnectionPopup = true;
     private bool _showNativePopup;
+    private bool _nativePopupShowing;
 	private void Start()
     {
         // Read once here; later changes to the attribute are not picked up.
@@ -31,16 +32,17 @@ public class CheckInternetConnection : MonoBehaviour
             return false;
         }
 
-        // Nothing is shown or sent to analytics while the in-game popup object is active.
-        if(!noConnectionPopup.gameObject.activeSelf)
+        // Nothing is shown or sent to analytics while the in-game or native popup is open.
+        if(!noConnectionPopup.gameObject.activeSelf && !_nativePopupShowing)
         {
             if(_showNativePopup)
             {
                 // Both native buttons call retryDelegate, so dismissing also retries;
                 // retryDelegate may be null.
+                _nativePopupShowing = true;
                 Utils.showNativePopup(Localizer.text("SYS_NO_CONNECTION_TITLE"), Localizer.text("SYS_NO_CONNECTION_MESSAGE"), Localizer.text("SYS_NO_CONNECTION_RETRY"), 
-                    positiveButtonAction: retryDelegate,
-                    negativeButtonAction: retryDelegate);
+                    positiveButtonAction: () => { _nativePopupShowing = false; if(retryDelegate != null) retryDelegate(); },
+                    negativeButtonAction: () => { _nativePopupShowing = false; if(retryDelegate != null) retryDelegate(); });
             }
             else
             {

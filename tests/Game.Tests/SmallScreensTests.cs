@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Swim.Social;
 using UnityEngine;
@@ -96,6 +97,28 @@ public class SmallScreensTests : GameTest
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         }
         Assert.Equal(2, SwrveComponent.Instance.SDK.SentEvents.Count(e => e.Name == "internet.connectionOff"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void TheNativeNoConnectionPopupOpensOnceWhileTheDeviceStaysOffline()
+    {
+        ReachMenu();
+        SwrveComponent.Instance.SDK.ResourceManager.UserResources["InternetConnectionPopup"] = new Dictionary<string, string> { { "ShowNativePopup", "true" } };
+        var check = new GameObject("MenuStateManager").AddComponent<CheckInternetConnection>();
+        check.noConnectionPopup = Ui<PopupHandler>("Popup", active: false);
+        Engine.Run(5);
+
+        try
+        {
+            Application.internetReachability = NetworkReachability.NotReachable;
+            Engine.Run(10);
+        }
+        finally
+        {
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        }
+        Assert.Equal(1, SwrveComponent.Instance.SDK.SentEvents.Count(e => e.Name == "internet.connectionOff"));
         Assert.Empty(Engine.Exceptions);
     }
 }
