@@ -127,7 +127,7 @@ public class CollectibleSource : MonoBehaviour
         // Fractions are dropped, so a gain or loss under 1 changes nothing.
         float deltaCoinsValue = Mathf.FloorToInt(Mathf.Abs(coinsValueWithMultiplier - coinsValue));
         // A multiplier below 1 makes the sign negative, so coins are taken away; a count can then
-        // go below zero, which just spawns none of that size.
+        // go below zero, in which case the remaining value is split into coins again.
         int deltaCoinsSign = System.Math.Sign(coinsValueWithMultiplier - coinsValue);
         while (deltaCoinsValue > 0)
         {
@@ -146,6 +146,13 @@ public class CollectibleSource : MonoBehaviour
                 deltaCoinsValue -= smallCoinsValue;
                 smallCoins += deltaCoinsSign;
             }
+        }
+        if (smallCoins < 0 || mediumCoins < 0 || largeCoins < 0)
+        {
+            int remainingValue = Mathf.Max(0, smallCoins * smallCoinsValue + mediumCoins * mediumCoinsValue + largeCoins * largeCoinsValue);
+            largeCoins = remainingValue / largeCoinsValue;
+            mediumCoins = remainingValue % largeCoinsValue / mediumCoinsValue;
+            smallCoins = remainingValue % largeCoinsValue % mediumCoinsValue / smallCoinsValue;
         }
     }
 
