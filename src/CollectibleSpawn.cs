@@ -13,8 +13,10 @@ public class CollectibleSpawn : MonoBehaviour {
     public void spawnCollectibles(Transform container, Vector3 center)
     {
         // The int Range has an exclusive upper bound, so +1 makes maxSpawnCount possible. A count
-        // of 0 divides by zero below.
+        // of 0 spawns nothing.
         int spawnCount = Random.Range(minSpawnCount, maxSpawnCount + 1);
+        if (spawnCount <= 0)
+            return;
         // This is integer division: 7 collectibles give 51 degrees, not 51.43, so a small gap is
         // left at the end of the circle.
         float theta = 360 / spawnCount;
