@@ -38,10 +38,9 @@ public class CutsceneController : MonoBehaviour {
 	
 	void Awake()
 	{
-		// && binds tighter than ||, so the first condition alone can load cutscenesPath[0] even
-		// when the array is empty.
-		if (GameData.Instance.getSessionLevel() == 2 && GameData.Instance.tutorialDailyRewardsCompleted == false //when the daily reward completion panel is not active
-            || GameData.Instance.shouldShowCutscene() && GameData.Instance.getSessionLevel() == 2 && cutscenesPath.Length > 0) //cutscene is not completed & level 2 & and exist
+		// Either condition plays the cutscene; both need cutscenesPath[0] to exist.
+		if ((GameData.Instance.getSessionLevel() == 2 && GameData.Instance.tutorialDailyRewardsCompleted == false //when the daily reward completion panel is not active
+            || GameData.Instance.shouldShowCutscene() && GameData.Instance.getSessionLevel() == 2) && cutscenesPath.Length > 0) //cutscene is not completed & level 2 & and exist
         {
 
             cutscene = GameObject.Instantiate(Resources.Load(cutscenesPath[0]),
