@@ -47,7 +47,8 @@ public class DealDamageWithGearStarCondition : StarConditionScript
 	{
 		if (_bossHealthHandler == null)
 		{
-			GameObject boss = FindObjectOfType<BossEnemyHandler>().gameObject;
+			BossEnemyHandler bossHandler = FindObjectOfType<BossEnemyHandler>();
+			GameObject boss = bossHandler != null ? bossHandler.gameObject : null;
 			if (boss != null)
 			{
 				_bossHealthHandler = boss.GetComponent<HealthHandler>();
