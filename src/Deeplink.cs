@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.Purchasing;
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 public class Deeplink : MonoBehaviour
@@ -103,6 +104,27 @@ public class Deeplink : MonoBehaviour
         systemTransactionInProgress = false;
     }
 
+    private bool _leftApp;
+
+    void OnApplicationPause(bool paused)
+    {
+        if (paused)
+        {
+            _leftApp = true;
+        }
+    }
+
+    private IEnumerator OpenURLWithFallback(string appLink, string webLink)
+    {
+        _leftApp = false;
+        Application.OpenURL(appLink);
+        yield return new WaitForSecondsRealtime(1.0f);
+        if (!_leftApp)
+        {
+            Application.OpenURL(webLink);
+        }
+    }
+
     private void ChangeMenuPanel(MenuPanel menuPanel)
     {
         panelsManager.ChangeActivePanel(menuPanel);
@@ -128,13 +150,7 @@ public class Deeplink : MonoBehaviour
 
         if (fbFallback != string.Empty || fbLink != string.Empty)
         {
-            float t = Time.timeSinceLevelLoad;
-            Application.OpenURL(fbFallback);
-
-            if (Time.timeSinceLevelLoad - t <= 1.0f)
-            {
-                Application.OpenURL(fbLink);
-            }
+            StartCoroutine(OpenURLWithFallback(fbFallback, fbLink));
         }
         else
         {
