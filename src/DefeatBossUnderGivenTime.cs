@@ -69,7 +69,8 @@ public class DefeatBossUnderGivenTime : StarConditionScript
 		
 		if (_boss == null)
 		{
-			_boss = FindObjectOfType<BossEnemyHandler>().gameObject;
+			BossEnemyHandler bossHandler = FindObjectOfType<BossEnemyHandler>();
+			_boss = bossHandler ? bossHandler.gameObject : null;
 			if (_boss)
 				_boss.GetComponent<HealthHandler>().addOnDeathCallback(bossDefeated);		
 		}
