@@ -57,7 +57,7 @@ public class FragBulletHandler : MonoBehaviour
             // with 8 frags they fly every 45 degrees.
             float angle = i * 360f / NumberOfFrags;
             Vector3 v = Quaternion.Euler(0, angle, 0) * transform.forward;
-            Vector3 target = transform.position + v;
+            Vector3 target = transform.position + v.normalized * SpawnDistance + v;
             // Target and spawn point are flattened to a fixed height so fragments travel level
             // with the ground rather than along the impact's height.
             target.y = 0.5f;
