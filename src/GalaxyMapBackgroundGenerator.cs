@@ -20,6 +20,7 @@ public class GalaxyMapBackgroundGenerator : MonoBehaviour
     private GameObject cameraGlowObject;
 
     private Color selectedGalaxyBackgroundColor;
+    private bool hasStarted;
 
     public static GalaxyMapBackgroundGenerator Instance
     {
@@ -43,6 +44,15 @@ public class GalaxyMapBackgroundGenerator : MonoBehaviour
         // Subscribe only after the first build, so the initial sector is drawn once by the direct
         // call rather than by an event.
         GalaxyManager.Instance.OnSelectedSectorChanged += GenerateGalaxyMapBackgroundForNewSector;
+        hasStarted = true;
+    }
+
+    private void OnEnable()
+    {
+        if (hasStarted)
+        {
+            GalaxyManager.Instance.OnSelectedSectorChanged += GenerateGalaxyMapBackgroundForNewSector;
+        }
     }
 
     private void OnDisable()
