@@ -154,6 +154,7 @@ public class GhostController : MonoBehaviour {
                     {
                         thresholds[j] -= thresholdDifference;
                     }
+                    totalWeight = thresholds.Count > 0 ? thresholds[thresholds.Count - 1] : 0;
                     break;
                 }
             }
