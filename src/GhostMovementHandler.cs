@@ -1104,7 +1104,7 @@ public class GhostMovementHandler : TapToMove
                     // the first waypoint is kept. The drop needs a strictly shorter total.
                     float currentDistance = (transform.position - _path[0]).magnitude + (_path[0] - destination).magnitude;
                     float nextDistance = (transform.position - _path[1]).magnitude + (_path[1] - destination).magnitude;
-                    if (currentDistance < nextDistance)
+                    if (nextDistance < currentDistance)
                     {
                         _path.RemoveAt(0);
                     }
