@@ -169,8 +169,11 @@ public class GoblinSpawner : MonoBehaviour
         // No valid position found, retry around the player
         if (availablePositions.Count == 0)
         {
-            spawnAroundPlayer = true;
-            setSpawnPosition(enemy);
+            if (!spawnAroundPlayer)
+            {
+                spawnAroundPlayer = true;
+                setSpawnPosition(enemy);
+            }
             return;
         }
 
