@@ -108,9 +108,9 @@ public class HookMovement : MonoBehaviour {
 		//reset timestamp and calculate count of line vertices for a shrink distance (if nessessary)
 		startTimestamp = Time.time;
 		endNum = lineRenderer.numPositions;
-		// endNum cancels out, so this is just grabDistance rounded; with grabDistance 0 the line
+		// vertex share of the line matching grabDistance; with grabDistance 0 the line
 		// shrinks to no vertices.
-		stopNum = Mathf.RoundToInt(endNum * grabDistance / endNum);
+		stopNum = spreadingDistance != 0f ? Mathf.RoundToInt(endNum * grabDistance / spreadingDistance) : 0;
 		
 		isSpreading = false;
 		isShrinking = true;
