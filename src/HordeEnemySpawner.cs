@@ -152,8 +152,8 @@ public class HordeEnemySpawner : MonoBehaviour
                     if (float.IsNaN(angleInc))
                     {
                         Debug.LogError("getSpawns(): angleInc = NaN");
-                        // Leaves the list short. spawnEnemies still indexes spawns[i] for every
-                        // enemy, so an early break here throws on the missing entries.
+                        // Leaves the list short. spawnEnemies only spawns at the points returned
+                        // and counts the missing ones as failed spawns.
                         break;
                     }
                     angleIncrement = angleIncrement + angleInc;
@@ -185,7 +185,8 @@ public class HordeEnemySpawner : MonoBehaviour
         // wave that was scheduled.
         yield return new WaitForSeconds(1.0f);
         List<Vector3> spawns = getSpawns(gameObject.transform.position, spawnMinDistance, _enemyMaxColliderRadius, currentWave);
-        for (int i = 0; i < numberOfEnemiesPerWave; i++)
+        _failedSpawnCount += numberOfEnemiesPerWave - spawns.Count;
+        for (int i = 0; i < spawns.Count; i++)
         {
             // With numberOfWaves = -1 this condition holds on every wave, so infinite spawners get
             // an elite each wave.

@@ -201,6 +201,20 @@ public class HordeAndLiveEventsTests : GameTest
     }
 
     [Fact]
+    public void AWaveWhoseSpawnersCanPlaceOnlyPartOfItsEnemiesStillEndsOnceThoseThatSpawnedAreDead()
+    {
+        StartGame();
+        // Nearer than the enemies' collider radius of 1.1, a spawner's ring has room for one point only,
+        // while the first wave asks each spawner for two.
+        GameData.Instance.hordeMission.Objectives[0].MainPrefab.GetComponent<HordeModeController>().hordeSpawnerPrefab.spawnMinDistance = 0.5f;
+        GameData.Instance.hordeLevelConfigs[0].waves[0].numberOfEnemiesPerSubwave = 2;
+
+        Run run = FightToResults(Enter(OpenLiveEvents()));
+        Assert.Equal(new[] { 2, 4, 6 }, run.KillsAtWaveEnds);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void AFinishedHordeLevelPlayedAgainPaysNoWaveRewardsAgain()
     {
         StartGame();
