@@ -247,9 +247,9 @@ public class HordeModeController : MonoBehaviour
         {
             _hordeLevelConfig.spawners.Add(new HordeLevelConfig.HordeSpawnerConfig());
             _hordeLevelConfig.spawners[i].spawnerPosition = spawnersPositions[i];
-            // Capsule names pair with positions by index; a position with no matching name would
-            // read past the names array.
-            _hordeLevelConfig.spawners[i].capsulePrefab = Resources.Load<GameObject>("Prefabs/Horde/" + spawnersCapsulesNames[i]);
+            // Capsule names pair with positions by index; a position with no matching name gets
+            // no capsule prefab.
+            _hordeLevelConfig.spawners[i].capsulePrefab = i < spawnersCapsulesNames.Length ? Resources.Load<GameObject>("Prefabs/Horde/" + spawnersCapsulesNames[i]) : null;
         }
 
         // load turrets positions
@@ -424,6 +424,7 @@ public class HordeModeController : MonoBehaviour
     private void endWave()
     {
         // The next break is scheduled even on the final wave; Update then stops on _hordeEnded.
+        _waveBreakTime = _hordeLevelConfig.waves[Mathf.Min(_waveCount, _hordeLevelConfig.waves.Count - 1)].waveBreakTime;
         _nextWaveTime = Time.time + _waveBreakTime;
 
         for (int i = 0; i < _hordeSpawners.Count; i++)
