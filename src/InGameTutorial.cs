@@ -517,9 +517,13 @@ public class InGameTutorial : MonoBehaviour {
 				}
 				
 				// If the arc has no valid spot, the ring shrinks by 0.1 and the search starts
-				// again at 0 degrees. There is no lower limit.
+				// again at 0 degrees. Once the ring reaches zero, the last point is used at player height.
 				if(currentAngle==40) {
 					spawnRadius-=0.1f;
+					if(spawnRadius<=0f) {
+						point-=Vector3.up * 10f;
+						break;
+					}
 					
 					// enemies not available
 					angle=0;

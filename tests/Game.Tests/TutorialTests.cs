@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -157,6 +158,37 @@ public class TutorialTests : GameTest
         Engine.Run(2);
         Assert.Equal(1, slots[1].getInstanceCount());
         Assert.Equal(1f, Time.timeScale);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // Rocks cover the ground ahead of (and all around) the player when the first mission's lesson reaches
+    // its second ambush, the grenade one: with no free ground in front, its enemies stand by the player and
+    // the lesson goes on (the search for free ground used to loop for ever, so the frames run under a
+    // time limit).
+    [Fact]
+    public void TheSecondAmbushSpawnsItsEnemiesEvenWhenRocksCoverTheGroundAheadOfThePlayer()
+    {
+        MissionScene.StartGame();
+        MissionScene.PlayLevel(0);
+        // The ambush's enemy kind, which the test map's planet does not have.
+        var enemies = Object.FindObjectOfType<EnemyConfig>();
+        enemies.specs = enemies.specs.Append(new EnemySpecs { id = EnemyIds.ENEMY_DESERT_INFANTRY, resourcePath = MissionScene.EnemyPrefab, poolSize = 5 }).ToArray();
+        EnemyConfig.createPools(new[] { EnemyIds.ENEMY_DESERT_INFANTRY });
+        InGameTutorial tutorial = AddInGameTutorial();
+        Engine.Run(1);
+        // The rocks (default layer) cover the whole map, so no spot in front of the player is free ground.
+        var rocks = new GameObject("Rocks").AddComponent<BoxCollider>();
+        rocks.center = Vector3.up;
+        rocks.size = new Vector3(200f, 2f, 200f);
+        int spawned = GameData.Instance.GetSessionEnemySpawnCount();
+        // The lesson's earlier steps, up to the arrow to the second objective, are skipped.
+        FieldInfo state = typeof(InGameTutorial).GetField("_tutorialState", BindingFlags.Instance | BindingFlags.NonPublic);
+        state.SetValue(tutorial, 18);
+
+        var run = System.Threading.Tasks.Task.Run(() => Engine.Run(2));
+        Assert.True(run.Wait(System.TimeSpan.FromSeconds(10)));
+        Assert.Equal(19, state.GetValue(tutorial));
+        Assert.Equal(spawned + 5, GameData.Instance.GetSessionEnemySpawnCount());
         Assert.Empty(Engine.Exceptions);
     }
 
