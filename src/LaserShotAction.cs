@@ -60,18 +60,18 @@ public class LaserShotAction : BossAction
             // early.
             if (Mathf.Abs(angle) > 45.0f)
             {
-                callActionEnded();
                 break;
             }
 
             spawnBullet();
             yield return new WaitForSeconds(0.1f);
         }
-        // Both the early exit and the normal end reach this cleanup, so callActionEnded runs twice
-        // on the early path.
+        // Both the early exit and the normal end reach this cleanup, so callActionEnded runs once
+        // on either path.
         laserPrefab.SetActive(false);
         animator.SetTrigger("LeftLaserOff");
         AudioManager.Instance.stopSoundLoop(SoundIds.SOUND_ULTRA_BOSS_LASER_LOOP);
+        laserShotCoroutine = null;
         callActionEnded();
     }
 
@@ -114,6 +114,9 @@ public class LaserShotAction : BossAction
         if (laserShotCoroutine != null)
         {
             LevelController.Instance.StopCoroutine(laserShotCoroutine);
+            laserShotCoroutine = null;
+            animator.SetTrigger("LeftLaserOff");
+            AudioManager.Instance.stopSoundLoop(SoundIds.SOUND_ULTRA_BOSS_LASER_LOOP);
         }
 
         if (laserPrefab != null)
