@@ -365,7 +365,7 @@ public class LevelController : MonoBehaviour
     {
         // Only on return to the app, and only during live gameplay outside a cutscene, does the
         // pause screen open; an already open pause screen is left as is.
-        if (!pause && !pauseScreen.isPaused() && gameRunning && !CutsceneController.Instance.isCutScenPlaying())
+        if (!pause && !pauseScreen.isPaused() && gameRunning && !(CutsceneController.Instance != null && CutsceneController.Instance.isCutScenPlaying()))
         {
             pauseScreen.togglePause();
         }
