@@ -172,10 +172,10 @@ public class LevelInfo : MonoBehaviour {
             _objs.Add(newObjInfo);
 		} else {
             // ObjectInfo is copied out, edited and written back as a whole, the pattern a struct
-            // element needs. This branch assumes the object still has a Collider.
+            // element needs. An object without a Collider is treated as a point.
             Collider col = _objs[index].obj.GetComponent<Collider>();
             ObjectInfo oldObjInfo = _objs[index];
-            oldObjInfo.colliderRadius = col.bounds.extents.x;
+            oldObjInfo.colliderRadius = col ? col.bounds.extents.x : 0;
             _objs[index] = oldObjInfo;
 		}
 	}
