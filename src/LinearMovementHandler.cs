@@ -84,6 +84,7 @@ public class LinearMovementHandler : MovementHandler {
 		}
 		
 		Vector3 targetPosition = target.transform.position;
+		_targetCollider = null;
 		if(target.GetComponent<Collider>() != null) {
 			_targetCollider = target.GetComponent<Collider>();
 			targetPosition = _targetCollider.bounds.center;

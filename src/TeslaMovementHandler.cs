@@ -70,6 +70,7 @@ public class TeslaMovementHandler : MovementHandler
 		}
 
 		Vector3 position = target.transform.position;
+		_targetCollider = null;
 
 		Collider collider = target.GetComponent<Collider>();
 		if(collider != null)
