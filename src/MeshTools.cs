@@ -60,33 +60,31 @@ public class MeshTools : MonoBehaviour
                 max.z = oldVertices[i].z;
             }
         }
-        // Bucket counts cover the bounding box; the +1 keeps the max vertex in range. Example:
-        // extent 2.5 with step 1 gives Floor(2.5)+1 = 3 buckets.
-        int cntX = (int)Mathf.Floor((max.x - min.x) / bucketStep) + 1;
-        int cntY = (int)Mathf.Floor((max.y - min.y) / bucketStep) + 1;
-        int cntZ = (int)Mathf.Floor((max.z - min.z) / bucketStep) + 1;
-        List<int>[,,] Hash = new List<int>[cntX, cntY, cntZ];
+        Dictionary<Vector3Int, List<int>> Hash = new Dictionary<Vector3Int, List<int>>();
         for (i = 0; i < oldVertices.Length; i++)
         {
 
             var bx = (int)Mathf.Floor((oldVertices[i].x - min.x) / bucketStep);
             var by = (int)Mathf.Floor((oldVertices[i].y - min.y) / bucketStep);
             var bz = (int)Mathf.Floor((oldVertices[i].z - min.z) / bucketStep);
-            if (Hash[bx, by, bz] == null)
+            var key = new Vector3Int(bx, by, bz);
+            List<int> bucket;
+            if (!Hash.TryGetValue(key, out bucket))
             {
-                Hash[bx, by, bz] = new List<int>();
+                bucket = new List<int>();
+                Hash[key] = bucket;
             }
             bool found = false;
-            for (var j = 0; j < Hash[bx, by, bz].Count; j++)
+            for (var j = 0; j < bucket.Count; j++)
             {
                 // Only vertices in the same bucket are compared, so two close points that straddle
                 // a bucket edge stay separate.
-                Vector3 d = newVertices[Hash[bx, by, bz][j]] - oldVertices[i];
+                Vector3 d = newVertices[bucket[j]] - oldVertices[i];
                 // Threshold is compared against squared distance, so it is in squared units: 0.01
                 // welds points within 0.1.
                 if (Vector3.SqrMagnitude(d) < threshold)
                 {
-                    old2new[i] = Hash[bx, by, bz][j];
+                    old2new[i] = bucket[j];
                     found = true;
                     break;
                 }
@@ -98,7 +96,7 @@ public class MeshTools : MonoBehaviour
             // First vertex of a cluster becomes its representative; later ones map onto it, so
             // input order decides which position is kept.
             newVertices[newVertLength] = oldVertices[i];
-            Hash[bx, by, bz].Add(newVertLength);
+            bucket.Add(newVertLength);
             old2new[i] = newVertLength;
             newVertLength++;
         }

@@ -19,6 +19,7 @@ namespace UnityEngine
     public partial struct Vector3Int : IEquatable<Vector3Int>
     {
         public int x, y, z;
+        public Vector3Int(int x, int y, int z) { this.x = x; this.y = y; this.z = z; }
         public static bool operator ==(Vector3Int a, Vector3Int b) => a.x == b.x && a.y == b.y && a.z == b.z;
         public static bool operator !=(Vector3Int a, Vector3Int b) => !(a == b);
         public override bool Equals(object other) => other is Vector3Int v && Equals(v);
