@@ -147,7 +147,7 @@ public class MissionController : MonoBehaviour {
         for(int i = 0; i < objectives.Count; i++)
             if(objectives[i].Handler.IsActive() && !objectives[i].Handler.IsFinished() && objectives[i].Handler.HasSpawnPosition())
                 return objectives[i].ObjectiveGameObject;
-        return objective.ObjectiveGameObject;
+        return objective != null ? objective.ObjectiveGameObject : null;
     }
 
     public float getCurrentObjectiveProgress() {
