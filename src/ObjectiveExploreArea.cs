@@ -159,9 +159,9 @@ public class ObjectiveExploreArea : MonoBehaviour
 
     public bool isFinished()
     {
-        // This is a strict comparison, so exploring exactly the required share does not finish the
+        // This is an inclusive comparison, so exploring exactly the required share finishes the
         // objective.
-        return _progress > areaRequirement;
+        return _progress >= areaRequirement;
     }
 
     public bool shouldTarget()
