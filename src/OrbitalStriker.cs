@@ -161,6 +161,10 @@ public class OrbitalStriker : MonoBehaviour, IResetable
                 }
                 else
                 {
+                    if (explosion)
+                    {
+                        explosion.transform.position = explosion.transform.position + (_target.transform.position - transform.position);
+                    }
                     transform.position = _target.transform.position;
                 }
                 // Inactive targets are dropped so the next frame looks up a new one.
