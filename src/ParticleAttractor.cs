@@ -28,7 +28,7 @@ public class ParticleAttractor : MonoBehaviour
 			for (int i = 0; i < count; i++) {
 				// Each frame moves a particle by dt/remainingLifetime of the gap. With 0.5 s left
 				// and a 0.016 s frame, it closes 3.2%. Unscaled time makes it ignore timeScale.
-				_particles[i].position = _particles[i].position + (targetPosition - _particles[i].position)/_particles[i].remainingLifetime* Time.unscaledDeltaTime;
+				_particles[i].position = _particles[i].position + (targetPosition - _particles[i].position) * Mathf.Min(Time.unscaledDeltaTime / _particles[i].remainingLifetime, 1f);
 			}
 			_particleSystem.SetParticles(_particles, count);
 		}
