@@ -280,7 +280,7 @@ public class Pathfinder : MonoBehaviour
 			for (int j = 0; j < nodes[i].neighbours.Length; j++)
 			{
 				// Links between the four merged nodes are dropped, and shared outside neighbours
-				// are kept once. Outside nodes still point at the old unmerged nodes.
+				// are kept once. Outside nodes are repointed at the combined node below.
 				if (nodes.IndexOf(nodes[i].neighbours[j]) < 0 && neighbours.IndexOf(nodes[i].neighbours[j]) < 0)
 				{
 					neighbours.Add(nodes[i].neighbours[j]);
@@ -296,6 +296,21 @@ public class Pathfinder : MonoBehaviour
 		combinedNode.neighbours = neighbours.ToArray();
 		combinedNode.position = newPosition;
 		combinedNode.isCombined = true;
+
+		for (int i = 0; i < neighbours.Count; i++)
+		{
+			List<PathNode> updated = new List<PathNode>();
+			for (int j = 0; j < neighbours[i].neighbours.Length; j++)
+			{
+				PathNode target = nodes.IndexOf(neighbours[i].neighbours[j]) >= 0 ? combinedNode : neighbours[i].neighbours[j];
+				if (updated.IndexOf(target) < 0)
+				{
+					updated.Add(target);
+				}
+			}
+			neighbours[i].neighbours = updated.ToArray();
+		}
+
 		return combinedNode;
 	}
 
