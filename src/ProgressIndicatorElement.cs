@@ -65,9 +65,10 @@ public class ProgressIndicatorElement : MonoBehaviour, IBrowsableElement
 	{
 		// The red channel of the first image drives every image, so ImageReferences must not be
 		// empty; Blink checks this before starting.
-		while(ImageReferences[0].color.r < 1)
+		float currentValue = ImageReferences[0].color.r;
+		while(currentValue < 1)
 		{
-			float currentValue = ImageReferences[0].color.r + Time.deltaTime * 1.3f;
+			currentValue += Time.deltaTime * 1.3f;
 			for(int i = 0; i < ImageReferences.Count; i++)
 				ImageReferences[i].color = new Color(currentValue, currentValue, currentValue) * Color;
 			yield return null;
