@@ -148,14 +148,15 @@ public class ResultsScreenHandler : MonoBehaviour {
     }
 
     /// <summary>
-    /// The base coins were already granted, so only the extra (multiplication - 1) shares are
-    /// added. Example: 100 coins doubled adds 100, then tripled adds 200 more.
+    /// The base coins were already granted, so only the shares beyond the previous multiplier are
+    /// added. Example: 100 coins doubled adds 100, then tripled adds 100 more.
     /// </summary>
     private void multiplyPlayerCoins(int multiplication) {
 
+        int previousMultiplication = wasCoinsMultipliedCount > 0 ? coinsMultiplicationValue : 1;
         wasCoinsMultipliedCount++;
         coinsMultiplicationValue = multiplication;
-        GameData.Instance.addCoins(totalDisplayedCoins * (multiplication - 1), "GameplayAds", true);
+        GameData.Instance.addCoins(totalDisplayedCoins * (multiplication - previousMultiplication), "GameplayAds", true);
         GameData.Instance.savePlayerData();
         
         // Forces any running count tween to its end value right away, so the new tween starts from

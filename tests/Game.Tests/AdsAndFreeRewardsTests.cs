@@ -118,4 +118,29 @@ public class AdsAndFreeRewardsTests : GameTest
         Assert.True(Engine.RunUntil(() => results.resultCols[1].totalText.text == "+" + 2 * missionCoins, 120));
         Assert.Empty(Engine.Exceptions);
     }
+
+    [Fact]
+    public void ATripleVideoAfterTheDoubleGrantsThreeTimesTheMissionsCoinsAsShown()
+    {
+        MissionScene.StartGame();
+        GameData.Instance.completeTutorial();
+        GameData.Instance.setCompletedLevels(1);
+        SwrveComponent.Instance.SDK.ResourceManager.UserResources["AdsRewardedVideos_Android"] = new Dictionary<string, string> { { "TrippleCoinsEnabled", "true" } };
+        new GameObject("AdvertisementManager").AddComponent<AdvertisementManager>();
+        MissionScene.PlayLevel(1);
+        ResultsScreenHandler results = MissionScene.Current.Results;
+        MissionScene.Current.AttackButton.OnPointerDown(new PointerEventData(null));
+        Assert.True(Engine.RunUntil(() => results.DoubleCoinsButton.gameObject.activeInHierarchy, 1500));
+        int missionCoins = GameData.Instance.getCoins();
+
+        results.multiplyCoinsPressed(2);
+        Assert.True(Engine.RunUntil(() => GameData.Instance.getCoins() == 2 * missionCoins, 120));
+        Assert.True(Engine.RunUntil(() => AdvertisementManager.Instance.HasRewardedVideo(), 300));
+        results.multiplyCoinsPressed(3);
+
+        Assert.True(Engine.RunUntil(() => GameData.Instance.getCoins() != 2 * missionCoins, 120));
+        Assert.Equal(3 * missionCoins, GameData.Instance.getCoins());
+        Assert.True(Engine.RunUntil(() => results.resultCols[1].totalText.text == "+" + 3 * missionCoins, 120));
+        Assert.Empty(Engine.Exceptions);
+    }
 }
