@@ -104,7 +104,7 @@ namespace SafeAreaHelper
                 }
                 else
                 {
-                    newSize.y -= Bottom;
+                    newSize.y += Bottom;
                     MyTransform.anchoredPosition += new Vector2(0.0f, Bottom * pivotY);
                 }
 
@@ -117,7 +117,7 @@ namespace SafeAreaHelper
                 if(top <  Screen.height - bottom)
                 {
                     newSize.y -= Bottom;
-                    MyTransform.anchoredPosition += new Vector2(0.0f, Top * (1.0f - pivotY));
+                    MyTransform.anchoredPosition += new Vector2(0.0f, Bottom * (1.0f - pivotY));
                 }
                 else
                 {
