@@ -35,9 +35,8 @@ public class ShadowHandler : MonoBehaviour {
 
         RaycastHit hitInfo;
         Vector3 investigatedPointOffset = new Vector3(0, 0.5f, 0);
-        // The second argument is passed as a direction, not an end point. The 20 cap is applied
-        // only through the max distance parameter.
-        if (Physics.Raycast(_playerCollider.bounds.center, EndPosition + investigatedPointOffset, out hitInfo, 20.0f, _layerMask)) {
+        // The ray points from the collider centre to the raised end point, capped at 20 units.
+        if (Physics.Raycast(_playerCollider.bounds.center, EndPosition + investigatedPointOffset - _playerCollider.bounds.center, out hitInfo, 20.0f, _layerMask)) {
             float distance = Vector3.Distance(_playerCollider.bounds.center, hitInfo.point);
             distance /= 15;
             // This overwrites the distance-based value, so every shadow tint is ShadowColor plus
