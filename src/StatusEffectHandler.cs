@@ -31,7 +31,7 @@ public class StatusEffect
 	/// </summary>
 	public void start(float duration, float dps)
 	{
-		if (dps > _dps)
+		if (!isActive() || dps > _dps)
 		{
 			_dps = dps;
 		}
