@@ -74,8 +74,10 @@ public class TransitionManager : MonoBehaviour {
 		// Memory is freed while only the empty scene is loaded, before the next scene allocates.
 		System.GC.Collect(); 
 		Resources.UnloadUnusedAssets ();
-		AndroidJavaClass systemClass = new AndroidJavaClass ("java.lang.System");
-		systemClass.CallStatic("gc");
+		if (Application.platform == RuntimePlatform.Android) {
+			AndroidJavaClass systemClass = new AndroidJavaClass ("java.lang.System");
+			systemClass.CallStatic("gc");
+		}
 
 		yield return null;
 

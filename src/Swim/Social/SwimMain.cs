@@ -128,9 +128,12 @@ namespace Swim.Social
 
 			// Android-specific: the current Unity activity is passed to native code as a raw JNI
 			// object pointer.
-			AndroidJavaClass wrapper = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-			AndroidJavaObject activity = wrapper.GetStatic<AndroidJavaObject>("currentActivity");
-			NativeCoreFunctions.SetJavaActivity(activity.GetRawObject());
+			if (Application.platform == RuntimePlatform.Android)
+			{
+				AndroidJavaClass wrapper = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+				AndroidJavaObject activity = wrapper.GetStatic<AndroidJavaObject>("currentActivity");
+				NativeCoreFunctions.SetJavaActivity(activity.GetRawObject());
+			}
 
             // Set last so Update starts ticking only once all registration is done.
             IsInitialized = true;
