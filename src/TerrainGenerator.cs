@@ -51,8 +51,8 @@ public class TerrainGenerator : MonoBehaviour {
 		}
 		int indexHX = xx/2-x/2;		// Terrain Heap position
 		int indexHY = xx/2-y/2;
-		int indexLX = xx/2 + x/2;
-		int indexLY = xx/2 + y/2;
+		int indexLX = indexHX + x;
+		int indexLY = indexHY + y;
 		float[,] result = new float[xx,xx];
 		for (int i = 0; i < xx; i++) {
 			for(int j = 0; j < xx; j++){
@@ -118,7 +118,7 @@ public class TerrainGenerator : MonoBehaviour {
 				float[] splat = new float[terrainData.alphamapLayers]; 
 				splat [0] = 0.5f;
 				splat [1] = Mathf.Clamp01(terrainData.heightmapHeight - height); 
-				splat [2] = 1f - height;
+				splat [2] = 1f - height / terrainData.size.y;
 				splat [3] = 0;
 				// Weights are normalised to sum to 1, as alphamaps expect.
 				float sum = splat.Sum ();
