@@ -107,7 +107,7 @@ public class TransitionManager : MonoBehaviour {
 	
 	IEnumerator TransitionOut_Coroutine() {
 		while (transitionProgressTime < transitionTime) {
-			transitionProgressTime += Time.deltaTime;
+			transitionProgressTime += Time.unscaledDeltaTime;
 			var progressValue= transitionProgressTime / transitionTime;
 			AudioListener.volume=progressValue;
 			color.a =1- progressValue;
