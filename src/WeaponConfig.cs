@@ -63,6 +63,8 @@ public class WeaponSpecs : IListItem<WeaponIds> {
 		ws.damage = damage;
 		ws.firerate = firerate;
 		ws.range = range;
+		ws.radius = radius;
+		ws.damageMultiplier = damageMultiplier;
 		ws.projectileSpeed = projectileSpeed;
 		ws.reloadTime = reloadTime;
 		ws.clipSize = clipSize;
