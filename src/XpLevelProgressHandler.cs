@@ -126,9 +126,9 @@ public class XpLevelProgressHandler : MonoBehaviour
 		// Levels and remainders are computed from the values set before the experience was added.
 		int next = GameData.Instance.getPlayerLevelAfterAdd(xp, prevLevel, prevXpRest);
 		// A zero visual level never triggers the level-up effect.
-		if (_visualLevel != GameData.Instance.getPlayerLevel() && _visualLevel != 0)
+		if (_visualLevel != next && _visualLevel != 0)
 		{
-			_visualLevel = GameData.Instance.getPlayerLevel();
+			_visualLevel = next;
 			setToScaleIn(0.0f, currentLevelText.gameObject, Vector3.up * 3);
 			setToScaleIn(0.0f, nextLevelText.gameObject, Vector3.up * 3);
 			AudioManager.Instance.playSound(SoundIds.SOUND_LEVEL_UP);
