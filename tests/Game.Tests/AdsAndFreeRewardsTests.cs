@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using Xunit;
 
-// J15: daily free coins and gems in the shop, a rewarded video once per claim cycle, and interstitials
+// Daily free coins and gems in the shop, a rewarded video once per claim cycle, and interstitials
 // in the menu within their caps.
 public class AdsAndFreeRewardsTests : GameTest
 {

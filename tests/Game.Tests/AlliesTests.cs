@@ -4,7 +4,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-// J11 (allies): the robot buddy joins a solo mission and co-op partners ("ghosts") matched on the galaxy
+// Allies: the robot buddy joins a solo mission and co-op partners ("ghosts") matched on the galaxy
 // map's multiplayer panel join a co-op mission; both fight beside the player, who does not fire.
 public class AlliesTests : GameTest
 {

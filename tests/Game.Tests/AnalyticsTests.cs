@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine.StandIn;
 using Xunit;
 
-// J21: events and user attributes go out through the game's SWRVE wrapper; remote values are read with
+// Events and user attributes go out through the game's SWRVE wrapper; remote values are read with
 // the defaults the game passes.
 public class AnalyticsTests : GameTest
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// J8 (base building) and J9 (base defence), in the space base that BaseScene builds: the menu's space
+// Base building and base defence, in the space base that BaseScene builds: the menu's space
 // base tab, and the "BaseBuilding" scene entered from it.
 public class BaseTests : GameTest
 {

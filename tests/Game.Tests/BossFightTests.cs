@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using Xunit;
 
-// J5: the boss fight of the first system, played in the "Game" scene that BossScene builds.
+// The boss fight of the first system, played in the "Game" scene that BossScene builds.
 public class BossFightTests : GameTest
 {
     const int Boss = BossScene.BossSystem;

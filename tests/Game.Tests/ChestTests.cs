@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using UnityEngine.StandIn;
 using Xunit;
 
-// J12: a chest bought in the shop (or a free one) opens into skill cards, whose tokens and the chest's
+// A chest bought in the shop (or a free one) opens into skill cards, whose tokens and the chest's
 // coins are the player's and saved.
 public class ChestTests : GameTest
 {

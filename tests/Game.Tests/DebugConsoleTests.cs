@@ -2,7 +2,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 
-// J19: lines typed into the debug console run the game's own commands (ConsoleCommandManager, as the host
+// Lines typed into the debug console run the game's own commands (ConsoleCommandManager, as the host
 // hands them on) and change the game: currencies, XP, unlocked levels, god mode in a mission, a reset.
 public class DebugConsoleTests : GameTest
 {

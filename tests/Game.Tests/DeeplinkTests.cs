@@ -3,7 +3,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.StandIn;
 using Xunit;
 
-// J23: deep links (from Swrve messages, the server or the console) grant currencies, open menu
+// Deep links (from Swrve messages, the server or the console) grant currencies, open menu
 // panels and sell bundles for coins and gems or through the store.
 public class DeeplinkTests : GameTest
 {

@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 
-// J3: the galaxy map shows the save's progress and Play takes the chosen level to the game.
+// The galaxy map shows the save's progress and Play takes the chosen level to the game.
 public class GalaxyTests : GameTest
 {
     // The first scene starts the game (loading the save) and reaches the main menu.
@@ -181,7 +181,7 @@ public class GalaxyTests : GameTest
     }
 }
 
-// J26: the stars won on bosses are counted from the save; past the first sector the ultra boss waits for enough.
+// The stars won on bosses are counted from the save; past the first sector the ultra boss waits for enough.
 public class UltraBossTests : GameTest
 {
     // Sector 1's ultra boss (level 11) needs 6 stars (the remote DifficultyBalance list "0,6").

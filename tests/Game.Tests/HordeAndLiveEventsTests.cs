@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 using static HordeScene;
 
-// J6 (horde mode, entered from the menu's live-events panel) and J7 (the live events of the remote
+// Horde mode (entered from the menu's live-events panel) and the live events of the remote
 // schedule: the running one and the next), in the scenes that HordeScene builds.
 public class HordeAndLiveEventsTests : GameTest
 {

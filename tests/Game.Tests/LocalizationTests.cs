@@ -4,7 +4,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-// J17: the menu's labels show the chosen language's texts (LocalizeThis through Localizer), the console's
+// The menu's labels show the chosen language's texts (LocalizeThis through Localizer), the console's
 // setLang switches the language and reloads the menu, the choice survives a restart, and a key missing
 // from the table shows as such.
 public class LocalizationTests : GameTest

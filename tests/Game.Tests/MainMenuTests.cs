@@ -1,7 +1,7 @@
 using UnityEngine.StandIn;
 using Xunit;
 
-// J2: the main menu of a returning player opens on the galaxy map's panel, shows its queued popup,
+// The main menu of a returning player opens on the galaxy map's panel, shows its queued popup,
 // switches panels from the navigation bar, and the back key closes the top window or asks to quit.
 public class MainMenuTests : GameTest
 {

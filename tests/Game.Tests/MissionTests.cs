@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using static MissionScene.Configs;
 
-// J4 (a mission), J11 (a skill used from its slot) and J24 (difficulty), played in the "Game" scene
+// A mission, a skill used from its slot and difficulty, played in the "Game" scene
 // that MissionScene builds, from the galaxy map's hand-off.
 public class MissionTests : GameTest
 {

@@ -5,7 +5,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-// J22: the menu's live-event controller schedules a local reminder for the next event once the player has
+// The menu's live-event controller schedules a local reminder for the next event once the player has
 // allowed notifications; the shop's free-coins badge (and the counter of badges scrolled out of view)
 // shows while the daily free coins can be claimed.
 public class NotificationsTests : GameTest

@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 
-// J18: sound and music switched off in the menu's settings silence the audio manager's sources, show as
+// Sound and music switched off in the menu's settings silence the audio manager's sources, show as
 // off on the panel and stay off after a restart; the mission's pause screen switches them back.
 public class SettingsAndAudioTests : GameTest
 {

@@ -4,7 +4,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-// J13 and J14: the shop sells skill tokens for coins, rerolls its cards and exchanges gems for coins;
+// The shop sells skill tokens for coins, rerolls its cards and exchanges gems for coins;
 // gem packs and offers are priced by the store and granted only when the store answers paid.
 public class ShopTests : GameTest
 {

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine.StandIn;
 using Xunit;
 
-// J10: in the menu's skills, gear and weapons panels the player upgrades a skill with coins and tokens,
+// In the menu's skills, gear and weapons panels the player upgrades a skill with coins and tokens,
 // equips gear in a slot and picks a weapon; locked gear is bought with coins.
 public class SkillsAndGearTests : GameTest
 {

@@ -6,7 +6,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-// J27: the menu's small screens: rate us opens the store page, the support button a mail with the
+// The menu's small screens: rate us opens the store page, the support button a mail with the
 // player's ids, the credits close with the back key, the loading screen's robot says a comment, and the
 // no-connection popup shows while the device is offline.
 public class SmallScreensTests : GameTest

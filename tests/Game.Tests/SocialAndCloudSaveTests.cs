@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 
-// J20: the first scene's social managers check the device in to the game's server (SWIMManager with the
+// The first scene's social managers check the device in to the game's server (SWIMManager with the
 // Swim stand-in) and sign in to Facebook and Play Games (SocialManager, FBManager). The menu's Facebook
 // button links the account and a trip to a mission uploads the profile; a second device that signs in
 // with the same Facebook user is offered that progress and downloads it.

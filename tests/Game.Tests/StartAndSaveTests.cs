@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine.StandIn;
 using Xunit;
 
-// J1: the first scene starts the game, creates or loads the save and reaches the main menu.
+// The first scene starts the game, creates or loads the save and reaches the main menu.
 public class StartAndSaveTests : GameTest
 {
     [Fact]

@@ -5,7 +5,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-// J16: the tutorials lead the player one step at a time (the hand points at the next button, and only
+// The tutorials lead the player one step at a time (the hand points at the next button, and only
 // pressing it moves on) and are saved as done.
 public class TutorialTests : GameTest
 {

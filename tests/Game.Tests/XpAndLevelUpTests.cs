@@ -4,7 +4,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-// J25: XP fills the top bar's level bar; crossing a level shows the level-up panel, whose reward chest
+// XP fills the top bar's level bar; crossing a level shows the level-up panel, whose reward chest
 // opens into cards and coins.
 public class XpAndLevelUpTests : GameTest
 {
