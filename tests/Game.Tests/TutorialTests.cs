@@ -163,8 +163,8 @@ public class TutorialTests : GameTest
 
     // Rocks cover the ground ahead of (and all around) the player when the first mission's lesson reaches
     // its second ambush, the grenade one: with no free ground in front, its enemies stand by the player and
-    // the lesson goes on (the search for free ground used to loop for ever, so the frames run under a
-    // time limit).
+    // the lesson goes on (the frames run under a time limit, so a search for free ground that never ends
+    // fails the test).
     [Fact]
     public void TheSecondAmbushSpawnsItsEnemiesEvenWhenRocksCoverTheGroundAheadOfThePlayer()
     {
