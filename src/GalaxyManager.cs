@@ -933,27 +933,27 @@ public class GalaxyManager : MonoBehaviour
 
         ConsoleCommandManager.RegisterConsoleCommand("movetosystem", system =>
         {
-            int s;
-            int u;
+            int sectorIndex;
+            int systemIndex;
             // The console argument is a 1-based absolute system number. It becomes a 0-based
             // offset from sector 0, system 0; Int32.Parse throws on input that is not a number.
-            int r = Int32.Parse(system) - 1;
-            GameData.Instance.GalaxyConfigPrefab.SeekIndices(0, 0, r, out s, out u);
+            int seek = Int32.Parse(system) - 1;
+            GameData.Instance.GalaxyConfigPrefab.SeekIndices(0, 0, seek, out sectorIndex, out systemIndex);
 
             // The target is clamped to the first uncompleted sector, so a jump can never pass
             // locked progress.
-            for (int i = 0; i < s; i++)
+            for (int i = 0; i < sectorIndex; i++)
             {
                 if (!Instance.IsSectorCompleted(i))
                 {
-                    s = i;
+                    sectorIndex = i;
                     break;
                 }
             }
 
-            Instance.ZoomToSector(s, AnimationType.Immediately);
+            Instance.ZoomToSector(sectorIndex, AnimationType.Immediately);
 
-            Instance.ZoomToSystem(u, AnimationType.Immediately);
+            Instance.ZoomToSystem(systemIndex, AnimationType.Immediately);
         }, "Moving to x system in galaxy map");
         
         ConsoleCommandManager.RegisterConsoleCommand("movetonextsystem", x =>
@@ -974,9 +974,9 @@ public class GalaxyManager : MonoBehaviour
                         
         ConsoleCommandManager.RegisterConsoleCommand("movetolastsystem", x =>
         {
-            int x1, y, z, w;
-            Instance.GetNextObjectIndicesToPlay(out x1, out y, out z, out w);
-            Instance.ZoomToSystem(y, AnimationType.Immediately);
+            int sectorIndex, systemIndex, planetIndex, levelIndex;
+            Instance.GetNextObjectIndicesToPlay(out sectorIndex, out systemIndex, out planetIndex, out levelIndex);
+            Instance.ZoomToSystem(systemIndex, AnimationType.Immediately);
         }, "Moving to last playable system in galaxy manager");
 
         DebugMode = false;

@@ -114,7 +114,7 @@ public class ObjectiveExploreArea : MonoBehaviour
         {
             // This counter includes visited cells as well, so it holds every explorable cell and
             // the ratio below stays between 0 and 1.
-            int undiscovered = 0;
+            int explorable = 0;
             int discovered = 0;
 
             for (int i = 0; i < _exploredArea.GetLength(0); i++)
@@ -122,7 +122,7 @@ public class ObjectiveExploreArea : MonoBehaviour
                 for (int j = 0; j < _exploredArea.GetLength(1); j++)
                 {
                     if (_exploredArea[i, j] >= 0)
-                        undiscovered++;
+                        explorable++;
 
                     if (_exploredArea[i, j] == 1)
                         discovered++;
@@ -131,7 +131,7 @@ public class ObjectiveExploreArea : MonoBehaviour
 
             // With 40 explorable cells and 10 visited, progress is 0.25. The grid is only
             // recounted when a cell changes.
-            _progress = discovered / (float)undiscovered;
+            _progress = discovered / (float)explorable;
         }
     }
 
