@@ -254,7 +254,7 @@ public class BaseBuildingPanel : MonoBehaviour
 
                             if (BaseController.BaseUpgradePanelBuildingOverrideMaterial != null)
                             {
-                                SkinnedMeshRenderer SkinnedRenderer = go.GetComponentInChildren<SkinnedMeshRenderer>() as SkinnedMeshRenderer;
+                                SkinnedMeshRenderer SkinnedRenderer = go.GetComponentInChildren<SkinnedMeshRenderer>();
 
                                 if (SkinnedRenderer != null)
                                 {
@@ -537,7 +537,7 @@ public class BaseBuildingPanel : MonoBehaviour
     {
         if (BaseController == null)
         {
-            BaseController = GameObject.Find("BaseController").GetComponent<BaseController>() as BaseController;
+            BaseController = GameObject.Find("BaseController").GetComponent<BaseController>();
         }
     }
 

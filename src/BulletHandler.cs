@@ -193,7 +193,7 @@ public class BulletHandler : MonoBehaviour
 		// One effect per bullet, kept outside it so it can play on after the bullet is pooled.
 		if (_hitFx == null)
 		{
-			_hitFx = (Instantiate(hitFxPrefab.gameObject) as GameObject).GetComponent<ParticleSystem>();
+			_hitFx = Instantiate(hitFxPrefab.gameObject).GetComponent<ParticleSystem>();
 		}
 		_hitFx.transform.position = transform.position;
 		_hitFx.gameObject.SetActive(true);

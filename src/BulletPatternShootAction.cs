@@ -84,7 +84,7 @@ public class BulletPatternShootAction : BossAction {
             }
 
 
-            var destroyComponent = bulletsParent.AddComponent<TimedDestroy>() as TimedDestroy;
+            var destroyComponent = bulletsParent.AddComponent<TimedDestroy>();
             destroyComponent.DestroyDelay = 10f;
             destroyComponent.TargetParent = bulletsPoolParent;
  
@@ -95,7 +95,7 @@ public class BulletPatternShootAction : BossAction {
 
             if(StickToParent)
             {
-                var followObjectPositionComponent = bulletsParent.AddComponent<FollowObjectPosition>() as FollowObjectPosition;
+                var followObjectPositionComponent = bulletsParent.AddComponent<FollowObjectPosition>();
                 followObjectPositionComponent.TargetTransform = parent.transform;
                 // Only the latest volley is tracked. A death callback is added for every volley.
                 bulletsStickedToParent = new List<GameObject>(bullets);
@@ -122,7 +122,7 @@ public class BulletPatternShootAction : BossAction {
                 // the shots are not perfectly predictive.
                 var randomProjectionDirection = Vector3.Lerp(firstOrderInterceptProjection, targetCurrentPosition, Random.Range(0f, 1f));
 
-                var linearMovementHandler = bulletsParent.AddComponent<LinearMovementHandler>() as LinearMovementHandler; 
+                var linearMovementHandler = bulletsParent.AddComponent<LinearMovementHandler>(); 
                 linearMovementHandler.speed = BulletsSpeed;
                 linearMovementHandler.setTarget(randomProjectionDirection);
             }
@@ -139,7 +139,7 @@ public class BulletPatternShootAction : BossAction {
                     bullets[bulletIndex].transform.SetParent(rotationTargetObject.transform, true);
                 }
 
-                var rotationParent = rotationTargetObject.AddComponent<CFX2_AutoRotate>() as CFX2_AutoRotate;
+                var rotationParent = rotationTargetObject.AddComponent<CFX2_AutoRotate>();
                 rotationParent.speed = new Vector3(0f, PatternRotationSpeed, 0f);
             }
             

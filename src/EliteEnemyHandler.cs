@@ -44,7 +44,7 @@ public class EliteEnemyHandler : MonoBehaviour {
         _skullSprite = Instantiate(Resources.Load("Prefabs/LevelPieces/Objectives/EliteSkullSprite")
 					                    , this.transform) as GameObject;
 
-        _collectibleSource                 = this.gameObject.AddComponent< CollectibleSource >() as CollectibleSource;
+        _collectibleSource                 = this.gameObject.AddComponent< CollectibleSource >();
         _collectibleSource.minSpawnCount   = 6;
         _collectibleSource.maxSpawnCount   = 10;
         _collectibleSource.dropChance      = 1.0f;

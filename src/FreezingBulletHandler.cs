@@ -73,7 +73,7 @@ public class FreezingBulletHandler : BulletHandler
 
         if (!isAlreadyFrozen)
         {
-            freezeEffectGameobject = Instantiate(FreezeEffect, target.transform, false) as GameObject;
+            freezeEffectGameobject = Instantiate(FreezeEffect, target.transform, false);
 
             durationElement = LevelController.Instance.RequestDurationElement();
             durationElement.assignOwner(freezeEffectGameobject);

@@ -134,7 +134,7 @@ public class LevelController : MonoBehaviour
         RectTransform rt = crystalsCounter.rectTransform;
         // The counter starts in its hidden position, matching _crystalsHideArgs, so the first show
         // tween slides it in from off screen.
-        rt.anchoredPosition = (Vector3)new Vector3(rt.anchoredPosition.x, rt.rect.height*0.55f, 0.0f);
+        rt.anchoredPosition = new Vector3(rt.anchoredPosition.x, rt.rect.height*0.55f, 0.0f);
         // Whichever of _crystalsHideArgs and _crystalsShowArgs is built first, both use the x just
         // set, so hiding and showing never move the counter sideways. Hidden sits 0.55 of its
         // height above the anchor and shown 0.5 below; for a 100 unit tall counter that is y = 55

@@ -163,7 +163,7 @@ public class MissionController : MonoBehaviour {
         // Averages over active, unfinished objectives. For example, 0.5 and 1.0 give 0.75. With
         // none, it returns 0 and does not divide.
         if(n > 0)
-            return progress / (float)n;
+            return progress / n;
 
         return 0;
     }

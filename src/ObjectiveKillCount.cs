@@ -72,7 +72,7 @@ public class ObjectiveKillCount : MonoBehaviour, IObjectiveHandler
     public float GetProgress()
     {
         // Capped at 1 so overkills do not push progress past full; 7 kills of 5 reports 1.
-        return Mathf.Min((float)currentKillCount / (float)killCount,1f);
+        return Mathf.Min((float)currentKillCount / killCount,1f);
     }
 
     public bool IsTargetedByEnemies()

@@ -168,7 +168,7 @@ public class PlayerBeacon : MonoBehaviour, ITouchableItem
     IEnumerator activateWarp()
     {
         yield return new WaitForSeconds(activateWarpDelay);
-        GameObject go = Instantiate(warpEffect) as GameObject;
+        GameObject go = Instantiate(warpEffect);
         go.transform.position = transform.position;
     }
 

@@ -157,7 +157,7 @@ public class SelfExploder : BulletHitReaction, IResetable {
 				_movementHandler && _movementHandler.movementVector.HasValue
 					? _movementHandler.movementVector.Value
 					: transform.position,
-				(float)temp,
+				temp,
 				36));
 			lifeLineRenderer.enabled = true;
 		}

@@ -115,7 +115,7 @@ public class ShopCardHandler : MonoBehaviour {
 
             var specialEffect = Instantiate((Resources.Load("Effects/Particles/VFX_UI_Fireworks2") as GameObject), base.gameObject.transform);
 
-            specialEffect.transform.localPosition = new Vector3(0f, 0f, (float)-50f);
+            specialEffect.transform.localPosition = new Vector3(0f, 0f, -50f);
 
             ParticleSystem particle = specialEffect.GetComponent<ParticleSystem>();
             // randomSeed can only be changed while the system is stopped, and it only applies with

@@ -20,7 +20,7 @@ public class SubemitterParticleDetector : MonoBehaviour
 	private void Awake()
 	{
 		// A later duplicate destroys itself, so only the first instance survives scene loads.
-		if ((bool)_instance && _instance != this)
+		if (_instance && _instance != this)
 		{
 			UnityEngine.Object.Destroy(base.gameObject);
 			return;

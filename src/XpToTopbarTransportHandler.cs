@@ -53,7 +53,7 @@ public class XpToTopbarTransportHandler : MonoBehaviour {
 			Position.z += i * ZElementPositionStep;
 		}
 
-		GameObject XpObj = Instantiate(FlyingXpsPrefab, Position, Quaternion.Euler(new Vector3(0, 0, angle))) as GameObject;
+		GameObject XpObj = Instantiate(FlyingXpsPrefab, Position, Quaternion.Euler(new Vector3(0, 0, angle)));
 		XpObj.transform.SetParent(XpTransportTargetPosition);
 		ResourceFlyToTargetInMenuHandler FlyHandler = XpObj.GetComponent<ResourceFlyToTargetInMenuHandler>();
 		FlyHandler.SetCurrencyFlyTarget(XpTransportTargetPosition.gameObject);
