@@ -305,16 +305,15 @@ public class AdvertisementManager : MonoBehaviour
                     Instance.Invoke("TJGetCurrencyBalance", 1);
                 }
             }
-            string value = placementID;
-            LogInternal("ADManager TJ Creating tapjoy object " + (value ?? "null"));
+            LogInternal("ADManager TJ Creating tapjoy object " + (placementID ?? "null"));
             this.placementID = placementID;
             this.autoRefillContent = autoRefillContent;
             placement = TJPlacement.CreatePlacement(placementID);
-            LogInternal("ADManager TJ Created tapjoy object " + (value ?? "null") + ", registering callbacks...");
+            LogInternal("ADManager TJ Created tapjoy object " + (placementID ?? "null") + ", registering callbacks...");
             TJPlacement.OnContentShow += TjPlacementOnOnContentShow;
             TJPlacement.OnContentDismiss += TjPlacementOnOnContentDismiss;
             TJPlacement.OnContentReady += TjPlacementOnOnContentReady;
-            LogInternal("ADManager TJ Registered callbacks for " + (value ?? "null"));
+            LogInternal("ADManager TJ Registered callbacks for " + (placementID ?? "null"));
             status = "Placement Created";
             if (autoRefillContent)
             {
@@ -418,8 +417,7 @@ public class AdvertisementManager : MonoBehaviour
             {
                 return false;
             }
-            bool flag = IsContentAvailableToShow();
-            if (!flag)
+            if (!IsContentAvailableToShow())
             {
                 return false;
             }
@@ -450,8 +448,7 @@ public class AdvertisementManager : MonoBehaviour
             {
                 return false;
             }
-            bool flag = placement.IsContentReady();
-            return flag;
+            return placement.IsContentReady();
         }
 
         public string PlacementID => placementID;
@@ -928,8 +925,7 @@ public class AdvertisementManager : MonoBehaviour
 
     public bool IsTapJoyConnected()
     {
-        bool isConnected = TapjoyUnity.Tapjoy.IsConnected;
-        return isConnected;
+        return TapjoyUnity.Tapjoy.IsConnected;
     }
 
     public TapJoyObject GetTapJoyOfferWall(bool autoRefill)

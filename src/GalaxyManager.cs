@@ -243,8 +243,7 @@ public class GalaxyManager : MonoBehaviour
             return false;
         }
 
-        bool result = GameData.Instance.isLevelCompleted(GameData.Instance.GalaxyConfigPrefab.GetLevelNumber(sectorIndex, systemIndex, planetIndex));
-        return result;
+        return GameData.Instance.isLevelCompleted(GameData.Instance.GalaxyConfigPrefab.GetLevelNumber(sectorIndex, systemIndex, planetIndex));
     }
 
     public bool IsSystemCompleted(int systemIndex, int sectorIndex)

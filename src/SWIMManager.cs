@@ -245,8 +245,7 @@ public class SWIMManager : MonoBehaviour
             return null;
         }
 
-        var fbId = GameData.Instance.GetPlayerFaceBookID();
-        return fbId;
+        return GameData.Instance.GetPlayerFaceBookID();
     }
 
     private static bool IsFacebookPresent(string fbUserId)
@@ -395,9 +394,7 @@ public class SWIMManager : MonoBehaviour
             return false;
         }
 
-        bool isActual = SocialSDK.Instance.IsTimeActual();
-
-        return isActual;
+        return SocialSDK.Instance.IsTimeActual();
     }
 
     public void SyncProfile()
