@@ -164,14 +164,14 @@ public class ShopOffersManager : MonoBehaviour {
 	/// least 999 but below 1999, so it gets L and XL.
 	/// </summary>
 	List<string> getPossibleOfferGroupsIds (int averagePurchaseCostCents) {
-		tm<int, List<string>>[] possibleOfferThresholds = new [] {
-			new tm<int, List<string>> (0, new List<string>{ suffixSpecialOfferS, suffixSpecialOfferM }),
-			new tm<int, List<string>> (SWRVE.GetPlatformSpecificResourceAttribute<int> ("SpecialOffer", "AvgPurchaseThresholdCents1", 499), new List<string>{ suffixSpecialOfferM, suffixSpecialOfferL }),
-			new tm<int, List<string>> (SWRVE.GetPlatformSpecificResourceAttribute<int> ("SpecialOffer", "AvgPurchaseThresholdCents2", 999), new List<string>{ suffixSpecialOfferL, suffixSpecialOfferXL }),
-			new tm<int, List<string>> (SWRVE.GetPlatformSpecificResourceAttribute<int> ("SpecialOffer", "AvgPurchaseThresholdCents3", 1999), new List<string>{ suffixSpecialOfferXL, suffixSpecialOfferXXL }),
-			new tm<int, List<string>> (SWRVE.GetPlatformSpecificResourceAttribute<int> ("SpecialOffer", "AvgPurchaseThresholdCents4", 2999), new List<string>{ suffixSpecialOfferXXL, suffixSpecialOfferXXXL })
+		OfferThreshold<int, List<string>>[] possibleOfferThresholds = new [] {
+			new OfferThreshold<int, List<string>> (0, new List<string>{ suffixSpecialOfferS, suffixSpecialOfferM }),
+			new OfferThreshold<int, List<string>> (SWRVE.GetPlatformSpecificResourceAttribute<int> ("SpecialOffer", "AvgPurchaseThresholdCents1", 499), new List<string>{ suffixSpecialOfferM, suffixSpecialOfferL }),
+			new OfferThreshold<int, List<string>> (SWRVE.GetPlatformSpecificResourceAttribute<int> ("SpecialOffer", "AvgPurchaseThresholdCents2", 999), new List<string>{ suffixSpecialOfferL, suffixSpecialOfferXL }),
+			new OfferThreshold<int, List<string>> (SWRVE.GetPlatformSpecificResourceAttribute<int> ("SpecialOffer", "AvgPurchaseThresholdCents3", 1999), new List<string>{ suffixSpecialOfferXL, suffixSpecialOfferXXL }),
+			new OfferThreshold<int, List<string>> (SWRVE.GetPlatformSpecificResourceAttribute<int> ("SpecialOffer", "AvgPurchaseThresholdCents4", 2999), new List<string>{ suffixSpecialOfferXXL, suffixSpecialOfferXXXL })
 		};
-		tm<int, List<string>> acceptableOffer = possibleOfferThresholds [0];
+		OfferThreshold<int, List<string>> acceptableOffer = possibleOfferThresholds [0];
 		// Scans from the highest threshold down and takes the first one at or below the spend.
 		// Threshold 0 matches any spend that is not negative.
 		for (int i = possibleOfferThresholds.Length - 1; i >= 0; --i) {
