@@ -95,10 +95,10 @@ public class HordeModeController : MonoBehaviour
         for (int i = 0; i < vector2s.Length; i++)
         {
             string[] vector2Str = vector2s[i].Split(',');
-            float val1, val2;
-            if (vector2Str.Length == 2 && float.TryParse(vector2Str[0], out val1) && float.TryParse(vector2Str[1], out val2))
+            float x, y;
+            if (vector2Str.Length == 2 && float.TryParse(vector2Str[0], out x) && float.TryParse(vector2Str[1], out y))
             {
-                vector2Vals.Add(new Vector2(val1, val2));
+                vector2Vals.Add(new Vector2(x, y));
             }
         }
         return vector2Vals.ToArray();
@@ -354,13 +354,13 @@ public class HordeModeController : MonoBehaviour
                             // no actions.
                             if (eliteAction.BossAction)
                             {
-                                int val1;
-                                if (eliteConfig.Length >= 3 && int.TryParse(eliteConfig[2], out val1) && val1 > 0)
+                                int cooldownSeconds;
+                                if (eliteConfig.Length >= 3 && int.TryParse(eliteConfig[2], out cooldownSeconds) && cooldownSeconds > 0)
                                 {
                                     // Cooldown values resolve to preset assets by name, for
                                     // example 5 loads "Cooldown5sCondition". Values with no asset
                                     // are ignored.
-                                    CooldownCondition cooldownCondition = Resources.Load<CooldownCondition>("Config/Bosses/ActionConditions/Cooldown" + val1 + "sCondition");
+                                    CooldownCondition cooldownCondition = Resources.Load<CooldownCondition>("Config/Bosses/ActionConditions/Cooldown" + cooldownSeconds + "sCondition");
                                     if (cooldownCondition)
                                     {
                                         eliteAction.ActionConditions.Add(cooldownCondition);
@@ -369,20 +369,20 @@ public class HordeModeController : MonoBehaviour
 
                                 if (eliteConfig.Length >= 5)
                                 {
-                                    int val2, val3;
+                                    int minPlayerDistance, maxPlayerDistance;
 
-                                    if (int.TryParse(eliteConfig[3], out val2) && val2 > 0)
+                                    if (int.TryParse(eliteConfig[3], out minPlayerDistance) && minPlayerDistance > 0)
                                     {
-                                        DistanceToPlayerCondition distanceCondition = Resources.Load<DistanceToPlayerCondition>("Config/Bosses/ActionConditions/DistanceToPlayerMoreThan" + val2);
+                                        DistanceToPlayerCondition distanceCondition = Resources.Load<DistanceToPlayerCondition>("Config/Bosses/ActionConditions/DistanceToPlayerMoreThan" + minPlayerDistance);
                                         if (distanceCondition)
                                         {
                                             eliteAction.ActionConditions.Add(distanceCondition);
                                         }
                                     }
 
-                                    if (int.TryParse(eliteConfig[4], out val3) && val3 > 0)
+                                    if (int.TryParse(eliteConfig[4], out maxPlayerDistance) && maxPlayerDistance > 0)
                                     {
-                                        DistanceToPlayerCondition distanceCondition = Resources.Load<DistanceToPlayerCondition>("Config/Bosses/ActionConditions/DistanceToPlayerLessThan" + val3);
+                                        DistanceToPlayerCondition distanceCondition = Resources.Load<DistanceToPlayerCondition>("Config/Bosses/ActionConditions/DistanceToPlayerLessThan" + maxPlayerDistance);
                                         if (distanceCondition)
                                         {
                                             eliteAction.ActionConditions.Add(distanceCondition);

@@ -13,29 +13,29 @@ public class MissionsGenerator
         Mission result = (Mission)ScriptableObject.CreateInstance(typeof(Mission));
         // Integer Range excludes the max, so there are 2 or 3 mandatory objectives and 0 or 1
         // optional one.
-        int num = UnityEngine.Random.Range(2, 4);
+        int mandatoryObjectivesCount = UnityEngine.Random.Range(2, 4);
         int objectivesCount = UnityEngine.Random.Range(0, 2);
-        result.Objectives = generateRandomObjectives(mandatoryObjectives, num);
-        List<Objective> list = generateRandomObjectives(optionalObjectives, objectivesCount);
-        for (int i = 0; i < list.Count; i++)
+        result.Objectives = generateRandomObjectives(mandatoryObjectives, mandatoryObjectivesCount);
+        List<Objective> optionalObjectivesPicked = generateRandomObjectives(optionalObjectives, objectivesCount);
+        for (int i = 0; i < optionalObjectivesPicked.Count; i++)
         {
-            list[i].IsOptional = true;
+            optionalObjectivesPicked[i].IsOptional = true;
         }
         // Takes every mandatory-optional prefab; only their order is random.
-        List<Objective> list2 = generateRandomObjectives(mandatoryOptionalObjectives, mandatoryOptionalObjectives.Count);
-        for (int j = 0; j < list2.Count; j++)
+        List<Objective> mandatoryOptionalObjectivesPicked = generateRandomObjectives(mandatoryOptionalObjectives, mandatoryOptionalObjectives.Count);
+        for (int j = 0; j < mandatoryOptionalObjectivesPicked.Count; j++)
         {
-            list2[j].IsOptional = true;
+            mandatoryOptionalObjectivesPicked[j].IsOptional = true;
         }
-        result.Objectives.AddRange(list);
-        // Dependency indices 0..num-1 refer to the mandatory objectives, which is why they are
+        result.Objectives.AddRange(optionalObjectivesPicked);
+        // Dependency indices 0..mandatoryObjectivesCount-1 refer to the mandatory objectives, which is why they are
         // added to the list first.
-        result.ObjectivesDependencies = generateDependencies(num);
+        result.ObjectivesDependencies = generateDependencies(mandatoryObjectivesCount);
         // Must run after ObjectivesDependencies is assigned, because it appends to that list.
-        addEndObjective(result, endObjective, num);
+        addEndObjective(result, endObjective, mandatoryObjectivesCount);
         // Appended after the end objective so that, when the end objective is added, its index is
         // Count - 1.
-        result.Objectives.AddRange(list2);
+        result.Objectives.AddRange(mandatoryOptionalObjectivesPicked);
         return result;
     }
 
@@ -57,16 +57,16 @@ public class MissionsGenerator
         Objective objective = new Objective();
         objective.MainPrefab = endObjective;
         mission.Objectives.Add(objective);
-        List<ObjectiveDependency> list = new List<ObjectiveDependency>();
+        List<ObjectiveDependency> dependencies = new List<ObjectiveDependency>();
         for (int i = 0; i < mandatoryObjectivesCount; i++)
         {
-            list.Add(new ObjectiveDependency
+            dependencies.Add(new ObjectiveDependency
             {
                 ChildIndex = mission.Objectives.Count - 1,
                 ParentIndex = i
             });
         }
-        mission.ObjectivesDependencies.AddRange(list);
+        mission.ObjectivesDependencies.AddRange(dependencies);
     }
 
     /// <summary>
@@ -74,17 +74,17 @@ public class MissionsGenerator
     /// </summary>
     private static List<Objective> generateRandomObjectives(List<GameObject> randomObjectives, int objectivesCount)
     {
-        List<GameObject> list = new List<GameObject>(randomObjectives);
-        List<Objective> list2 = new List<Objective>();
+        List<GameObject> remainingPrefabs = new List<GameObject>(randomObjectives);
+        List<Objective> objectives = new List<Objective>();
         for (int i = 0; i < objectivesCount; i++)
         {
             Objective item = new Objective();
-            int index = UnityEngine.Random.Range(0, list.Count);
-            item.MainPrefab = list[index];
-            list.RemoveAt(index);
-            list2.Add(item);
+            int index = UnityEngine.Random.Range(0, remainingPrefabs.Count);
+            item.MainPrefab = remainingPrefabs[index];
+            remainingPrefabs.RemoveAt(index);
+            objectives.Add(item);
         }
-        return list2;
+        return objectives;
     }
 
     /// <summary>
@@ -94,26 +94,26 @@ public class MissionsGenerator
     /// </summary>
     private static List<ObjectiveDependency> generateDependencies(int mandatoryObjectivesCount)
     {
-        List<ObjectiveDependency> list = new List<ObjectiveDependency>();
-        List<ObjectiveDependency> list2 = new List<ObjectiveDependency>();
+        List<ObjectiveDependency> candidates = new List<ObjectiveDependency>();
+        List<ObjectiveDependency> dependencies = new List<ObjectiveDependency>();
         for (int i = 1; i < mandatoryObjectivesCount; i++)
         {
             for (int j = 0; j < i; j++)
             {
-                list.Add(new ObjectiveDependency
+                candidates.Add(new ObjectiveDependency
                 {
                     ChildIndex = i,
                     ParentIndex = j
                 });
             }
         }
-        int num = UnityEngine.Random.Range(0, list.Count);
-        for (int k = 0; k < num; k++)
+        int keptCount = UnityEngine.Random.Range(0, candidates.Count);
+        for (int k = 0; k < keptCount; k++)
         {
-            int index = UnityEngine.Random.Range(0, list.Count);
-            list2.Add(list[index]);
-            list.RemoveAt(index);
+            int index = UnityEngine.Random.Range(0, candidates.Count);
+            dependencies.Add(candidates[index]);
+            candidates.RemoveAt(index);
         }
-        return list2;
+        return dependencies;
     }
 }

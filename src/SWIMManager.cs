@@ -506,9 +506,9 @@ public class SWIMManager : MonoBehaviour
 
             if (nestandard.op == "add-gold")
             {
-                int postgres = nestandard.prms.v;
+                int gold = nestandard.prms.v;
 
-                Deeplink.Instance.execute("addcoins " + postgres, false);
+                Deeplink.Instance.execute("addcoins " + gold, false);
             }
             else if (nestandard.op == "add-diamonds")
             {
