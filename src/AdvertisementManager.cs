@@ -360,10 +360,10 @@ public class AdvertisementManager : MonoBehaviour
         /// </summary>
         private void TjPlacementOnOnContentReady(TJPlacement placement)
         {
-            string value = placement.GetName();
-            string value2 = this.placement.GetName();
-            LogInternal("ADManager TJ Content ready check " + value + " == " + value2);
-            if (!(value != value2))
+            string eventPlacementName = placement.GetName();
+            string ownPlacementName = this.placement.GetName();
+            LogInternal("ADManager TJ Content ready check " + eventPlacementName + " == " + ownPlacementName);
+            if (!(eventPlacementName != ownPlacementName))
             {
                 status = "Content ready";
             }
@@ -371,10 +371,10 @@ public class AdvertisementManager : MonoBehaviour
 
         private void TjPlacementOnOnContentDismiss(TJPlacement placement)
         {
-            string value = placement.GetName();
-            string value2 = this.placement.GetName();
-            LogInternal("ADManager TJ Content dismiss check " + value + " == " + value2);
-            if (value != value2)
+            string eventPlacementName = placement.GetName();
+            string ownPlacementName = this.placement.GetName();
+            LogInternal("ADManager TJ Content dismiss check " + eventPlacementName + " == " + ownPlacementName);
+            if (eventPlacementName != ownPlacementName)
             {
                 return;
             }
@@ -389,7 +389,7 @@ public class AdvertisementManager : MonoBehaviour
                 currentClosingAction();
                 currentClosingAction = null;
             }
-            LogInternal("ADManager TJ Content dismissed " + value);
+            LogInternal("ADManager TJ Content dismissed " + eventPlacementName);
             // The balance is polled three times after the wall closes, since the server credit may
             // lag; a later positive difference still reaches a waiting reward action.
             Instance.Invoke("TJGetCurrencyBalance", 1f);
@@ -399,16 +399,16 @@ public class AdvertisementManager : MonoBehaviour
 
         private void TjPlacementOnOnContentShow(TJPlacement placement)
         {
-            string value = placement.GetName();
-            string value2 = this.placement.GetName();
-            LogInternal("ADManager TJ Content show check " + value + " == " + value2);
-            if (value != value2)
+            string eventPlacementName = placement.GetName();
+            string ownPlacementName = this.placement.GetName();
+            LogInternal("ADManager TJ Content show check " + eventPlacementName + " == " + ownPlacementName);
+            if (eventPlacementName != ownPlacementName)
             {
                 return;
             }
             status = "Showing";
             Instance.SuspendGame();
-            LogInternal("ADManager TJ Content showing " + value);
+            LogInternal("ADManager TJ Content showing " + eventPlacementName);
         }
 
         public bool Show(Action<int> rewardingAction, Action closingAction)

@@ -40,38 +40,38 @@ public class BaseBuildingNameTypewriterHandler : MonoBehaviour
 				{
 					continue;
 				}
-				string text = Localizer.text(item.Name);
-				string text2 = string.Empty;
-				RectTransform component = BuildingTypewriter.gameObject.transform.GetChild(0).GetComponent<RectTransform>();
-				component.sizeDelta = new Vector2(0f, component.sizeDelta.y);
+				string buildingName = Localizer.text(item.Name);
+				string statePrefix = string.Empty;
+				RectTransform labelRect = BuildingTypewriter.gameObject.transform.GetChild(0).GetComponent<RectTransform>();
+				labelRect.sizeDelta = new Vector2(0f, labelRect.sizeDelta.y);
 				// Reparents the label to the selected building and floats it 4 units above.
 				BuildingTypewriter.gameObject.transform.SetParent(baseSlot.Object.transform);
 				BuildingTypewriter.gameObject.transform.localPosition = Vector3.zero + Vector3.up * 4f;
-				int num = baseSlot.Level;
+				int shownLevel = baseSlot.Level;
 				// A slot under construction shows the level being built, e.g. level 2 building
 				// reads level 3.
 				if (baseSlot.State == BaseSlotState.STATE_BUILDING)
 				{
-					num++;
-					text2 = Localizer.text("BASE_BUILD_BUILDING") + " ";
+					shownLevel++;
+					statePrefix = Localizer.text("BASE_BUILD_BUILDING") + " ";
 				}
-				string text3 = text.ToUpper();
+				string label = buildingName.ToUpper();
 				if (baseSlot.Type != BaseSlotType.TYPE_DRONE)
 				{
-					text3 = text3 + " " + string.Format(Localizer.text("BASE_BUILD_LEVEL"), num);
+					label = label + " " + string.Format(Localizer.text("BASE_BUILD_LEVEL"), shownLevel);
 				}
 				if (baseSlot.State == BaseSlotState.STATE_DESTROYED)
 				{
-					text3 = string.Format(Localizer.text("BASE_BUILD_BLDG_DESTROYED"), text.ToUpper());
+					label = string.Format(Localizer.text("BASE_BUILD_BLDG_DESTROYED"), buildingName.ToUpper());
 				}
 				else if (baseSlot.IsDisabled)
 				{
-					text3 = text3 + " " + Localizer.text("BASE_BUILD_DISABLED");
+					label = label + " " + Localizer.text("BASE_BUILD_DISABLED");
 				}
-				BuildingTypewriter.setText(text2 + text3, true);
+				BuildingTypewriter.setText(statePrefix + label, true);
 				// A level of 0 means nothing is built yet, so the label is detached and emptied
 				// after all.
-				if (num == 0)
+				if (shownLevel == 0)
 				{
 					TypeWriterClear();
 				}

@@ -416,11 +416,11 @@ public class RuntimeSectorSystem : MonoBehaviour, IGalaxyObject, IHideable, IZoo
 	{
 		if (LockerInstance.gameObject.activeInHierarchy)
 		{
-			var gf = GalaxyManager.Instance.Sector3DHandler.MainCamera.transform;
-			var direction = (ZoomPivot.position - gf.position).normalized;
+			var cameraTransform = GalaxyManager.Instance.Sector3DHandler.MainCamera.transform;
+			var direction = (ZoomPivot.position - cameraTransform.position).normalized;
 			// The lock icon is placed 60 units from the camera along the line to the system, so it
 			// keeps a constant apparent size and stays in front.
-			LockerInstance.transform.position = gf.position + direction * 60;
+			LockerInstance.transform.position = cameraTransform.position + direction * 60;
 		}
 	}
 

@@ -8,10 +8,10 @@ public class ShootInterception
 	/// </summary>
 	public static Vector3 FirstOrderIntercept(Vector3 shooterPosition, Vector3 shooterVelocity, float shotSpeed, Vector3 targetPosition, Vector3 targetVelocity)
 	{
-		Vector3 vector = targetPosition - shooterPosition;
-		Vector3 vector2 = targetVelocity - shooterVelocity;
-		float num = FirstOrderInterceptTime(shotSpeed, vector, vector2);
-		return targetPosition + num * vector2;
+		Vector3 relativePosition = targetPosition - shooterPosition;
+		Vector3 relativeVelocity = targetVelocity - shooterVelocity;
+		float interceptTime = FirstOrderInterceptTime(shotSpeed, relativePosition, relativeVelocity);
+		return targetPosition + interceptTime * relativeVelocity;
 	}
 
 	/// <summary>
@@ -27,40 +27,40 @@ public class ShootInterception
 			return 0f;
 		}
 
-		float num = sqrMagnitude - shotSpeed * shotSpeed;
+		float a = sqrMagnitude - shotSpeed * shotSpeed;
 		// Equal speeds make the equation linear; t is positive only while the target is closing.
-		if (Mathf.Abs(num) < 0.001f)
+		if (Mathf.Abs(a) < 0.001f)
 		{
-			float num2 = (0f - targetRelativePosition.sqrMagnitude) / (2f * Vector3.Dot(targetRelativeVelocity, targetRelativePosition));
-			return Mathf.Max(num2, 0f);
+			float linearTime = (0f - targetRelativePosition.sqrMagnitude) / (2f * Vector3.Dot(targetRelativeVelocity, targetRelativePosition));
+			return Mathf.Max(linearTime, 0f);
 		}
 
-		float num3 = 2f * Vector3.Dot(targetRelativeVelocity, targetRelativePosition);
-		float sqrMagnitude2 = targetRelativePosition.sqrMagnitude;
-		float num4 = num3 * num3 - 4f * num * sqrMagnitude2;
-		if (num4 > 0f)
+		float b = 2f * Vector3.Dot(targetRelativeVelocity, targetRelativePosition);
+		float c = targetRelativePosition.sqrMagnitude;
+		float discriminant = b * b - 4f * a * c;
+		if (discriminant > 0f)
 		{
-			float num5 = (0f - num3 + Mathf.Sqrt(num4)) / (2f * num);
-			float num6 = (0f - num3 - Mathf.Sqrt(num4)) / (2f * num);
-			if (num5 > 0f)
+			float t1 = (0f - b + Mathf.Sqrt(discriminant)) / (2f * a);
+			float t2 = (0f - b - Mathf.Sqrt(discriminant)) / (2f * a);
+			if (t1 > 0f)
 			{
-				if (num6 > 0f)
+				if (t2 > 0f)
 				{
-					return Mathf.Min(num5, num6);
+					return Mathf.Min(t1, t2);
 				}
-				return num5;
+				return t1;
 			}
 
-			return Mathf.Max(num6, 0f);
+			return Mathf.Max(t2, 0f);
 		}
 
 		// A negative discriminant means the shot can never catch the target.
-		if (num4 < 0f)
+		if (discriminant < 0f)
 		{
 			return 0f;
 		}
 
-		float num7 = (0f - num3) / (2f * num);
-		return Mathf.Max(num7, 0f);
+		float singleRootTime = (0f - b) / (2f * a);
+		return Mathf.Max(singleRootTime, 0f);
 	}
 }
