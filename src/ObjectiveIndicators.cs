@@ -39,7 +39,7 @@ public class ObjectiveIndicators : MonoBehaviour
         
         // Arrows without a target count as far away, so an idle arrow never stops the reminder
         // countdown.
-        bool arePlayerNearAllObjectives = ObjectiveArrows.All(x => x.getTargetObjective() == null || x.DistanceFromObjective > 20);
+        bool arePlayerNearAllObjectives = ObjectiveArrows.All(x => x.getTargetObjective() == null || x.DistanceFromObjective > ObjectiveArrow.MaximumDistanceFromObjective);
         
         // Deactivate all reminders...
         for (int i = 0; i < ObjectiveArrows.Count; i++)
@@ -59,7 +59,7 @@ public class ObjectiveIndicators : MonoBehaviour
             {
                 for (int i = 0; i < ObjectiveArrows.Count; i++)
                 {
-                    if (ObjectiveArrows[i].getTargetObjective() != null && ObjectiveArrows[i].DistanceFromObjective > 20 &&
+                    if (ObjectiveArrows[i].getTargetObjective() != null && ObjectiveArrows[i].DistanceFromObjective > ObjectiveArrow.MaximumDistanceFromObjective &&
                         ObjectiveArrows[i].DistanceFromObjective < closestDistance)
                     {
                         closestObjective = ObjectiveArrows[i];
