@@ -95,10 +95,9 @@ public class AdsAndFreeRewardsTests : GameTest
         Assert.Empty(Engine.Exceptions);
     }
 
-    [Fact]
-    public void ARewardedVideoOnTheResultsOfAWonMissionDoublesItsCoins()
+    // A player past the tutorial wins the second mission and its results offer the double-coins video.
+    static ResultsScreenHandler WinLevelOneUpToTheDoubleCoinsVideo()
     {
-        MissionScene.StartGame();
         GameData.Instance.completeTutorial();
         GameData.Instance.setCompletedLevels(1);
         new GameObject("AdvertisementManager").AddComponent<AdvertisementManager>();
@@ -106,6 +105,14 @@ public class AdsAndFreeRewardsTests : GameTest
         ResultsScreenHandler results = MissionScene.Current.Results;
         MissionScene.Current.AttackButton.OnPointerDown(new PointerEventData(null));
         Assert.True(Engine.RunUntil(() => results.DoubleCoinsButton.gameObject.activeInHierarchy, 1500));
+        return results;
+    }
+
+    [Fact]
+    public void ARewardedVideoOnTheResultsOfAWonMissionDoublesItsCoins()
+    {
+        MissionScene.StartGame();
+        ResultsScreenHandler results = WinLevelOneUpToTheDoubleCoinsVideo();
         int missionCoins = GameData.Instance.getCoins();
         Assert.True(missionCoins > 0);
 
@@ -123,14 +130,8 @@ public class AdsAndFreeRewardsTests : GameTest
     public void ATripleVideoAfterTheDoubleGrantsThreeTimesTheMissionsCoinsAsShown()
     {
         MissionScene.StartGame();
-        GameData.Instance.completeTutorial();
-        GameData.Instance.setCompletedLevels(1);
         SwrveComponent.Instance.SDK.ResourceManager.UserResources["AdsRewardedVideos_Android"] = new Dictionary<string, string> { { "TrippleCoinsEnabled", "true" } };
-        new GameObject("AdvertisementManager").AddComponent<AdvertisementManager>();
-        MissionScene.PlayLevel(1);
-        ResultsScreenHandler results = MissionScene.Current.Results;
-        MissionScene.Current.AttackButton.OnPointerDown(new PointerEventData(null));
-        Assert.True(Engine.RunUntil(() => results.DoubleCoinsButton.gameObject.activeInHierarchy, 1500));
+        ResultsScreenHandler results = WinLevelOneUpToTheDoubleCoinsVideo();
         int missionCoins = GameData.Instance.getCoins();
 
         results.multiplyCoinsPressed(2);
