@@ -199,15 +199,13 @@ public class OverheatHandler : MonoBehaviour
             deltaTime = 0;
         }
 
+        // Heat drops by 100 per coolingTime seconds; with coolingTime 5, a 0.1 second step
+        // removes 2.
+        float offset = deltaTime / coolingTime * 100;
+        weaponTemperature -= offset;
+
         if (CoolingIndicator)
         {
-            // Heat drops by 100 per coolingTime seconds; with coolingTime 5, a 0.1 second step
-            // removes 2.
-            float offset = deltaTime / coolingTime * 100;
-            // Temperature only falls while a CoolingIndicator is assigned; without one, cooling
-            // never reaches zero.
-            weaponTemperature -= offset;
-
             CoolingIndicator.fillAmount = Mathf.Clamp(weaponTemperature / overheatWeaponTemperature, 0, 1);
         }
 

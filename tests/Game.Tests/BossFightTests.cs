@@ -88,6 +88,22 @@ public class BossFightTests : GameTest
         Assert.Equal(2, GameData.Instance.getGems());
     }
 
+    // The player lets go of the attack button halfway through the fight: the rifle cools down
+    // meanwhile, though this HUD has no cooling meter.
+    [Fact]
+    public void TheRifleCoolsDownWhileTheAttackButtonIsReleasedWithoutACoolingMeter()
+    {
+        BossScene scene = BossScene.Play(BossScene.Fight(Shooting(), UsualGoals()));
+        OverheatHandler rifle = scene.Mission.Player.GetComponent<OverheatHandler>();
+        Attack(scene);
+        Assert.True(Engine.RunUntil(() => rifle.WeaponTemperature > 30f, 600));
+
+        scene.Mission.AttackButton.OnPointerUp(new PointerEventData(null));
+        Assert.True(Engine.RunUntil(() => rifle.WeaponTemperature == 0f && !rifle.IsCooling, 120));
+        Assert.True(BossScene.Boss().activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     [Fact]
     public void AReplayOffersOnlyTheStarsStillMissingAndEarningTheLastHidesTheReplayButton()
     {
