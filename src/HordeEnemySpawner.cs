@@ -231,6 +231,9 @@ public class HordeEnemySpawner : MonoBehaviour
         // extra callbacks.
         enemy.GetComponent<HealthHandler>().addOnDeathCallback(onEnemyDeath);
         enemy.GetComponent<AIHandler>().spawnEffect = PoolIds.POOLED_UNNASSIGNED;
+        // Set, not multiplied, so a pooled enemy's modifier does not compound across reuse; set
+        // before the elite handler multiplies its own factor onto it.
+        enemy.GetComponent<AttackHandler>().dmgModifier = damageMultiplier;
 
         if (spawnElite)
         {
@@ -256,8 +259,6 @@ public class HordeEnemySpawner : MonoBehaviour
         // Scales from the initial health, not the current maximum, so the multiplier does not
         // compound across pool reuse.
         health.setMaxHealth((int)(health.getInitialHealth() * healthMultiplier));
-        // Multiplies, so repeated reuse of a pooled enemy compounds the damage modifier.
-        enemy.GetComponent<AttackHandler>().dmgModifier *= damageMultiplier;
 
         // assign target (to override TargetChaseHandler.findTargetDelay)
         StartCoroutine(setTarget(enemy));
