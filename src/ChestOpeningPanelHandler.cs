@@ -8,7 +8,7 @@ using System.Linq;
 /// <summary>
 /// Reveals one chest per enable. ChestsConfigs works as a queue and its first entry is always the
 /// chest being shown. Card tokens are granted when the panel is enabled; coins and refund gems are
-/// granted only in OnContinue.
+/// granted in OnContinue, or before the another-chest video rolls the chest again.
 /// </summary>
 public class ChestOpeningPanelHandler : MonoBehaviour
 {
@@ -324,6 +324,14 @@ public class ChestOpeningPanelHandler : MonoBehaviour
 
             if (success)
             {
+                // The shown chest's coins and refund gems are granted first, as the roll below
+                // resets them. The config is queued once more, so OnDisable drops only that copy.
+                GameData.Instance.addCoins(getCurrentChestConfig().CoinsAmount, getCurrentChestConfig().ChestName, true);
+                if (this.amountOfRefundedGems > 0)
+                {
+                    GameData.Instance.addGems(this.amountOfRefundedGems, "ChestRefund", true);
+                }
+                ChestsConfigs.Insert(0, getCurrentChestConfig());
                 // Toggling the object runs OnDisable and then OnEnable, which rolls and grants a
                 // fresh set of cards from the current config.
                 this.gameObject.SetActive(false);

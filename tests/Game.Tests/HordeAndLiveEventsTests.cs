@@ -214,6 +214,66 @@ public class HordeAndLiveEventsTests : GameTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    // Waves that double the enemies' damage: the pooled enemies back in each later wave hit twice as
+    // hard too, not four or eight times.
+    [Fact]
+    public void EachWaveSetsItsDamageMultiplierOnThePooledEnemiesItSpawnsAgain()
+    {
+        StartGame();
+        GameData.Instance.hordeLevelConfigs[0].waves.ForEach(wave => wave.damageMultiplier = 2f);
+        HordeGame game = Enter(OpenLiveEvents());
+        game.Mission.AttackButton.OnPointerDown(new PointerEventData(null));
+        var modifiers = new HashSet<float>();
+        Assert.True(Engine.RunUntil(() =>
+        {
+            foreach (HealthHandler enemy in UnityEngine.Object.FindObjectsOfType<HealthHandler>().Where(h => h.type == HealthType.TYPE_HOSTILE))
+                modifiers.Add(enemy.GetComponent<AttackHandler>().dmgModifier);
+            return game.Results.resultsPanel.activeSelf;
+        }, 3000));
+        Assert.Equal(new[] { 2f }, modifiers);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // The chest at the results opened once more with the another-chest video, while a second chest
+    // waits: the first opening pays its coins and the gems refunded for draws on the skills it
+    // completed, the video's opening its own, and the waiting chest still follows.
+    [Fact]
+    public void TheAnotherChestVideoPaysTheShownChestAndKeepsTheOneWaitingAfterIt()
+    {
+        StartGame();
+        GameData.Instance.completeTutorial();
+        new GameObject("AdvertisementManager").AddComponent<AdvertisementManager>();
+        HordeGame game = Enter(OpenLiveEvents());
+        // Every skill one token short of complete: a card's first token completes it, and the chest's
+        // other draws are refunded as gems.
+        foreach (Skill skill in GameData.Instance.getSkills().SkillsDictionary.Values)
+        {
+            int missing = skill.GetAmountOfTokensNeededToMax() - skill.GetAggregatedAmountOfTokens();
+            if (missing > 1) GameData.Instance.addTokens(skill.Id, missing - 1);
+        }
+        ChestOpeningPanelHandler panel = game.ChestOpening;
+        panel.ChestsConfigs = new List<TokenCurrencyChest> { Configs.Chest, Configs.Chest };
+        panel.gameObject.SetActive(true);
+        Tap(panel.TapToOpen.GetComponent<Button>());
+        Assert.True(Engine.RunUntil(() => panel.DoubleChestButton.activeSelf, 600));
+        int refunded = int.Parse(panel.BonusGemsAmountText.text);
+        Assert.True(refunded > 0);
+
+        panel.AnotherChestClicked();
+        Assert.True(Engine.RunUntil(() => panel.TapToOpen.activeSelf, 300));
+        Assert.Equal(300, GameData.Instance.getCoins());
+        Assert.Equal(refunded, GameData.Instance.getGems());
+        Assert.Equal(2, panel.ChestsConfigs.Count);
+        Tap(panel.TapToOpen.GetComponent<Button>());
+        Assert.True(Engine.RunUntil(() => panel.ContinueButton.activeSelf, 600));
+        refunded += int.Parse(panel.BonusGemsAmountText.text);
+        Tap(panel.ContinueButton.GetComponent<Button>());
+        Assert.Equal(600, GameData.Instance.getCoins());
+        Assert.Equal(refunded, GameData.Instance.getGems());
+        Assert.Single(panel.ChestsConfigs);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     [Fact]
     public void AFinishedHordeLevelPlayedAgainPaysNoWaveRewardsAgain()
     {
