@@ -23,7 +23,8 @@ public class VignetteCameraEffect : MonoBehaviour
     {
         if (intensity == 0 || material == null)
         {
-            // Returning without a blit leaves destination unwritten while the effect is off.
+            // While the effect is off the image is copied through unchanged.
+            Graphics.Blit(source, destination);
             return;
         }
 
